@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace MelviLix.Devices.BRD28K.Audio.Components.Views.SigmaParameter
+{
+    /// <summary>
+    /// Logica di interazione per Volume.xaml
+    /// </summary>
+    [System.ComponentModel.Composition.Export]
+    public partial class Volume : UserControl
+    {
+        /// <summary>
+        /// Exported to MEF; the view carries no logic of its own beyond loading its XAML.
+        /// </summary>
+        public Volume()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System.ComponentModel.Composition;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+
+namespace MelviLix.Devices.BRD28K.Audio.Components.Views
+{
+    [Export]
+    public partial class SigmaRMSCompressorView : UserControl
+    {
+        #region Constructors
+
+        /// <summary>
+        /// Exported through MEF so the view can be resolved by composition.
+        /// </summary>
+        public SigmaRMSCompressorView()
+        {
+            InitializeComponent();
+        }
+        #endregion
+    }
+}

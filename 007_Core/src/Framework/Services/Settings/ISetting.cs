@@ -1,0 +1,13 @@
+using System;
+
+namespace Core.Framework.Services.Settings
+{
+    public interface ISetting
+    {
+        /// <summary>
+        /// Tells whether the setting still holds its default value.
+        /// </summary>
+        Boolean IsDefault { get; }
+        void Save();
+    }
+}

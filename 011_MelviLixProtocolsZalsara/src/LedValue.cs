@@ -1,0 +1,11 @@
+namespace MelviLix.Protocols.Zalsara
+{
+    /// <summary>
+    /// The two states of an LED, with Off = 0 and On = 1.
+    /// </summary>
+    public enum LedValue
+    {
+        Off = 0,
+        On = 1,
+    }
+}
