@@ -6,6 +6,8 @@ namespace MelviLix.Audio.Components
     public enum SamplingFrequency
     {
         SampleRate48KHz = 48,
-        SampleRate96KHz = 96
+        SampleRate96KHz = 96,
+        Frequency48kHz = SampleRate48KHz,
+        K48 = SampleRate48KHz
     }
 }
