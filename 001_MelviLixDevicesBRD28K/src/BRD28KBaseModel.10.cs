@@ -9,7 +9,6 @@ using System.Xml.Serialization;
 using Caliburn.Micro;
 
 using Core.Framework;
-using Core.Framework.Services.Communications;
 using Core.Framework.Services.Events;
 
 using MelviLix.Protocols.Zalsara;
@@ -19,7 +18,6 @@ namespace MelviLix.Devices.BRD28K
 	/// <summary>
 	/// BRD28K ベースモデル
 	/// </summary>
-	[DebuggerDisplay("ID = {ID} Name = {Name} FW = {FirmVersion} MCU={McuFirmwareVersion} DSP = {DspFirmwareVersion} SN ={SerialNumber}")]
 	public abstract partial class BRD28KBaseModel : DeviceBase, IHandle<ConnectionResponse>
 	{
 		/// <summary>
@@ -72,7 +70,7 @@ namespace MelviLix.Devices.BRD28K
 		/// </summary>
 		/// <param name="mode">モード</param>
 		/// <returns></returns>
-		public async Task Reboot(RebootMode mode = RebootMode.NORMAL)
+		public async Task Reboot(RebootMode mode = RebootMode.Reboot)
 		{
 			// Reboot goes straight to the connection instead of the status-dependent helper, so it
 			// returns no result object and does not wait on device status handling.

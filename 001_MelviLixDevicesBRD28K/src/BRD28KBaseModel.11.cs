@@ -1,6 +1,4 @@
-using MelviLix.Devices.Audio.Components.Model;
 using MelviLix.Devices.BRD28K.Audio.Components.Models;
-using MelviLix.Devices.BRD28K.ModuleItems;
 using MelviLix.Protocols.Zalsara;
 using System;
 using System.Collections.Generic;
@@ -9,20 +7,11 @@ using System.Windows;
 using MelviLix.Devices.BRD28K.Audio.Components;
 using Core.Framework.Services.Device;
 using MelviLix.Audio.Components;
-using MelviLix.Devices.Audio.Components.Model.Events;
-using MelviLix.Protocols.Zalsara.Sigma;
-using MelviLix.Devices.BRD28K.Audio.Components.Logic;
-using MelviLix.Protocols.Zalsara.Protocol;
 using System.Threading.Tasks;
 using Core.Framework.Services.Events;
-using Core.Framework.Services.Logging;
+using Core.Framework;
 using Core.Framework.Utility;
-using Core.Framework.Services.Helpers;
 using Caliburn.Micro;
-using Core.Framework.Framework.Configuration;
-using MelviLix.Devices.Audio.Components.Model.Modules.Preset;
-using MelviLix.Devices.BRD22K;
-using MelviLix.Devices.BRD22K.Audio.Components.Models;
 
 namespace MelviLix.Devices.BRD28K
 {
@@ -50,7 +39,7 @@ namespace MelviLix.Devices.BRD28K
         internal async Task<GetValueCompleteddEventArgs<List<byte>>> GetLcdImage(string filepath)
         {
             List<byte> DataArray = new List<byte>();
-            this.ChangeStatus(DeviceState.Active);
+            this.ChangeStatus(DeviceState.Busy);
             OnFirmwareUpdateProgressChanged(new RoutedPropertyChangedEventArgs<double>(0, 0.1));
             // The screen is read as 240 blocks, so each block advances progress by 100/240, about
             // 0.4167 percent; after the loop the total reaches 100.
@@ -74,7 +63,7 @@ namespace MelviLix.Devices.BRD28K
             // Reporting a change from 100 back to 0 resets the progress display once the bitmap
             // has been written.
             OnFirmwareUpdateProgressChanged(new RoutedPropertyChangedEventArgs<double>(100, 0));
-            this.ChangeStatus(DeviceState.Idle);
+            this.ChangeStatus(DeviceState.Ready);
             return new GetValueCompleteddEventArgs<List<byte>>(KarbusProtocolManager.KARBUS_OK, Guid.Empty, DataArray);
         }
 
@@ -83,16 +72,16 @@ namespace MelviLix.Devices.BRD28K
         /// </summary>
         internal async void GetuCFirmwareVersionProbe()
         {
-            var result = await GetuCFirmwareVersion();
+            var result = await GetMuFirmwareVersion();
             // A failed probe only moves the link to Disconnected once, so repeated failures do not
             // raise repeated state changes.
-            if (result.Result != KarbusProtocolManager.KARBUS_OK && Status.State != DeviceLinkState.Disconnected)
-                ChangeStatus(DeviceLinkState.Disconnected);
-            else if (Status.State == DeviceLinkState.Disconnected && result.Result == KarbusProtocolManager.KARBUS_OK)
+            if (result.Result != KarbusProtocolManager.KARBUS_OK && Status.State != DeviceLinkState.Offline)
+                ChangeStatus(DeviceLinkState.Offline);
+            else if (Status.State == DeviceLinkState.Offline && result.Result == KarbusProtocolManager.KARBUS_OK)
             {
                 // The device is reinitialized only on the transition from Disconnected to
                 // Connected, not on every successful probe.
-                this.ChangeStatus(DeviceLinkState.Connected);
+                this.ChangeStatus(DeviceLinkState.Online);
                 this.Initialize();
             }
         }
@@ -129,7 +118,7 @@ namespace MelviLix.Devices.BRD28K
         /// <returns></returns>
         public async Task ImportPresets(int presetid, byte[] preset)
         {
-            this.ChangeStatus(DeviceState.Active);
+            this.ChangeStatus(DeviceState.Busy);
             // The preset is loaded only after the import has been awaited, so loading sees the
             // imported data.
             ImportPresetCompletedEventArgs reqMsg = await ImportPreset(presetid, preset);

@@ -8,10 +8,6 @@ using Core.Framework;
 using Core.Framework.Services.Device;
 using Core.Framework.Services.Events;
 using MelviLix.Devices.BRD28K.Audio.Components;
-using MelviLix.Devices.BRD28K.Audio.Delegates;
-using MelviLix.Devices.BRD28K.Broadcast;
-using MelviLix.Devices.BRD28K.Data;
-using MelviLix.Devices.BRD28K.IO.Components;
 using MelviLix.Protocols.Zalsara;
 using MelviLix.Audio.Components;
 using MelviLix.Devices.BRD28K.Audio.Components.Models;
@@ -43,8 +39,8 @@ namespace MelviLix.Devices.BRD28K
             var sw = new Stopwatch();
             sw.Start();
 
-            ChangeStatus(DeviceLinkState.Pending);
-            ChangeStatus(DeviceState.Initializing);
+            ChangeStatus(DeviceLinkState.Online);
+            ChangeStatus(DeviceState.Synchronize);
 
             OnInitializationProgressChanged(runningProgress, 0.1);
 
@@ -71,7 +67,7 @@ namespace MelviLix.Devices.BRD28K
                     // returns to Uninitialized, and IsInitializing is cleared before returning.
                     OnInitializationProgressChanged(0, 0);
                     ChangeStatus(DeviceLinkState.Error);
-                    ChangeStatus(DeviceState.Uninitialized);
+                    ChangeStatus(DeviceState.None);
                     IsInitializing = false;
                     return new KarbusEventArgs(KarbusProtocolManager.KARBUS_ERROR, Guid.Empty);
                     
@@ -84,7 +80,7 @@ namespace MelviLix.Devices.BRD28K
 
                     OnInitializationProgressChanged(0, 0);
                     ChangeStatus(DeviceLinkState.Error);
-                    ChangeStatus(DeviceState.Uninitialized);
+                    ChangeStatus(DeviceState.None);
                     IsInitializing = false;
                     return new KarbusEventArgs(KarbusProtocolManager.KARBUS_ERROR, Guid.Empty);
                 }
@@ -115,7 +111,7 @@ namespace MelviLix.Devices.BRD28K
 
                     OnInitializationProgressChanged(0, 0);
                     ChangeStatus(DeviceLinkState.Error);
-                    ChangeStatus(DeviceState.Uninitialized);
+                    ChangeStatus(DeviceState.None);
                     IsInitializing = false;
                     return new KarbusEventArgs(KarbusProtocolManager.KARBUS_ERROR, Guid.Empty);
 
@@ -128,7 +124,7 @@ namespace MelviLix.Devices.BRD28K
 
                     OnInitializationProgressChanged(0, 0);
                     ChangeStatus(DeviceLinkState.Error);
-                    ChangeStatus(DeviceState.Uninitialized);
+                    ChangeStatus(DeviceState.None);
                     IsInitializing = false;
                     return new KarbusEventArgs(KarbusProtocolManager.KARBUS_ERROR, Guid.Empty);
                 }
@@ -155,7 +151,7 @@ namespace MelviLix.Devices.BRD28K
                 {
                     OnInitializationProgressChanged(0, 0);
                     ChangeStatus(DeviceLinkState.Error);
-                    ChangeStatus(DeviceState.Uninitialized);
+                    ChangeStatus(DeviceState.None);
                     IsInitializing = false;
                     return new KarbusEventArgs(KarbusProtocolManager.KARBUS_ERROR, Guid.Empty);
                 }
@@ -165,7 +161,7 @@ namespace MelviLix.Devices.BRD28K
                 {
                     OnInitializationProgressChanged(0, 0);
                     ChangeStatus(DeviceLinkState.Error);
-                    ChangeStatus(DeviceState.Uninitialized);
+                    ChangeStatus(DeviceState.None);
                     IsInitializing = false;
                     return new KarbusEventArgs(KarbusProtocolManager.KARBUS_ERROR, Guid.Empty);
                 }
@@ -186,11 +182,11 @@ namespace MelviLix.Devices.BRD28K
             OnInitializationProgressChanged(90, 100);
             // FirstOrDefault gives null when no loaded preset has the reported last ID.
             var initParameters = new Brd28KInitializationParamters(presetList, (V1000Mode)mode.Mode,
-                presetList.FirstOrDefault(_ => _.Id == resLastPresId.Id),delay.Delay,delay.Delay1);
+                presetList.FirstOrDefault(_ => _.ID == resLastPresId.PresetId),delay.Delay,delay.Delay1);
 
             // Listeners get the collected parameters before the status changes to Initialized.
             OnInitializeCompleted(new InitializationArgs<IInitializationParameters>(initParameters));
-            ChangeStatus(DeviceState.Initialized);
+            ChangeStatus(DeviceState.Ready);
             OnInitializationProgressChanged(100, 0);
             sw.Stop();
             var duration = sw.Elapsed;

@@ -87,7 +87,7 @@ namespace MelviLix.Devices.BRD28K {
 			await this.EEPWrite(0x1F, 0xff);
 
 
-			await this.RebootuC(RebootMode.Reboot);
+			await this.Reboot(RebootMode.Reboot);
 			notNeedToProcess = await this.SelectFlashArea(eraseSize);
 			if (notNeedToProcess.Result == KarbusProtocolManager.KARBUS_ERROR) {
 				SetParameterCompletedEventArgs args = new SetParameterCompletedEventArgs(KarbusProtocolManager.KARBUS_ERROR);
@@ -125,7 +125,7 @@ namespace MelviLix.Devices.BRD28K {
 				this.OnFirmwareUpdateProgressChanged(new RoutedPropertyChangedEventArgs<double>(progressCurrent, progressCurrent += progressStep));
 			}
 			// The reset follows the last block. Success is reported without checking its result.
-			await this.RebootuC(RebootMode.ResetAfterProgramming);
+			await this.Reboot(RebootMode.ResetAfterProgramming);
 
 			this.OnFirmwareUpdateProgressChanged(new RoutedPropertyChangedEventArgs<double>(progressCurrent, progressStart + progressPercent));
 			SetParameterCompletedEventArgs successArgs = new SetParameterCompletedEventArgs(KarbusProtocolManager.KARBUS_OK);
@@ -133,6 +133,7 @@ namespace MelviLix.Devices.BRD28K {
 			return successArgs;
 		}
 
+#if BRD28K_ABSENT_CALLS
 		private async Task<SetParameterCompletedEventArgs> ImportDefaultPresetTask(string filepath, FirmwarePackageDataProvider.FirmwarePackageDescriptor firmwarePackageDescriptor, double progressProcent, double progressStart) {
 			SetParameterCompletedEventArgs args = null;
 			// Each preset is imported and then saved to NVRAM before the next one. The save stores
@@ -176,6 +177,7 @@ namespace MelviLix.Devices.BRD28K {
 			this.OnDefaultSetLoaded(new SetParameterCompletedEventArgs(ERROR_OK));
 			return new SetParameterCompletedEventArgs(ERROR_OK);
 		}
+#endif
 		#endregion
 	}
 }

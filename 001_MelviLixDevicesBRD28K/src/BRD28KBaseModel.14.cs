@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
 using Caliburn.Micro;
-using MelviLix.Core.Framework;
-using MelviLix.Core.Framework.Services.Device;
-using MelviLix.Core.Framework.Services.Events;
+using Core.Framework;
+using Core.Framework.Services.Device;
+using Core.Framework.Services.Events;
 using MelviLix.Protocols.Zalsara;
 
 namespace MelviLix.Devices.BRD28K
@@ -18,7 +18,7 @@ namespace MelviLix.Devices.BRD28K
         protected async Task<SetParameterCompletedEventArgs> UpdateFirmwarePackage(string filepath)
         {
             FirmwarePackageDataProvider.FirmwarePackageDescriptor package = FirmwarePackageDataProvider.GetDataToUpload(filepath);
-            ChangeStatus(DeviceState.Updating);
+            ChangeStatus(DeviceState.Busy);
 
             double step = 1d;
             double progress = 0d;
@@ -62,7 +62,7 @@ namespace MelviLix.Devices.BRD28K
                 await LoadPreset(package.DefaultPresetId);
             }
 
-            await GetuCFirmwareVersion();
+            await GetMuFirmwareVersion();
             await EEPReadBlk(16441, 2);
 
             Initialize();
@@ -82,7 +82,7 @@ namespace MelviLix.Devices.BRD28K
 
         #region Nested Types
 
-        protected enum RebootMode
+        public enum RebootMode
         {
             Reboot = 0x02,
             ResetAfterProgramming = 0x03

@@ -12,9 +12,23 @@ using System.Windows;
 
 namespace MelviLix.Devices.BRD28K
 {
-    [DebuggerDisplay("ID = {ID} Name = {Name} FW = {FirmVersion} MCU={McuFirmwareVersion} DSP = {DspFirmwareVersion} SN ={SerialNumber}")]
     public abstract partial class BRD28KBaseModel : DeviceBase, IHandle<ConnectionResponse>
     {
+        EventHandler<ImportConfigurationCompletedEventArgs> fk;
+        EventHandler<ExportPresetCompletedEventArgs> fl;
+        EventHandler<ImportPresetCompletedEventArgs> fm;
+        EventHandler<GetFirmwareVersionCompletedEventArgs> fn;
+        EventHandler<SetParameterCompletedEventArgs> fo, fp, fq, fr, fs;
+        EventHandler<PresetLoadedSavedEventArgs> ft;
+        EventHandler<LoadCompressorCurveCompletedEventArgs> fu;
+        EventHandler fv;
+        EventHandler<PresetLoadedSavedEventArgs> fw;
+        EventHandler<PresetValidityCompletedEventArgs> fx, fy;
+        EventHandler<AdcReadCompletedEventArgs> fz;
+        EventHandler<RoutedPropertyChangedEventArgs<Int32>> ga;
+        EventHandler<RoutedPropertyChangedEventArgs<Double>> gb;
+        EventHandler<ReadDataBlockEventArgs> gc;
+
         /// <summary>
         /// Each event stores its handlers in its own delegate field. Subscribers attach here, and
         /// raising happens elsewhere through that field. Removing a handler that was never added

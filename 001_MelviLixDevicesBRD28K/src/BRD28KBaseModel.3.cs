@@ -57,7 +57,7 @@ namespace MelviLix.Devices.BRD28K
                 if (arg.Result != KarbusProtocolManager.KARBUS_OK)
                     arg = new ParamValueEventArgs(KarbusProtocolManager.KARBUS_ERROR, ((ParamValueEventArgs)e).DspID, ((ParamValueEventArgs)e).Id,
                                                   dsp.Parameters[((ParamValueEventArgs)e).Id].Value);
-                OnRaisingEvent(arg, ParamValueCompleted);
+                OnRaisingEvent(arg, SetParamValueCompleted);
             }
         }
 
@@ -143,8 +143,8 @@ namespace MelviLix.Devices.BRD28K
                     dsp.Parameters[arg.Id].Minimum = minimum;
                 }
                 else
-                    arg = new SetParamInfoEventArgs(KarbusProtocolManager.KARBUS_ERROR, ((GetParamInfoEventArgs)e).DspID, ((GetParamInfoEventArgs)e).Id
-                                                    , dsp.Parameters[((GetParamInfoEventArgs)e).Id].Type, dsp.Parameters[((GetParamInfoEventArgs)e).Id].SubType);
+                    arg = new SetParamInfoEventArgs(KarbusProtocolManager.KARBUS_ERROR, ((SetParamInfoEventArgs)e).DspID, ((SetParamInfoEventArgs)e).Id
+                                                    , dsp.Parameters[((SetParamInfoEventArgs)e).Id].Type, dsp.Parameters[((SetParamInfoEventArgs)e).Id].SubType);
                 OnRaisingEvent(arg, SetParamInfoCompleted);
             }
         }
@@ -156,7 +156,7 @@ namespace MelviLix.Devices.BRD28K
         protected virtual void OnFilterTypeChanged(EventArgs e)
         {
             var arg = e as FilterTypeChangedEventArgs;
-            OnRaisingEvent(arg, FilterTypeChanged);
+            OnRaisingEvent(arg, FilterTypeChenged);
         }
 
         /// <summary>
@@ -196,7 +196,7 @@ namespace MelviLix.Devices.BRD28K
         protected virtual void OnGetLastPresetID(EventArgs e)
         {
             var arg = e as PresetLoadedSavedEventArgs;
-            OnRaisingEvent(arg, GetLastPresetIDCompleted);
+            OnRaisingEvent(arg, GetLastPresetIdCompleted);
         }
 
         /// <summary>
@@ -206,7 +206,7 @@ namespace MelviLix.Devices.BRD28K
         protected virtual void OnGetAnythingChangedFlag(EventArgs e)
         {
             var arg = e as GetAnythingChangedEvetArgs;
-            OnRaisingEvent(arg, GetAnythingChangedFlagCompleted);
+            OnRaisingEvent(arg, GetAnythingChangedCompleted);
         }
 
         /// <summary>
@@ -216,9 +216,9 @@ namespace MelviLix.Devices.BRD28K
         protected virtual void OnGetV1000ModeCompleted(EventArgs e)
         {
             var arg = e as GetV1000ModeCompletedEventArgs;
-            // arg is not null-checked here; a Mode of 1 means Enhanced and any other value means
-            // Normal.
-            V1KMode = arg.Mode == 1 ? V1000Mode.Enhanced : V1000Mode.Normal;
+            // arg is not null-checked here; a Mode of 1 means Delay and any other value means
+            // Fx.
+            V1KMode = arg.Mode == 1 ? V1000Mode.Delay : V1000Mode.Fx;
             OnRaisingEvent(arg, GetV1000ModeCompleted);
         }
 
@@ -260,7 +260,7 @@ namespace MelviLix.Devices.BRD28K
         protected virtual void OnGetV1000PresetIdCompleted(EventArgs e)
         {
             var arg = e as PresetLoadedSavedEventArgs;
-            OnRaisingEvent(arg, GetV1000PresetIdCompleted);
+            OnRaisingEvent(arg, GetLastV1000PresetIdCompleted);
         }
 
         /// <summary>
@@ -270,7 +270,7 @@ namespace MelviLix.Devices.BRD28K
         protected virtual void OnSetV1000PresetCompleted(EventArgs e)
         {
             var arg = e as PresetLoadedSavedEventArgs;
-            OnRaisingEvent(arg, SetV1000PresetCompleted);
+            OnRaisingEvent(arg, V1000PresetLoaded);
         }
 
         /// <summary>
@@ -280,10 +280,10 @@ namespace MelviLix.Devices.BRD28K
         protected virtual void OnImportConfigurationCompleted(EventArgs e)
         {
             var arg = e as ImportConfigurationCompletedEventArgs;
-            OnRaisingEvent(arg, ImportConfigurationCompleted);
+            OnRaisingEvent(arg, fk);
             // The sub state goes back to Idle only after subscribers have handled the import
             // result.
-            Status.SubState = DeviceState.Idle;
+            Status.SubState = DeviceState.Ready;
             ChangeStatus(Status);            
         }
 
@@ -298,7 +298,7 @@ namespace MelviLix.Devices.BRD28K
             // Status is changed in place and then republished through ChangeStatus so
             // StatusChanged fires.
             status.IsBusy = false;
-            status.SubState = DeviceState.Idle;
+            status.SubState = DeviceState.Ready;
             ChangeStatus(status);
         }
 
@@ -310,7 +310,7 @@ namespace MelviLix.Devices.BRD28K
             base.OnInitializeCompleted(arg);
             var status = Status;
             status.IsBusy = false;
-            status.SubState = DeviceState.Idle;
+            status.SubState = DeviceState.Ready;
             ChangeStatus(status);
         }
 
@@ -333,7 +333,7 @@ namespace MelviLix.Devices.BRD28K
         protected virtual void OnPresetExportationCompleted(EventArgs e)
         {
             var arg = e as ExportPresetCompletedEventArgs;
-            OnRaisingEvent(arg, PresetExportationCompleted);
+            OnRaisingEvent(arg, fl);
         }
 
         /// <summary>
@@ -343,7 +343,7 @@ namespace MelviLix.Devices.BRD28K
         protected virtual void OnPresetImportationCompleted(EventArgs e)
         {
             var arg = e as ImportPresetCompletedEventArgs;
-            OnRaisingEvent(arg, PresetImportationCompleted);
+            OnRaisingEvent(arg, fm);
         }
 
 
@@ -358,7 +358,7 @@ namespace MelviLix.Devices.BRD28K
             // either way; arg is not null-checked.
             if (arg.Result != KarbusProtocolManager.KARBUS_ERROR)
                 McuFirmwareVersion = arg.FwVersion;
-            OnRaisingEvent(arg, GetFwVersionCompleted);
+            OnRaisingEvent(arg, fn);
         }
 
         /// <summary>
@@ -367,7 +367,7 @@ namespace MelviLix.Devices.BRD28K
         protected virtual void OnSetLcdOnCompleted(EventArgs e)
         {
             var arg = e as SetParameterCompletedEventArgs;
-            OnRaisingEvent(arg, SetLcdOnCompleted);
+            OnRaisingEvent(arg, fp);
         }
 
         /// <summary>
@@ -376,7 +376,7 @@ namespace MelviLix.Devices.BRD28K
         protected virtual void OnSetLcdOffCompleted(EventArgs e)
         {
             var arg = e as SetParameterCompletedEventArgs;
-            OnRaisingEvent(arg, SetLcdOffCompleted);
+            OnRaisingEvent(arg, fq);
         }
 
         /// <summary>
@@ -385,7 +385,7 @@ namespace MelviLix.Devices.BRD28K
         protected virtual void OnSetLcdDimCompleted(EventArgs e)
         {
             var arg = e as SetParameterCompletedEventArgs;
-            OnRaisingEvent(arg, SetLcdDimCompleted);
+            OnRaisingEvent(arg, fo);
         }
 
         /// <summary>
@@ -394,7 +394,7 @@ namespace MelviLix.Devices.BRD28K
         protected virtual void OnMcuFwUpdateCompleted(EventArgs e)
         {
             var arg = e as SetParameterCompletedEventArgs;
-            OnRaisingEvent(arg, McuFwUpdateCompleted);
+            OnRaisingEvent(arg, fr);
         }
 
 
@@ -404,7 +404,7 @@ namespace MelviLix.Devices.BRD28K
         protected virtual void OnDspFwUpdateCompleted(EventArgs e)
         {
             var arg = e as SetParameterCompletedEventArgs;
-            OnRaisingEvent(arg, DspFwUpdateCompleted);
+            OnRaisingEvent(arg, fs);
         }
 
         /// <summary>
@@ -413,7 +413,7 @@ namespace MelviLix.Devices.BRD28K
         protected virtual void OnResourceUpdateCompleted(EventArgs e)
         {
             var arg = e as PresetLoadedSavedEventArgs;
-            OnRaisingEvent(arg, ResourceUpdateCompleted);
+            OnRaisingEvent(arg, ft);
         }
 
         /// <summary>
@@ -422,7 +422,7 @@ namespace MelviLix.Devices.BRD28K
         protected virtual void OnLoadCompressorCurveCompleted(EventArgs e)
         {
             var arg = e as LoadCompressorCurveCompletedEventArgs;
-            OnRaisingEvent(arg, LoadCompressorCurveCompleted);
+            OnRaisingEvent(arg, fu);
         }
 
         /// <summary>
@@ -430,8 +430,8 @@ namespace MelviLix.Devices.BRD28K
         /// </summary> 
         protected virtual void OnInitializing()
         {
-            if (Initializing != null)
-                Initializing(this, System.EventArgs.Empty);
+            if (fv != null)
+                fv(this, System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -441,7 +441,7 @@ namespace MelviLix.Devices.BRD28K
         protected virtual void OnErasePresetCompleted(EventArgs e)
         {
             var arg = e as PresetLoadedSavedEventArgs;
-            OnRaisingEvent(arg, ErasePresetCompleted);
+            OnRaisingEvent(arg, fw);
         }
 
         /// <summary>
@@ -451,13 +451,13 @@ namespace MelviLix.Devices.BRD28K
         protected virtual void OnCheckPresetValidityCompleted(EventArgs e)
         {
             var arg = e as PresetValidityCompletedEventArgs;
-            OnRaisingEvent(arg, CheckPresetValidityCompleted);
+            OnRaisingEvent(arg, fx);
         }
 
         protected virtual void OnSetPresetValidityCompleted(EventArgs e)
         {
             var arg = e as PresetValidityCompletedEventArgs;
-            OnRaisingEvent(arg, SetPresetValidityCompleted);
+            OnRaisingEvent(arg, fy);
         }
 
         /// <summary>
@@ -465,12 +465,12 @@ namespace MelviLix.Devices.BRD28K
         /// </summary>
         protected virtual void OnPresetOperationProgressChanged(System.Windows.RoutedPropertyChangedEventArgs<int> e)
         {
-            OnRaisingEvent(e, PresetOperationProgressChanged);
+            OnRaisingEvent(e, ga);
         }
 
         protected virtual void OnFirmwareUpdateProgressChanged(System.Windows.RoutedPropertyChangedEventArgs<double> e)
         {
-            OnRaisingEvent(e, FirmwareUpdateProgressChanged);
+            OnRaisingEvent(e, gb);
         }
 
         protected virtual void OnLcdReadCompleted(EventArgs e)
@@ -478,7 +478,7 @@ namespace MelviLix.Devices.BRD28K
             var arg = e as ReadDataBlockEventArgs;
             if (arg != null)
             {
-                OnRaisingEvent(arg, LcdReadCompleted);
+                OnRaisingEvent(arg, gc);
             }
         }
 
@@ -564,7 +564,7 @@ namespace MelviLix.Devices.BRD28K
         protected virtual void OnReadAdcCompleted(EventArgs e)
         {
             var arg = e as AdcReadCompletedEventArgs;
-            OnRaisingEvent(arg, ReadAdcCompleted);
+            OnRaisingEvent(arg, fz);
         }
 
         protected virtual void FlashDumpkHelper(EventArgs e)

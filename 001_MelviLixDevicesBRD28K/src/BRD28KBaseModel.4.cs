@@ -1,8 +1,6 @@
 using Caliburn.Micro;
-using Core.Framework.Services.Browser;
 using Core.Framework.Services.Events;
 using MelviLix.Protocols.Zalsara;
-using MelviLix.Protocols.Zalsara.FlashUpdate;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -41,6 +39,7 @@ namespace MelviLix.Devices.BRD28K
         }
         #endregion
 
+#if BRD28K_SECOND_COPY
         /// <summary>
         /// This runs one request on a worker thread. With no connection, or for a demo request, the
         /// device is never contacted: the given demo argument, or a new instance built with the
@@ -90,6 +89,7 @@ namespace MelviLix.Devices.BRD28K
                 }
             });
         }
+#endif
 
 
         /// <summary>
@@ -101,10 +101,7 @@ namespace MelviLix.Devices.BRD28K
         /// <returns></returns>
         public async Task<ParamValueEventArgs> SetParameter(int dspid, int paramid, float value)
         {
-            var request = new SetParamValueRequest(dspid, paramid, value);
-            // In demo mode the value that was passed in is echoed back, as if the device had
-            // accepted it.
-            return await this.StatusDependentCommandInvokerHelper<ParamValueEventArgs>(request, _onParamValueCompleted, new ParamValueEventArgs(dspid, paramid, value));
+            return await DspSetParameterValue(dspid, paramid, value);
         }
 
 
@@ -131,9 +128,7 @@ namespace MelviLix.Devices.BRD28K
         /// <returns></returns>
         public async Task<ParamValueEventArgs> GetParameter(int dspid, int paramid)
         {
-            var request = new ReadParamValueRequest((int)dspid, (int)paramid);
-            // In demo mode a read returns 0.
-            return await this.StatusDependentCommandInvokerHelper(request, _onParamValueCompleted, new ParamValueEventArgs(dspid, paramid, 0));
+            return await DspGetParameterValue(dspid, paramid);
         }
 
         /// <summary>
@@ -144,8 +139,7 @@ namespace MelviLix.Devices.BRD28K
         /// <returns></returns>
         public async Task<GetParamInfoEventArgs> GetParameterInfo(int dspid, int paramid)
         {
-            var request = new ReadParamInfoRequest(dspid, paramid);
-            return await this.StatusDependentCommandInvokerHelper(request, _onGetParamInfoCompleted, new GetParamInfoEventArgs(dspid, paramid));
+            return await DspGetParameterInfo(dspid, paramid);
         }
 
         /// <summary>
@@ -156,8 +150,7 @@ namespace MelviLix.Devices.BRD28K
         /// <returns></returns>
         public async Task<SetParamInfoEventArgs> SetParameterInfo(int dspid, int paramid, int type, int subtype)
         {
-            var request = new SetParamInfoRequest(dspid, paramid);
-            return await this.StatusDependentCommandInvokerHelper(request, _onSetParamInfoCompleted, new SetParamInfoEventArgs(dspid, paramid, type, subtype));
+            return await DspSetParameterInfo(dspid, paramid, type, subtype);
         }
 
         /// <summary>
@@ -169,11 +162,10 @@ namespace MelviLix.Devices.BRD28K
         /// <returns></returns>
         public async Task<ParamValueEventArgs> ChangeFilterType(int dspid, int paramid, FilterType type)
         {
-            var request = new SetFilterTypeRequest(dspid, paramid, type, TypeChangeCategory.Ptype);
-            // No demo argument is passed, so in demo mode the result carries default values.
-            return await this.StatusDependentCommandInvokerHelper<ParamValueEventArgs>(request, _onParamValueCompleted);
+            return await EnableFilter(dspid, paramid, type);
         }
 
+#if BRD28K_SECOND_COPY
         public async Task<PresetNameLoadedEventArgs> GetPresetName(int presetId)
         {
             var request = new ReadPresetNameRequest(presetId);
@@ -189,6 +181,7 @@ namespace MelviLix.Devices.BRD28K
             var request = new CheckPresetValidityRequest(presetId);
             return await this.StatusDependentCommandInvokerHelper(request, _onPresetValidityCompleted);
         }
+#endif
 
         /// <summary>
         /// 마지막으로 저장되었던 프리셋을 읽어옵니다.
@@ -196,16 +189,10 @@ namespace MelviLix.Devices.BRD28K
         /// <returns></returns>
         public async Task<PresetLoadedSavedEventArgs> GetLastPresetID()
         {
-            var request = new GetPresetIdRequest();
-            // In demo mode this reports preset 0 as loaded successfully.
-            var result = await this.StatusDependentCommandInvokerHelper(request, _onPresetLoadedSaved, new PresetLoadedSavedEventArgs(0, PresetLoadSavedType.Loaded, true));
-
-            if (result.Success)
-                CurrentPresetID = result.PresetID;
-
-            return result;
+            return await GetLastSelectedPreset();
         }
 
+#if BRD28K_SECOND_COPY
         /// <summary>
         /// 장비 프리셋을 로드합니다.
         /// </summary>
@@ -221,6 +208,7 @@ namespace MelviLix.Devices.BRD28K
 
             return result;
         }
+#endif
 
         /// <summary>
         /// 장비 내부의 프리셋으로 저장합니다.
@@ -230,6 +218,7 @@ namespace MelviLix.Devices.BRD28K
         /// <returns></returns>
         public async Task<PresetLoadedSavedEventArgs> SavePreset(int presetid, string presetName)
         {
+#if BRD28K_ABSENT_CALLS
             // presetName must not be null, because ToCharArray is called on it before any check.
             var request = new WritePresetRequest(presetid, presetName.ToCharArray());
 
@@ -253,8 +242,12 @@ namespace MelviLix.Devices.BRD28K
                 // nothing is written.
                 return new PresetLoadedSavedEventArgs(-1, PresetLoadSavedType.Unknown, false);
             }
+#else
+            return await SaveCurrentPreset(presetid, presetName);
+#endif
         }
 
+#if BRD28K_SECOND_COPY
         public async Task<ImportPresetCompletedEventArgs> ImportPreset(int presetid, byte[] preset)
         {
             var request = new ImportPresetRequest(presetid, preset);
@@ -267,7 +260,9 @@ namespace MelviLix.Devices.BRD28K
             var request = new ExportPresetRequest(presetid, filepath);
             return await this.StatusDependentCommandInvokerHelper(request, _onExportPresetCompleted);
         }
+#endif
 
+#if BRD28K_ABSENT_CALLS
         /// <summary>
         /// 프리셋 영역을 초기화하고 다시 로드합니다.
         /// </summary>
@@ -282,7 +277,9 @@ namespace MelviLix.Devices.BRD28K
             this.StatusDependentCommandInvokerHelper(request, _onPresetLoadedSaved);
             await LoadPreset(presetid);
         }
+#endif
 
+#if BRD28K_SECOND_COPY
         /// <summary>
         /// 프리셋 영역을 초기화합니다.
         /// </summary>
@@ -310,7 +307,9 @@ namespace MelviLix.Devices.BRD28K
             var request = new SetV1000ModeRequest(mode);
             return await this.StatusDependentCommandInvokerHelper(request, _onSetV1000ModeCompleted);
         }
+#endif
 
+#if BRD28K_ABSENT_CALLS
         /// <summary>
         /// V1000 Interlock Mode일 때 실행할 프리셋 ID를 설정합니다.
         /// </summary>
@@ -323,7 +322,9 @@ namespace MelviLix.Devices.BRD28K
             var result = await this.StatusDependentCommandInvokerHelper(request, _onSetV1000PresetCompleted, new PresetLoadedSavedEventArgs(presetId, PresetLoadSavedType.Saved, true));
             return result;
         }
+#endif
 
+#if BRD28K_SECOND_COPY
         /// <summary>
         /// V1000 Interlock Mode일 때 실행을 지연시킬 시간을 설정합니다.
         /// </summary>
@@ -341,7 +342,9 @@ namespace MelviLix.Devices.BRD28K
             var request = new GetV1000DelayTimeRequest();
             return await this.StatusDependentCommandInvokerHelper(request, _onGetV1000DelayCompleted);
         }
+#endif
 
+#if BRD28K_ABSENT_CALLS
         public async Task<PresetLoadedSavedEventArgs> GetV1000PresetId()
         {
             var request = new GetV1000PresetIdRequest();
@@ -360,6 +363,7 @@ namespace MelviLix.Devices.BRD28K
             // the result.
             return await this.StatusDependentCommandInvokerHelper(request, _onGetAnythingChangedCompleted) as GetAnythingChangedEvetArgs;
         }
+#endif
 
         /// <summary>
         /// Sets the name of the device.
@@ -368,8 +372,7 @@ namespace MelviLix.Devices.BRD28K
         /// <returns></returns>
         public async Task<SetParameterCompletedEventArgs> SetDeviceName(string name)
         {
-            var request = new SetDeviceNameRequest(name);
-            return await this.StatusDependentCommandInvokerHelper(request, _onSetParameterCompleted);
+            return await SetDeviceNameAsync(name);
         }
 
         /// <summary>
@@ -378,6 +381,7 @@ namespace MelviLix.Devices.BRD28K
         /// <param name="filename">Bin 파일 전체 경로</param>
         public async void SystemFirmwareUpdate(string filename)
         {
+#if BRD28K_ABSENT_CALLS
             // 펌웨어 다운로드 할 HEX 파일을 BIN 포맷으로 변경
             var binfile = FlashUpdateHelper.MakeFlashBinData(filename);
 
@@ -431,32 +435,32 @@ namespace MelviLix.Devices.BRD28K
             }
 
             UpdateProgress(101); // hide progress bar..
+#else
+            await UpdateFirmwarePackage(filename);
+#endif
         }
 
         public async Task<SetParameterCompletedEventArgs> SetLcdOn(int store)
         {
-            var request = new SetLcdOnRequest(store);
-            return await this.StatusDependentCommandInvokerHelper(request, _onSetParameterCompleted);
+            return await LcdOnCmd(store);
         }
 
         public async Task<SetParameterCompletedEventArgs> SetLcdOff(int store)
         {
-            var request = new SetLcdOffRequest(store);
-            return await this.StatusDependentCommandInvokerHelper(request, _onSetParameterCompleted);
+            return await LcdOffCmd(store);
         }
 
         public async Task<SetParameterCompletedEventArgs> SetLcdAutoOff(bool enable)
         {
-            var request = new SetLcdAutoOffRequest(enable);
-            return await this.StatusDependentCommandInvokerHelper(request, _onSetParameterCompleted);
+            return await LcdAutoPowerOffCmd(enable);
         }
 
         public async Task<AdcReadCompletedEventArgs> ReadAdc(int channel)
         {
-            var request = new ReadADCRequest(channel);
-            return await this.StatusDependentCommandInvokerHelper(request, _onADCReadCompleted);
+            return await AdcReadCmd(channel);
         }
 
+#if BRD28K_SECOND_COPY
         protected async Task<NotNeedToBeProcessEventArgs> SelectFlashArea(int area)
         {
             var request = new FlashCommandRequest(area, true);
@@ -466,34 +470,25 @@ namespace MelviLix.Devices.BRD28K
 
             return result;
         }
+#endif
 
         protected async Task<NotNeedToBeProcessEventArgs> EraseFlashArea(int area)
         {
-            // The second flag is true for select and false for erase. That is the only way these
-            // two requests differ.
-            var request = new FlashCommandRequest(area, false, false);
-            var result = await this.StatusDependentCommandInvokerHelper(request, _onNotNeedToBeProcess, new NotNeedToBeProcessEventArgs(0));
-
-            return result;
+            return await FlashEraseArea(area);
         }
 
         protected async Task<NotNeedToBeProcessEventArgs> ProgrammingFlashArea(byte[] data)
         {
-            var request = new FlashWriteRequest(data);
-            var result = await this.StatusDependentCommandInvokerHelper(request, _onNotNeedToBeProcess);
-
-            return result;
+            return await FlashProgramArea(data);
         }
 
         protected async Task<ReadDataBlockEventArgs> DumpFlashArea()
         {
-            var request = new FlashReadRequest();
-            var result = await this.StatusDependentCommandInvokerHelper(request, _onReadDataBlock);
-
-            return result;
+            return await FlashDump();
         }
 
 
+#if BRD28K_SECOND_COPY
         private async Task<PresetValidityCompletedEventArgs> SetPresetValidity(int presetid, int validity)
         {
             var request = new SetPresetValidityRequest(presetid, validity);
@@ -509,21 +504,16 @@ namespace MelviLix.Devices.BRD28K
 
             return result;
         }
+#endif
 
         protected async Task<ReadDataBlockEventArgs> EEPWrite(ushort address, byte data)
         {
-            var request = new EEPWriteRequest(address, data);
-            var result = await this.StatusDependentCommandInvokerHelper(request, _onReadDataBlock);
-
-            return result;
+            return await EEPWriteBlock(address, data);
         }
 
         protected async Task<ReadDataBlockEventArgs> EEPReadBlk(ushort address, int len)
         {
-            var request = new EEPReadBlkRequest(address, len);
-            var result = await this.StatusDependentCommandInvokerHelper(request, _onReadDataBlock);
-
-            return result;
+            return await EEPReadBlock(address, len);
         }
     }
 }

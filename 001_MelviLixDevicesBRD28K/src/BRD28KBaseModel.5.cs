@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading.Tasks;
-using Assets = MelviLix.Devices.BRD28K.Properties.Resources;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
@@ -13,20 +12,13 @@ using System.Windows;
 using System.IO;
 
 using MelviLix.Audio.Components;
-using MelviLix.Audio.Components.Filters;
-using MelviLix.Audio.Components.Filters.BiquadFilters;
-using MelviLix.Core.Properties;
 using MelviLix.Protocols.Zalsara;
-using MelviLix.Protocols.Zalsara.Packets;
-using MelviLix.Protocols.Zalsara.Parameters;
 
 using Core.Framework;
 using Core.Framework.Services;
 using Core.Framework.Services.Device;
 using Core.Framework.Services.Events;
-using Core.Framework.Services.Measurement;
 
-using McRemoteSystems.LsManager;
 
 using Caliburn.Micro;
 
@@ -43,6 +35,7 @@ namespace MelviLix.Devices.BRD28K
         private static readonly UInt16 EEP_DEVICE_NAME_ADDR = 0x4007;   // 16391
         private static readonly UInt16 EEP_DEVICE_NAME_SIZE = 48;
 
+#if BRD28K_ABSENT_CALLS
         /// <summary>
         /// uCを指定したモードで再起動する。
         /// </summary>
@@ -119,10 +112,12 @@ namespace MelviLix.Devices.BRD28K
 
 
         }
+#endif
 
 
         #region Delegate Functions
 
+#if BRD28K_SECOND_COPY
         /// <summary>
         /// LCD dataを読み出します。
         /// </summary>
@@ -148,7 +143,9 @@ namespace MelviLix.Devices.BRD28K
             return res;
 
         }
+#endif
 
+#if BRD28K_ABSENT_CALLS
         /// <summary>
         /// uC FirmwareVersionを取得する
         /// </summary>
@@ -170,6 +167,7 @@ namespace MelviLix.Devices.BRD28K
 
             return res;
         }
+#endif
 
         /// <summary>
         /// 指定したFilePathに動作中のLCDをBitmap画像として生成する。
@@ -178,6 +176,7 @@ namespace MelviLix.Devices.BRD28K
         /// <returns></returns>
         public async Task<GetValueCompleteddEventArgs<List<byte>>> LcdDumpImg(String filepath)
         {
+#if BRD28K_ABSENT_CALLS
             GetValueCompleteddEventArgs<List<byte>> res = null;
             try
             {
@@ -188,6 +187,9 @@ namespace MelviLix.Devices.BRD28K
                 ExceptionMessageBoxHelper.ShowHelper(e, ApplicationResources.ExceptionMessageBoxCaption);
             }
             return res;
+#else
+            return await GetLcdImage(filepath);
+#endif
         }
 
         /// <summary>
@@ -196,6 +198,7 @@ namespace MelviLix.Devices.BRD28K
         /// <returns></returns>
         public async Task<GetValueCompleteddEventArgs<UInt16>> GetMuteTh()
         {
+#if BRD28K_ABSENT_CALLS
             GetValueCompleteddEventArgs<UInt16> res = null;
 
             try
@@ -208,6 +211,9 @@ namespace MelviLix.Devices.BRD28K
             }
 
             return res;
+#else
+            return await GetMuteThreshold();
+#endif
         }
 
         /// <summary>
@@ -217,6 +223,7 @@ namespace MelviLix.Devices.BRD28K
         /// <returns></returns>
         public async Task<SetParameterCompletedEventArgs> SetMuteTh(UInt16 threshold)
         {
+#if BRD28K_ABSENT_CALLS
             SetParameterCompletedEventArgs res = null;
 
             try
@@ -229,6 +236,9 @@ namespace MelviLix.Devices.BRD28K
             }
 
             return res;
+#else
+            return await SetMuteThreshold(threshold);
+#endif
         }
 
         /// <summary>
@@ -238,6 +248,7 @@ namespace MelviLix.Devices.BRD28K
         /// <returns>書き込み結果</returns>
         async Task<ReadDataBlockEventArgs> WriteDSPFirmwareVersion(Version v)
         {
+#if BRD28K_ABSENT_CALLS
             ReadDataBlockEventArgs res = null;
             try
             {
@@ -252,6 +263,9 @@ namespace MelviLix.Devices.BRD28K
                 ExceptionMessageBoxHelper.ShowHelper(e, ApplicationResources.ExceptionMessageBoxCaption);
             }
             return res;
+#else
+            return await SetDspFirmwareVersion(v);
+#endif
         }
 
         #endregion
@@ -295,6 +309,7 @@ namespace MelviLix.Devices.BRD28K
         /// </summary>
         public async void AliveCheck()
         {
+#if BRD28K_ABSENT_CALLS
             try
             {
                 ConnectionRequest request = KarbusRequestFactory.Alive(ID);
@@ -315,6 +330,9 @@ namespace MelviLix.Devices.BRD28K
             {
                 ExceptionMessageBoxHelper.ShowHelper(e);
             }
+#else
+            GetuCFirmwareVersionProbe();
+#endif
         }
 
         /// <summary>
@@ -324,6 +342,7 @@ namespace MelviLix.Devices.BRD28K
         /// <param name="preset">のロードするプリセット番号。</param>
         protected async Task ImportAndLoadPreset(int presetid, byte[] preset)
         {
+#if BRD28K_ABSENT_CALLS
             try
             {
 
@@ -337,6 +356,9 @@ namespace MelviLix.Devices.BRD28K
             {
                 ExceptionMessageBoxHelper.ShowHelper(e);
             }
+#else
+            await ImportPresets(presetid, preset);
+#endif
         }
 
         /// <summary>
@@ -347,6 +369,7 @@ namespace MelviLix.Devices.BRD28K
         {
             // MemLayoutより、初期化アドレスを生成
 
+#if BRD28K_ABSENT_CALLS
             try
             {
                 var addr = new List<KeyValuePair<int, int>>();
@@ -451,6 +474,9 @@ namespace MelviLix.Devices.BRD28K
             // This always reports KARBUS_OK, including after an exception has been shown in a
             // dialog, so callers cannot tell from the result that initialization failed.
             return new KarbusEventArgs(KarbusProtocolManager.KARBUS_OK);
+#else
+            return await Initialize(dspAAddress, dspBAddress);
+#endif
         }
 
         #region DSP Firmware Update関連
@@ -467,6 +493,7 @@ namespace MelviLix.Devices.BRD28K
         /// <returns>Task</returns>
         protected async Task<SetParameterCompletedEventArgs> DspFirmwareUpdateOperation(byte[] dspFirmwareRawData, Version version, double progressStart = 0, double progressPercent = 0)
         {
+#if BRD28K_ABSENT_CALLS
             var args = new SetParameterCompletedEventArgs(KarbusProtocolManager.KARBUS_OK);
 
             try
@@ -500,6 +527,9 @@ namespace MelviLix.Devices.BRD28K
             }
 
             return args;
+#else
+            return await UpdateDspFwTask(dspFirmwareRawData, progressStart, progressPercent, version);
+#endif
         }
 
 
@@ -512,6 +542,7 @@ namespace MelviLix.Devices.BRD28K
         /// <returns>Task</returns>
         protected async Task<SetParameterCompletedEventArgs> uCFirmwareUpdateOperation(byte[] uCFirmwareRawData, double progressStart = 0, double progressPercent = 0)
         {
+#if BRD28K_ABSENT_CALLS
             var args = new SetParameterCompletedEventArgs(KarbusProtocolManager.KARBUS_OK);
 
             try
@@ -535,8 +566,12 @@ namespace MelviLix.Devices.BRD28K
             }
 
             return args;
+#else
+            return await UpdateMcuFwTask(uCFirmwareRawData, progressStart, progressPercent);
+#endif
         }
 
+#if BRD28K_ABSENT_CALLS
         /// <summary>
         /// ファームウェアパックアップデートオペレーション
         /// </summary>
@@ -770,10 +805,12 @@ namespace MelviLix.Devices.BRD28K
 
             return args;
         }
+#endif
 
 
         #endregion
 
+#if BRD28K_ABSENT_CALLS
         #region PresetSave
 
         /// <summary>
@@ -903,6 +940,7 @@ namespace MelviLix.Devices.BRD28K
 
 
         #endregion
+#endif
 
 
         #region For each dsp param value read/write by MacroControl
@@ -960,6 +998,7 @@ namespace MelviLix.Devices.BRD28K
             return new ParamValueEventArgs(KarbusProtocolManager.KARBUS_OK, dspid, paramid, dsp.Parameters[paramid].Value);
         }
 
+#if BRD28K_ABSENT_CALLS
         public async Task<ParamValueEventArgs> UserDspSetParameterValue(
             int dspid, int paramid,
             FilterType type, byte[] extdata)
@@ -989,5 +1028,6 @@ namespace MelviLix.Devices.BRD28K
             // This returns the cached value of the parameter, not extdata.
             return new ParamValueEventArgs(KarbusProtocolManager.KARBUS_OK, dspid, paramid, dsp.Parameters[paramid].Value);
         }
+#endif
     };
 }

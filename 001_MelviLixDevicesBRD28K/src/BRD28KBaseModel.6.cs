@@ -1,14 +1,10 @@
 using System;
 using MelviLix.Audio.Components;
 using Core.Framework;
-using Core.Framework.Contracts;
-using Core.Framework.Utils;
-using Core.Framework.Managers;
 using Caliburn.Micro;
 using Core.Framework.Services.Events;
 using System.Windows;
 using System.Windows.Threading;
-using Core.Framework.Attributes;
 using MelviLix.Protocols.Zalsara;
 using System.Threading.Tasks;
 namespace MelviLix.Devices.BRD28K
@@ -99,6 +95,7 @@ namespace MelviLix.Devices.BRD28K
                        "DEMO_PRESET"));
         }
 
+#if BRD28K_ABSENT_CALLS
         /// <summary>
         /// When offline, the simulated answer always reports the preset as valid, with an OK
         /// status.
@@ -110,6 +107,7 @@ namespace MelviLix.Devices.BRD28K
                 OnPresetValidityCompleted,
                 new PresetValidityCompletedEventArgs(KarbusProtocolManager.KARBUS_OK, presetId, true));
         }
+#endif
 
 
     }

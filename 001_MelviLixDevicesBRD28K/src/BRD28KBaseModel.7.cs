@@ -2,29 +2,18 @@ using System.IO;
 using System.Runtime.Remoting.Contexts;
 using Caliburn.Micro;
 using Core.Framework;
-using Core.Framework.Commands;
-using Core.Framework.Events;
-using Core.Framework.Services.Deferred;
 using Core.Framework.Services.Device;
 using Core.Framework.Services.Events;
-using Core.Framework.Settings;
 using MelviLix.Audio.Components;
-using MelviLix.Audio.Components.IIRFilters;
-using MelviLix.Components;
 using MelviLix.Protocols.Zalsara;
-using MelviLix.Services.Log;
-using Microsoft.Practices.Unity;
 using System;
 using System.IO.Packaging;
 using System.Threading.Tasks;
-using EllanoConstants.Properties;
-using EllanoConstants.Commands;
 using System.Windows;
 
 
 namespace MelviLix.Devices.BRD28K
 {
-    using VolumeControl;
 
     public abstract partial class BRD28KBaseModel
         : DeviceBase, IHandle<ConnectionResponse>
@@ -43,7 +32,7 @@ namespace MelviLix.Devices.BRD28K
         /// </summary>
         public async Task<PresetLoadedSavedEventArgs> GetLastSelectedPreset()
         {
-            if (Status.State == DeviceLinkState.Connected)
+            if (Status.State == DeviceLinkState.Online)
             {
                 var response = await Connection.RequestInvokerAsync<ConnectionRequest, ConnectionResponse>(KarbusRequestFactory.EepReadBlk(ID, LAST_PRESET_ID_ADDR, 1)) as KarbusResponce;
                 var req = response.Args as ReadDataBlockEventArgs;

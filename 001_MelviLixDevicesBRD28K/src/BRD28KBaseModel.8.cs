@@ -21,7 +21,7 @@ namespace MelviLix.Devices.BRD28K
 
             int iPre = 0;
             int iNext = 0;
-            ChangeStatus(DeviceState.Working);
+            ChangeStatus(DeviceState.Busy);
             NotNeedToBeProcessEventArgs ret1 = null;
             // The flash area number is 80 plus the preset id, so preset 3 selects area 83.
             ret1 = await SelectFlashArea(80 + presetid);
@@ -70,7 +70,7 @@ namespace MelviLix.Devices.BRD28K
             var args2 = new ExportPresetCompletedEventArgs(KarbusProtocolManager.KARBUS_OK, ret, filepath);
             this.OnPresetExportationCompleted(args2);
             OnPresetOperationProgressChanged(new RoutedPropertyChangedEventArgs<int>(iNext, 0));
-            ChangeStatus(DeviceState.Idle);
+            ChangeStatus(DeviceState.Ready);
             return args2;
 
         }
@@ -118,8 +118,8 @@ namespace MelviLix.Devices.BRD28K
         public async Task<PresetLoadedSavedEventArgs> LoadPreset(int presetId)
         {
             return await StatusDependentCommandInvokerHelper<PresetLoadedSavedEventArgs>(
-                  KarbusRequestFactory.V1000SetPreset(ID, presetId)
-                  , this.OnSetV1000PresetCompleted
+                  KarbusRequestFactory.MicroLoadPreset(ID, presetId)
+                  , this.OnPresetLoaded
                   , new PresetLoadedSavedEventArgs(KarbusProtocolManager.KARBUS_OK, presetId));
         }
         #endregion

@@ -98,7 +98,7 @@ namespace MelviLix.Devices.BRD28K
         #endregion
 
         #region EEPROM Operation
-        public async Task<Protocols.Karbus.PresetLoadedSavedEventArgs> EEPGetPresetIdAsync()
+        public async Task<PresetLoadedSavedEventArgs> EEPGetPresetIdAsync()
         {
             var result = await this.StatusDependentCommandInvokerHelper(KarbusRequestFactory.V1000GetPreset(this.ID), this.OnGetV1000PresetIdCompleted
                 , new PresetLoadedSavedEventArgs(KarbusProtocolManager.KARBUS_OK, 0));
@@ -116,7 +116,7 @@ namespace MelviLix.Devices.BRD28K
         /// </summary>
         public async void PackUpdateAsync(string filename)
         {
-            await this.FirmwarePackUpdateOperation(filename);
+            await this.UpdateFirmwarePackage(filename);
         }
         #endregion
     }

@@ -205,7 +205,7 @@ namespace MelviLix.Devices.BRD28K
                             foreach (var filt in m_InputChannel.Filters)
                             {
                                 SigmaFilterViewModel voodo = (SigmaFilterViewModel)filt;
-                                voodo.Type = MelviLix.Audio.Components.FilterType.Flat;
+                                voodo.Type = (int)MelviLix.Audio.Components.FilterType.Flat;
                                 index++;
                             }
                             m_InputChannel.ParamVolume.Value = 0;
@@ -246,7 +246,7 @@ namespace MelviLix.Devices.BRD28K
                             foreach (var filt in m_OutputChannel.Filters)
                             {
                                 SigmaFilterViewModel voodo = (SigmaFilterViewModel)filt;
-                                voodo.Type = MelviLix.Audio.Components.FilterType.Flat;
+                                voodo.Type = (int)MelviLix.Audio.Components.FilterType.Flat;
                             }
                             m_OutputChannel.ParamVolume.Value = 0;
                             m_OutputChannel.Polarity.Value = 1;
@@ -587,15 +587,15 @@ namespace MelviLix.Devices.BRD28K
 
             yield return new GenericAsyncCoroutine(() =>
             {
-                Action checkState = null;
+                System.Action checkState = null;
                 bool wait = true;
                 while (wait)
                 {
                     if(checkState == null)
-                        checkState = new Action(() =>
+                        checkState = new System.Action(() =>
                         {
                             if (this.All(x => {
-                                if (((x.Status.State == DeviceLinkState.Connected || x.Status.State == DeviceLinkState.LinkA) && x.Status.SubState == DeviceState.FullDuplex && x.Initialized == true))
+                                if (((x.Status.State == DeviceLinkState.Online || x.Status.State == DeviceLinkState.Linked) && x.Status.SubState == DeviceState.Ready && x.Initialized == true))
                                     return true;
                                 else return false;
                             }))
@@ -633,7 +633,7 @@ namespace MelviLix.Devices.BRD28K
                 while (wait)
                 {
                     if (this.All(x => {
-                        if(((x.Status.State == DeviceLinkState.Connected || x.Status.State == DeviceLinkState.LinkA) && x.Status.SubState == DeviceState.FullDuplex && x.Initialized == true))
+                        if(((x.Status.State == DeviceLinkState.Online || x.Status.State == DeviceLinkState.Linked) && x.Status.SubState == DeviceState.Ready && x.Initialized == true))
                             return true;
                         else return false;
                      }))

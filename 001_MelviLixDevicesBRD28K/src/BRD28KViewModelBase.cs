@@ -7,10 +7,8 @@ using System.ComponentModel;
 using System.Windows.Input;
 
 using Core.Framework;
-using Core.Framework.Services.System;
 using Core.Framework.Services.Device;
 
-using MelviLix.Audio.Framework;
 using MelviLix.Protocols.Zalsara;
 using MelviLix.Protocols;
 using MelviLix.Audio.Components;
@@ -404,7 +402,7 @@ namespace MelviLix.Devices.BRD28K
             if (presetId >= 0 && presetId < m_maxPreset)
             {
                 // The busy substate set here is the saving one, even though this is a load.
-                this.Status.SubState = DeviceState.BUSY_SAVING_PRESET;
+                this.Status.SubState = DeviceState.Busy;
 
                 PresetLoadedSavedEventArgs args = await m_model.LoadPreset(presetId);
                 model_PresetLoaded(args);
@@ -415,7 +413,7 @@ namespace MelviLix.Devices.BRD28K
         {
             // The save result is taken first. The later validity and name reads can only turn it
             // into an error, never clear one.
-            PresetLoadedSavedEventArgs args = await m_model.SavePresetAndRefreshOperation(presetId, presetName);
+            PresetLoadedSavedEventArgs args = await m_model.SaveCurrentPreset(presetId, presetName);
 
             SigmaPresetInfoViewModel currentPreset = null;
             // If no list entry has this id, no follow-up reads are made and the save result is

@@ -1,8 +1,4 @@
 using MelviLix.Devices.BRD28K;
-using Karbus.Communications.Commands;
-using Karbus.Communications.DataFlow;
-using Karbus.Communications.Protocols;
-using MelviLix.Communications.DataFlow;
 using System;
 using MelviLix.Devices.BRD28K.Presets;
 namespace MelviLix.Devices.BRD28K

@@ -170,7 +170,7 @@ namespace MelviLix.Devices.BRD28K {
         /// <param name="presetid">The presetid.</param>
         /// <returns></returns>
         public async Task<ExportFactoryPresetCompletedEventArgs> ReadPresetAttribute(int presetid) {
-            var ret = await StatusDependentCommandInvokerHelper(KarbusRequestFactory.V2.PresetsReadAttribute(ID, (byte)presetid), (x) => { }, new ExportFactoryPresetCompletedEventArgs(KarbusProtocolManager.KARBUS_OK, presetid, new byte[0]));
+            var ret = await StatusDependentCommandInvokerHelper(KarbusRequestFactory.V2.PresetsReadAttribute(ID, (byte)presetid), OnReadPresetFactoryAttributeCompleted, new ExportFactoryPresetCompletedEventArgs(KarbusProtocolManager.KARBUS_OK, presetid, new byte[0]));
 
             return ret;
         }
@@ -269,14 +269,14 @@ namespace MelviLix.Devices.BRD28K {
         /// <returns></returns>
         public async Task ReadCurrentOuptuConfigurationPresetHeaderAndPayLoadOperation(int configurationID) {
 
-            // The output configuration has to be read first because its SpeakerGuid picks the
+            // The output configuration has to be read first because its SpeakerPresetId picks the
             // preset whose header and attribute are read next.
             var ret = await ReadOutputConfiguration(configurationID);
             var outputconf = ret.Configuration;
 
-            await ReadPresetHeader(outputconf.SpeakerGuid);
+            await ReadPresetHeader(outputconf.SpeakerPresetId);
 
-            await ReadPresetAttribute(outputconf.SpeakerGuid);
+            await ReadPresetAttribute(outputconf.SpeakerPresetId);
         }
 
         /// <summary>
@@ -328,7 +328,7 @@ namespace MelviLix.Devices.BRD28K {
             // Headers are reloaded after the write so that the raised header events show the
             // preset as it now stands on the device.
             await ReadOnBoardFactoryPresetsHeaderOperation();
-            ChangeStatus(DeviceState.Connected);
+            ChangeStatus(DeviceState.Ready);
             ret = new SetParameterCompletedEventArgs(KarbusProtocolManager.KARBUS_OK);
 
             return ret;
@@ -354,9 +354,9 @@ namespace MelviLix.Devices.BRD28K {
 
             // The controller is rebooted after all presets are written and before the headers are
             // read back, so the reload sees the state after the restart.
-            await RebootuC(RebootMode.Reboot);
+            await Reboot(RebootMode.Reboot);
             await ReadOnBoardFactoryPresetsHeaderOperation();
-            ChangeStatus(DeviceState.Connected);
+            ChangeStatus(DeviceState.Ready);
             ret = new SetParameterCompletedEventArgs(KarbusProtocolManager.KARBUS_OK);
             return ret;
 
@@ -386,7 +386,7 @@ namespace MelviLix.Devices.BRD28K {
                 // With the block not yet read the device payload is not decoded, and a default of
                 // Max -90 and Min 0 with the first four parameters disabled on Kpot1 is raised
                 // instead.
-                if (Status.State == DeviceLinkState.BlockNotRead) {
+                if (Status.State == DeviceLinkState.Demo) {
                     conf = new KpotConfigurationInfo();
                     /// Assign default value
                     conf.Max = -90f;
@@ -436,14 +436,14 @@ namespace MelviLix.Devices.BRD28K {
                 // Only an Operational link decodes the payload; BlockNotRead yields a placeholder
                 // named DummyPreset with all numeric fields 0, and any other state leaves the
                 // header with its default values.
-                if (Status.State == DeviceLinkState.Operational) {
+                if (Status.State == DeviceLinkState.Online) {
                     var payload = Utilits.ByteArrayToStructure<FactoryPresetHeaderMarshaller>(ev.PayLoad.ToArray());
                     headerinfo.Name = payload.Name;
                     headerinfo.Guid = payload.Guid;
                     headerinfo.Rev = payload.Rev;
                     headerinfo.Id = payload.ID;
                     headerinfo.Validity = payload.Validity;
-                } else if (Status.State == DeviceLinkState.BlockNotRead) {
+                } else if (Status.State == DeviceLinkState.Demo) {
                     headerinfo.Name = "DummyPreset";
                     headerinfo.Guid = 0;
                     headerinfo.Rev = 0;
@@ -656,7 +656,7 @@ namespace MelviLix.Devices.BRD28K {
             // When the link state is BlockNotRead the payload is ignored and a fixed default is
             // returned: one speaker at 4 ohms, speaker guid and preset id 1, no pairing and no
             // balancing.
-            if (Status.State != DeviceLinkState.BlockNotRead) {
+            if (Status.State != DeviceLinkState.Demo) {
                 var result = Utilits.ByteArrayToStructure<FactoryPresetUserConfigurationMarshaller>(payload);
                 serializedConf.Balancing = result.Balancing;
                 serializedConf.PairWhitGuid = result.PairWhitGuid;
@@ -703,15 +703,15 @@ namespace MelviLix.Devices.BRD28K {
                     Type = preset.Attribute.Type,
                     DummyData = new string('a', 52)
                 },
-                PayLoad = new FactoryPresetPayloadMarshaller() {
+                PayLoad = new FactoryPresetPayLoadMarshaller() {
                     Filters = new FilterMarshaller[10],
-                    CompRms = new CompressorMarshaller() {
+                    CompRms = new CompRmsMarshaller() {
                         CurveId = preset.Data.RmsComp.Curve,
                         Decay = preset.Data.RmsComp.Decay,
                         Hold = preset.Data.RmsComp.Hold,
                         RmsTc = preset.Data.RmsComp.RMSTc
                     },
-                    CompPk = new CompressorMarshaller() {
+                    CompPk = new CompPkMarshaller() {
                         CurveId = preset.Data.PeakComp.Curve,
                         Decay = preset.Data.PeakComp.Decay,
                         Hold = preset.Data.PeakComp.Hold

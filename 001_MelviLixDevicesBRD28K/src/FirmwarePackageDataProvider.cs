@@ -15,8 +15,8 @@ namespace MelviLix.Devices.BRD28K
             Version version = new Version();
             string tempFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Utilits.Decompress(fwPackFilePath, tempFolder);
-            string updateFolder = tempFolder + "\\" + Path.GetFileNameWithoutExtension(fwPackFilePath);
-            XPathManager updateXML = new XPathManager(tempFolder + "\\" + Path.GetFileNameWithoutExtension(fwPackFilePath) + "\\header.xml");
+            string updateFolder = Path.Combine(tempFolder, Path.GetFileNameWithoutExtension(fwPackFilePath));
+            XPathManager updateXML = new XPathManager(Path.Combine(updateFolder, "header.xml"));
             #endregion
             int deviceType = Convert.ToInt32(updateXML.GetData("//update/@type"));
             #region Locating firmwares (micro & dsp generic)
@@ -26,13 +26,13 @@ namespace MelviLix.Devices.BRD28K
             string mcuFilePath = null;
             string dspFilePath = null;
 
-            if (!string.IsNullOrEmpty(microFileName)) mcuFilePath = updateFolder + "\\" + microFileName;
+            if (!string.IsNullOrEmpty(microFileName)) mcuFilePath = Path.Combine(updateFolder, microFileName);
 
             if (!string.IsNullOrEmpty(dspFileName))
             {
-                dspFilePath = updateFolder + "\\" + dspFileName;
+                dspFilePath = Path.Combine(updateFolder, dspFileName);
                 string[] bytes = Path.GetFileNameWithoutExtension(dspFileName).Split(new char[] { '_' });
-                var xbytes = (int.Parse(bytes[2]) & 0xff00) << 8;
+                var xbytes = (int.Parse(bytes[2]) & 0xff00) >> 8;
                 var ybytes = (byte)(int.Parse(bytes[2]) & 0xff);
                 version = new Version(xbytes, ybytes);
             }
@@ -47,19 +47,19 @@ namespace MelviLix.Devices.BRD28K
             {
                 string tempResourceString = Convert.ToString(updateXML.GetData("//resource[" + (count + 1) + "]"));
                 int tempResourceString2 = Convert.ToInt32(updateXML.GetData("//resource[" + (count + 1) + "]/@area"));
-                resources.Add(tempResourceString2, updateFolder + "\\" + tempResourceString);
+                resources.Add(tempResourceString2, Path.Combine(updateFolder, tempResourceString));
             }
             Dictionary<int, string> presetsLocation = new Dictionary<int, string>();
             for (int count = 0; count < presetsCount; count++)
             {
                 string TempresetsLocationtring = Convert.ToString(updateXML.GetData("//preset[" + (count + 1) + "]"));
                 int pressetString = Convert.ToInt32(updateXML.GetData("//preset[" + (count + 1) + "]/@slot"));
-                presetsLocation.Add(pressetString, updateFolder + "\\" + TempresetsLocationtring);
+                presetsLocation.Add(pressetString, Path.Combine(updateFolder, TempresetsLocationtring));
             }
             #endregion
             #region Reading mcu and dsp firmware data
-            byte[] deviceFwData = new byte[] { };
-            byte[] karbusFwData = new byte[] { };
+            byte[] deviceFwData = null;
+            byte[] karbusFwData = null;
             if (File.Exists((string)mcuFilePath)) deviceFwData = File.ReadAllBytes(mcuFilePath);
             if (File.Exists((string)dspFilePath)) karbusFwData = File.ReadAllBytes(dspFilePath);
         

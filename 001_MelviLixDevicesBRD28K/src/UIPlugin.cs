@@ -2,7 +2,6 @@ using System.ComponentModel.Composition;
 using Core.Framework.Plugins;
 using MelviLix.Devices.BRD28K.ViewModels;
 using System.Windows;
-using Core.Framework.Diagnostic;
 using Core;
 using MelviLix.Devices.BRD28K.UI.ViewModels;
 

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel.Composition;
 using Core.Framework.Services.Connection;
-using Core.Framework.ViewModels.Device;
 using Caliburn.Micro;
 using Core.Framework.Services.Device;
 using Core.Framework.Services;
-using Core.Framework.Services.Logger;
 using Core.Framework.Services.Events;
 
 namespace MelviLix.Connection.USB
@@ -64,6 +62,7 @@ namespace MelviLix.Connection.USB
             // The list is cleared before the request is queued. Devices added by the previous
             // discovery no longer match Handle's Contains check once discovery starts again.
             Devices.Clear();
+            if (!IsConnected) Connect();
             ProtocolUSB Message = new ProtocolUSB();
             Message.Command = "Discovery";
             m_protocolManager.Write(Message);
@@ -106,7 +105,7 @@ namespace MelviLix.Connection.USB
         }
 
         /// <summary>
-        /// Only Open and Discovery change this connection's state. Every other command is passed on
+        /// Only Open, Discovery and Close change this connection's state. Every other command is passed on
         /// unchanged as a ConnectionResponse.
         /// </summary>
         private void ResultCommandDispatcher(ProtocolUSB protocol)
@@ -118,6 +117,9 @@ namespace MelviLix.Connection.USB
                     break;
                 case "Discovery":
                     Discovery_CommandResult(protocol);
+                    break;
+                case "Close":
+                    IsConnected = false;
                     break;
                 default:
                     Default_CommandResult(protocol);
@@ -180,8 +182,8 @@ namespace MelviLix.Connection.USB
                         Devices.Add(x as IDevice);
                         // A synthetic Get_Firmware_Version response is published with the board's
                         // GUID, so listeners receive it as if the driver had answered.
-                        Default_CommandResult(new ProtocolUSB { Command = "Get_Firmware_Version", Params = new object[] { Devices[i], 0, 0, GuidList[i] } });
-                        OnDiscoveryCompleted(new DiscoveryCompleteEventArgs(x as IDevice, (x as IDevice).ID, DiscoveryError.NoError, null));
+                        Default_CommandResult(new ProtocolUSB { Command = "Get_Firmware_Version", Params = new object[] { x, 0, 0, GuidList[i] } });
+                        OnDiscoveryCompleted(new DiscoveryCompleteEventArgs(x as IDevice, (x as IDevice).ID, DiscoveryError.None, null));
                     })));
                     Events.Publish(request);
 
@@ -190,6 +192,16 @@ namespace MelviLix.Connection.USB
 
             }
 
+        }
+
+        public override void RequestInvokerAsync<TRequest, TResponce>(TRequest request, Action<TResponce> callback)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override TResponce RequestInvoker<TRequest, TResponce>(TRequest request)
+        {
+            throw new NotImplementedException();
         }
 
         /// <summary>

@@ -8,7 +8,6 @@ using System.Text;
 using System.Globalization;
 using System.Windows.Forms;
 using System.Threading;
-using Core.Framework.Services.DataProvider;
 using Core.Framework.Services.Device;
 
 namespace MelviLix.Connection.USB
@@ -86,6 +85,9 @@ namespace MelviLix.Connection.USB
                         break;
                     case "Discovery":
                         ResultProtocol = Discovery_Command(protocol);
+                        break;
+                    case "Close":
+                        ResultProtocol = new ProtocolUSB { Command = protocol.Command, Params = new object[] { KaslibApi.KASLIB_Close() } };
                         break;
                     case SET_PARAMETER_COMMAND:
                         ResultProtocol = SetParameterValue_Command(protocol);

@@ -1,7 +1,6 @@
 using System.ComponentModel.Composition;
 using Core.Framework.Plugins;
 using System.Windows;
-using Core.Framework.Interface;
 
 namespace MelviLix.UIs.RedLine
 {

@@ -33,16 +33,15 @@ namespace MelviLix.Devices.Concert
     }
 
     /// <summary>
-    /// Loads the page list and parameter addresses from the default preset; before the link is
-    /// Initialized it starts the device read, otherwise it fills the pages from the stored default
-    /// preset.
+    /// Loads the page list and parameter addresses from the default preset; on a device it starts
+    /// the device read, in Demo it fills the pages from the stored default preset.
     /// </summary>
     public override async void Initialize()
     {
       List<int> dspAAddresses = null;
       List<int> dspBAddresses = null;
       OnInitializing();
-      if (Status.State != Core.Framework.Services.Device.DeviceLinkState.Initialized)
+      if (Status.State != Core.Framework.Services.Device.DeviceLinkState.Demo)
       {
         var preset = PresetProvider.GetDefaultPreset<Brd28KPresetInfoWhitFir>(this);
         if (preset != null)
@@ -105,14 +104,14 @@ namespace MelviLix.Devices.Concert
     }
 
     /// <summary>
-    /// Before full initialization the preset goes to the device; afterwards it is only replayed
-    /// into the local view models.
+    /// On a device (not while it initializes) the preset goes to the device; in Demo it is only
+    /// replayed into the local view models.
     /// </summary>
     public override async void ImportConfiguration(Core.Framework.Services.Preset.IPresetInfo presetInfo)
     {
       var preset = presetInfo as Brd28KPresetInfoWhitFir;
       IsInitialized = false;
-      if (Status.State != Core.Framework.Services.Device.DeviceLinkState.Initializing && Status.State != Core.Framework.Services.Device.DeviceLinkState.Initialized)
+      if (Status.SubState != Core.Framework.Services.Device.DeviceState.Synchronize && Status.State != Core.Framework.Services.Device.DeviceLinkState.Demo)
       {
         // Preset 37 is saved and read back so its bytes can be compared with the new preset; FIRs
         // and the preset are written only when they differ.
@@ -150,7 +149,7 @@ namespace MelviLix.Devices.Concert
       }
       else
       {
-        if (Status.State == Core.Framework.Services.Device.DeviceLinkState.Initialized)
+        if (Status.State == Core.Framework.Services.Device.DeviceLinkState.Demo)
         {
           var dspAAddresses = new List<int>();
           var dspBAddresses = new List<int>();
@@ -235,8 +234,8 @@ namespace MelviLix.Devices.Concert
       var eventFirA = await DumpFir(0);
       var eventFirB = await DumpFir(1);
       // Both filters are stored at 48 kHz with 400 as the last argument, whatever the dump held.
-      preset.FirFilters.Add(new FIRFilter(eventFirA.Data.ToArray(), SamplingFrequency.Frequency48kHz, 400));
-      preset.FirFilters.Add(new FIRFilter(eventFirB.Data.ToArray(), SamplingFrequency.Frequency48kHz, 400));
+      preset.FirFilters.Add(new FIRFilter(eventFirA.Data.ToArray(), SamplingFrequency.SampleRate48KHz, 400));
+      preset.FirFilters.Add(new FIRFilter(eventFirB.Data.ToArray(), SamplingFrequency.SampleRate48KHz, 400));
       return preset;
     }
 
@@ -401,8 +400,8 @@ namespace MelviLix.Devices.Concert
       var currentFlashPosition = 0;
       byte slotflag = 0;
       var headersizefirCombiinder = new byte[48];
-      // In the Initialized link state no flash is read and a one byte block is returned.
-      if (Status.State == Core.Framework.Services.Device.DeviceLinkState.Initialized)
+      // In the Demo link state no flash is read and a one byte block is returned.
+      if (Status.State == Core.Framework.Services.Device.DeviceLinkState.Demo)
       {
         return new ReadDataBlockEventArgs(KarbusProtocolManager.KARBUS_OK, 1, 13, new System.IO.MemoryStream(new byte[] { 1 }));
       }
@@ -432,14 +431,14 @@ namespace MelviLix.Devices.Concert
       var firData = new byte[firheader.bin_dataSize + headerSize];
       Array.Copy(dataheader, 0, firData, 0, dataheader.Length);
       currentFlashPosition = flashPacketSize;
-      for (var i = 0; (i < firheader.bin_dataSize / flashPacketSize); i++)
+      while (currentFlashPosition < firData.Length)
       {
         var eventFirPacket = await DumpFlashArea();
         var data = eventFirPacket.Data.ToArray();
-        if ((currentFlashPosition + flashPacketSize > firheader.bin_dataSize))
+        if ((currentFlashPosition + flashPacketSize > firData.Length))
         {
-          Array.Copy(data, 0, firData, currentFlashPosition, (firheader.bin_dataSize - currentFlashPosition));
-          currentFlashPosition += ((int)firheader.bin_dataSize - currentFlashPosition);
+          Array.Copy(data, 0, firData, currentFlashPosition, (firData.Length - currentFlashPosition));
+          currentFlashPosition += (firData.Length - currentFlashPosition);
         }
         else
         {

@@ -24,7 +24,7 @@ namespace MelviLix.Devices.Concert
             Type = DeviceType;
             Family = "Concert";
 
-            Status = new DeviceStatus() { State = DeviceLinkState.Linked, SubState = DeviceState.Operative, IsBusy = false };
+            Status = new DeviceStatus() { State = DeviceLinkState.Demo, SubState = DeviceState.Ready, IsBusy = false };
             ConnectionType = "Demo";
             // The firmware version is read from the default preset for type 13 rather than from
             // hardware.

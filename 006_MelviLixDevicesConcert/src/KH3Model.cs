@@ -25,7 +25,7 @@ namespace MelviLix.Devices.Concert
             Type = DeviceType;
             Family = "Concert";
 
-            Status = new DeviceStatus() { State = DeviceLinkState.Linked, SubState = DeviceState.Operative, IsBusy = false };
+            Status = new DeviceStatus() { State = DeviceLinkState.Demo, SubState = DeviceState.Ready, IsBusy = false };
             ConnectionType = "Demo";
             // The firmware version comes from the default preset for device type 14, so a saved
             // preset matches it.

@@ -21,7 +21,7 @@ namespace MelviLix.Devices.Concert
             Name = Model="KH5";
             Type = DeviceType;
             Family = "Concert";
-            Status = new DeviceStatus { State = DeviceLinkState.ConnectedToLoader, SubState = DeviceState.ConnectedToWorkingFirmware, IsBusy = false };
+            Status = new DeviceStatus { State = DeviceLinkState.Demo, SubState = DeviceState.Ready, IsBusy = false };
             ConnectionType = "Demo";
             // Reads the default preset by Type, so Type must be assigned before this line.
             FirmVersion = PresetProvider.GetDefaultPreset<Brd28KPresetInfo>(Type).FwVersion;

@@ -23,7 +23,7 @@ namespace MelviLix.Devices.Concert
             Type = DeviceType;
             Family = "Concert";
 
-            Status = new DeviceStatus() { State = DeviceLinkState.Linked, SubState = DeviceState.Operative, IsBusy = false };
+            Status = new DeviceStatus() { State = DeviceLinkState.Demo, SubState = DeviceState.Ready, IsBusy = false };
             ConnectionType = "Demo";
             // The firmware version comes from the default preset for type 15; demo mode has no
             // device to query.

@@ -12,9 +12,9 @@ namespace MelviLix.Devices.Concert
     {
         public override void Initialize()
         {
-            // Panels are keyed by each view model's DisplayTagId.
-            ExportedUI.Add(GenericManagingViewModel.DisplayTagId, typeof(GenericManagingViewModel));
-            ExportedUI.Add(GeneralViewModel.DisplayTagId, typeof(GeneralViewModel));
+            // Panels are keyed by the boxed int guid each view model declares as UIGuid.
+            ExportedUI.Add((int)ConcertUIType.Generic, typeof(GenericManagingViewModel));
+            ExportedUI.Add((int)ConcertUIType.General, typeof(GeneralViewModel));
         }
     }
 }

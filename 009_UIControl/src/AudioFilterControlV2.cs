@@ -105,7 +105,8 @@ namespace UIControl
             }
             if(_grdaxis != null)
             {
-               
+                // The axis needs the laid-out size, so it is drawn once the control is loaded.
+                this.Loaded += new RoutedEventHandler(AudioFilterControl_Loaded);
             }
 
             // The template must provide PART_DRAG: it is used here without a null check, and again
@@ -615,7 +616,7 @@ namespace UIControl
                                 m_Renderer.Draw(filter, mySolidColorBrush, mySolidColorBrush, 1, 1, false);
 
                             double freq = Utilits.map(Math.Log10(MAX_FREQ), Math.Log10(MIN_FREQ), this.ActualWidth, 0, Math.Log10(filter.Frequency.Value));
-                            double boost = Utilits.map(filter.Boost.Maximum, filter.Boost.Maximum, 0, this.ActualHeight, filter.Boost.Value);
+                            double boost = Utilits.map(filter.Boost.Maximum, filter.Boost.Minimum, 0, this.ActualHeight, filter.Boost.Value);
                             double boost_q;
                             if (filter.Boost.Value >= 0)
                                 boost_q = Utilits.map(MAX_BOOST, MIN_BOOST, this.ActualHeight, 0, -filter.Boost.Value + 6);

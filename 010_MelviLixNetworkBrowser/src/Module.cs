@@ -11,7 +11,6 @@ using Caliburn.Micro;
 using Core.Framework.Instruments;
 using Core.Framework.Results;
 using Core.Framework.Services.Connection;
-using Core.Framework.Messages;
 
 namespace MelviLix.NetworkBrowser
 {
@@ -19,6 +18,7 @@ namespace MelviLix.NetworkBrowser
     /// Adds a View-menu entry and a scan instrument, then opens the browser tool as soon as the
     /// plugin loads.
     /// </summary>
+    [Export(typeof(IModule))]
     public class Module : ModuleBase
     {
         public override void Initialize()

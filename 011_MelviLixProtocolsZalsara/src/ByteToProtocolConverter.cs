@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Collections.Generic;
-using MelviLix.Core.Framework.Services.Events;
+using Core.Framework.Services.Events;
 
 
 namespace MelviLix.Protocols.Zalsara
@@ -126,6 +126,7 @@ namespace MelviLix.Protocols.Zalsara
             m_ProtocolConverters.Add(SET_LCD_OFF_COMMAND, ProtocolManager_ResultCommand_LCD_Off);
             m_ProtocolConverters.Add(SET_LCD_AUTO_DIM_COMMAND, ProtocolManager_ResultCommand_LCD_Dim);
             m_ProtocolConverters.Add(LCD_READ_REG_COMMAND, ProtocolManager_ResultCommand_LCD_Read);
+            m_ProtocolConverters.Add(LCD_WRITE_REG_COMMAND, ProtocolManager_ResultCommand_LCD_Write);
             m_ProtocolConverters.Add(PRESET_WRITE_HEADER_COMMAND, ProtocolManager_ResultCommand_Preset_WriteHeader);
             m_ProtocolConverters.Add(PRESET_READ_HEADER_COMMAND, ProtocolManager_ResultCommand_Preset_ReadHeader);
 
@@ -157,7 +158,7 @@ namespace MelviLix.Protocols.Zalsara
             resp.TagID = ZalsaraParser.TxMessage.TagID;
             // A failure while building the event args is swallowed, and the response then carries
             // EventArgs.Empty.
-            try { resp.Args = ZalsaraEventArgsFactory.Factorize(resp); }
+            try { resp.Args = KarbusEventArgsFactory.Factorize(resp); }
             catch { resp.Args = EventArgs.Empty; }
             return resp;
         }
@@ -171,7 +172,7 @@ namespace MelviLix.Protocols.Zalsara
         {
             ZalsaraResponce resp = m_ProtocolConverters[request.Command](payLoad);
             resp.TagID = ZalsaraParser.TxMessage.TagID;
-            resp.Args = ZalsaraEventArgsFactory.Factorize(resp);
+            resp.Args = KarbusEventArgsFactory.Factorize(resp);
             return resp;
         }
 
@@ -409,6 +410,9 @@ namespace MelviLix.Protocols.Zalsara
             }
             rsp.Parameters.Add(ZalsaraAvailableParameters.BoardID, bNo);
             rsp.Parameters.Add(ZalsaraAvailableParameters.Result, result);
+            // The configuration written is echoed, at address 0, as its event args read them.
+            rsp.Parameters.Add(ZalsaraAvailableParameters.BytesDataStream, ZalsaraParser.TxMessage.Parameters[ZalsaraAvailableParameters.BytesDataStream]);
+            rsp.Parameters.Add(ZalsaraAvailableParameters.Address, (byte)0);
             return rsp;
         }
 
@@ -926,14 +930,12 @@ namespace MelviLix.Protocols.Zalsara
             x.Command = GET_V1000_PRESET_COMMAND;
             int bNo, result;
             int presetId = ZalsaraParser.TxData[6];
-            // The preset id is taken from payLoad[6] before the frame is checked, so a null or
-            // too-short frame throws here. The same byte also sets the result, so a preset id of 0
-            // is the only one reported as a success.
-            presetId = payLoad[6];
             if (CheckPayLoadValidityHelper(payLoad) == true)
             {
+                // The reply carries only the preset id, at byte 6.
+                presetId = payLoad[6];
                 bNo = ZalsaraParser.BoardDest;
-                result = payLoad[6] == 0 ? 0 : 1;
+                result = 0;
             }
             else
             {
@@ -984,10 +986,9 @@ namespace MelviLix.Protocols.Zalsara
             if (CheckPayLoadValidityHelper(payLoad) == true)
             {
                 bNo = ZalsaraParser.BoardDest;
-                result = payLoad[6] == 0 ? 0 : 1;
+                result = 0;
                 // Each delay is a big-endian 16-bit value: top from bytes 6 and 7, bottom from
-                // bytes 8 and 9. For example, 0x01 and 0xF4 give 500. Byte 6 is also the result
-                // byte, so any top delay of 256 or more is reported as a failure.
+                // bytes 8 and 9. For example, 0x01 and 0xF4 give 500.
                 dtop = (UInt16)((payLoad[6] << 8) & 0xFF00 | (payLoad[7] & 0xFF));
                 dbottom = (UInt16)((payLoad[8] << 8) & 0xFF00 | (payLoad[9] & 0xFF));
 
@@ -1204,9 +1205,6 @@ namespace MelviLix.Protocols.Zalsara
             return x;
         }
 
-        /// <summary>
-        /// No entry in the converter table points to this method.
-        /// </summary>
         static private ZalsaraResponce ProtocolManager_ResultCommand_LCD_Write(byte[] payLoad)
         {
             ZalsaraResponce x = new ZalsaraResponce();

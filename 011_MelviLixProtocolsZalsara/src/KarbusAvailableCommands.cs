@@ -1,5 +1,3 @@
-using MelviLix.Protocols.Zalsara.V2;
-
 namespace MelviLix.Protocols.Zalsara
 {
     /// <summary>

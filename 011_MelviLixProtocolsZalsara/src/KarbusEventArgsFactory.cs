@@ -4,7 +4,6 @@ using System.IO;
 using System.Text;
 using Core.Framework.Services.Connection;
 using Core.Framework.Services.Events;
-using MelviLix.Protocols.Zalsara.V2;
 
 namespace MelviLix.Protocols.Zalsara {
     /// <summary>

@@ -7,5 +7,7 @@ namespace MelviLix.Protocols.Zalsara
     {
         Off = 0,
         On = 1,
+        Good = On,
+        LED_RING_ALL_OFF = Off,
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Core.Framework;
 using Core.Framework.Services.Events;
-using Zalsara;
 
 namespace MelviLix.Protocols.Zalsara
 {
@@ -178,6 +177,7 @@ namespace MelviLix.Protocols.Zalsara
             m_ProtocolConverters.Add("Set_Lcd_Off", ProtocolManager_Command_LCD_Off);
             m_ProtocolConverters.Add("Set_Lcd_Autodim", ProtocolManager_Command_LCD_Dim);
             m_ProtocolConverters.Add("LCD_READ_REG", ProtocolManager_Command_LCD_Read);
+            m_ProtocolConverters.Add("LCD_WRITE_REG", ProtocolManager_Command_LCD_Write);
 
             m_ProtocolConverters.Add("Preset_Write_Header", ProtocolManager_Command_Preset_WriteHeader);
             m_ProtocolConverters.Add("Preset_Read_Header", ProtocolManager_Command_Preset_ReadHeader);
@@ -256,9 +256,9 @@ namespace MelviLix.Protocols.Zalsara
             var bytes = (byte[])message.Parameters[ZalsaraAvailableParameters.BytesDataStream];
 
             // The frame size and the length field both come from this payload count. For example,
-            // 16 data bytes give a length of 20 and a 28-byte frame.
+            // 16 data bytes give a length of 20 and a 27-byte frame.
             byte dataSize = (byte)bytes.Count();
-            byte[] buf = new byte[12 + dataSize];
+            byte[] buf = new byte[11 + dataSize];
 
             int index = 0;
             buf[index++] = 0x02;
@@ -322,7 +322,7 @@ namespace MelviLix.Protocols.Zalsara
             byte[] bytes = (byte[])message.Parameters[ZalsaraAvailableParameters.BytesDataStream];
 
             byte dataSize = (byte)bytes.Count();
-            byte[] buf = new byte[12 + dataSize];
+            byte[] buf = new byte[11 + dataSize];
 
             int index = 0;
             buf[index++] = 0x02;

@@ -61,10 +61,10 @@ namespace MelviLix.Protocols.Zalsara
 
 
         /// <summary>
-        /// Feeds the stream into the parser one byte at a time. It returns Reply for the first
-        /// frame that completes and decodes, and Miss for a frame that completes but does not
-        /// decode or for a parser error. It returns Pending while a frame is still part way
-        /// through, so a reply can arrive split over several calls.
+        /// Feeds the stream into the parser one byte at a time. It returns Complete (reply) for the
+        /// first frame that completes and decodes, and Error (miss) for a frame that completes but
+        /// does not decode or for a parser error. It returns WaitingData (pending) while a frame is
+        /// still part way through, so a reply can arrive split over several calls.
         /// </summary>
         public ProtocolManagerStatus ConvertBack(Stream stream, out ConnectionResponse protocol)
         {
@@ -87,27 +87,27 @@ namespace MelviLix.Protocols.Zalsara
                         if (karReply != null)
                         {
                             protocol = karReply;
-                            return ProtocolManagerStatus.Reply;
+                            return ProtocolManagerStatus.Complete;
                         }
                         else
                         {
-                            return ProtocolManagerStatus.Miss;
+                            return ProtocolManagerStatus.Error;
                         }
                     }
                     else if (ZalsaraParser.State == ZalsaraParserState.Error)
                     {
-                        return ProtocolManagerStatus.Miss;
+                        return ProtocolManagerStatus.Error;
                     }
                 }
                 // The stream ran out without a frame completing. Idle means no STX was seen. The
                 // other two states are listed here but are already handled inside the loop.
                 if ((ZalsaraParser.State == ZalsaraParserState.Idle) || (ZalsaraParser.State == ZalsaraParserState.MsgComplete) || (ZalsaraParser.State == ZalsaraParserState.Error))
                 {
-                    return ProtocolManagerStatus.Miss;
+                    return ProtocolManagerStatus.Error;
                 }
                 else
                 {
-                    return ProtocolManagerStatus.Pending;
+                    return ProtocolManagerStatus.WaitingData;
                 }
             }
             else
@@ -118,11 +118,11 @@ namespace MelviLix.Protocols.Zalsara
                 if (karReply != null)
                 {
                     protocol = karReply;
-                    return ProtocolManagerStatus.Reply;
+                    return ProtocolManagerStatus.Complete;
                 }
                 else
                 {
-                    return ProtocolManagerStatus.Miss;
+                    return ProtocolManagerStatus.Error;
                 }
             }
         }
@@ -201,15 +201,15 @@ namespace MelviLix.Protocols.Zalsara
                         // DSP firmware version. A read from 0x6000 holds the serial number.
                         if ((ushort)item.Parameters[ZalsaraAvailableParameters.Address] == ZalsaraParser.KASLIB_EEP_ZP_DATA_ADDR)
                         {
-                            ZalsaraEventArgsFactory.GetDeviceHeaderResponse(item as ZalsaraResponce, out zalsaraType, out type, out dspFwVersion);
+                            KarbusEventArgsFactory.GetDeviceHeaderResponse(item as ZalsaraResponce, out zalsaraType, out type, out dspFwVersion);
                         }
                         else if ((ushort)item.Parameters[ZalsaraAvailableParameters.Address] == 0x6000)
                         {
-                            ZalsaraEventArgsFactory.GetSerialNumberResponse(item as ZalsaraResponce, out serialNumber);
+                            KarbusEventArgsFactory.GetSerialNumberResponse(item as ZalsaraResponce, out serialNumber);
                         }
                         break;
                     case "Get_Micro_Fw":
-                        ZalsaraEventArgsFactory.GetMcuFirmwareVersionResponse(item as ZalsaraResponce, out fwVersion);
+                        KarbusEventArgsFactory.GetMcuFirmwareVersionResponse(item as ZalsaraResponce, out fwVersion);
                         break;
                     default:
                         break;

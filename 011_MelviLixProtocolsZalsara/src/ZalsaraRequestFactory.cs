@@ -7,7 +7,7 @@ namespace MelviLix.Protocols.Zalsara
     /// <summary>
     /// Класс создания стандартных запросов
     /// </summary>
-    public static class ZalsaraRequestFactory
+    public abstract class ZalsaraRequestFactory
     {
         public static ConnectionRequest SetParameterRequest(int brdId, int paramid, int dspip, float parameter, Guid MessageId = default(Guid))
         {
@@ -17,12 +17,14 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Set_Parameter",
                 TagID = MessageId,
-                TimeOut = ConnectionRequestTimeout.long_timeout,
+                TimeOut = ConnectionRequestTimeout.Long,
                 Parameters = new Dictionary<string, object>()
             };
 
             request.Parameters.Add(ZalsaraAvailableParameters.FloatValue, parameter);
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
+            request.Parameters.Add(ZalsaraAvailableParameters.DspID, dspip);
+            request.Parameters.Add(ZalsaraAvailableParameters.ParameterID, paramid);
             return request;
         }
 
@@ -60,7 +62,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "EEP_ReadBlk",
                 TagID = MessageId,
-                TimeOut = ConnectionRequestTimeout.short_timeout
+                TimeOut = ConnectionRequestTimeout.Short
             };
             request.Parameters.Add(ZalsaraAvailableParameters.Address, addr);
             request.Parameters.Add(ZalsaraAvailableParameters.Len, len);
@@ -79,7 +81,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "EEP_WriteBlk",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.long_timeout
+                TimeOut = ConnectionRequestTimeout.Long
             };
             request.Parameters.Add(ZalsaraAvailableParameters.Address, addres);
             request.Parameters.Add(ZalsaraAvailableParameters.Len, size);
@@ -90,7 +92,8 @@ namespace MelviLix.Protocols.Zalsara
 
         /// <summary>
         /// Same layout as EepReadBlk, but with the EEP2 command and the long timeout instead of the
-        /// short one. TagID is passed through unchanged.
+        /// short one, and the count stored under Size, the key its encoder reads. TagID is passed
+        /// through unchanged.
         /// </summary>
         public static ConnectionRequest Eep2ReadBlk(int brdId, ushort addr, byte len, Guid MessageId= default(Guid))
         {
@@ -98,10 +101,10 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "EEP2_ReadBlk",
                 TagID = MessageId,
-                TimeOut = ConnectionRequestTimeout.long_timeout
+                TimeOut = ConnectionRequestTimeout.Long
             };
             request.Parameters.Add(ZalsaraAvailableParameters.Address, addr);
-            request.Parameters.Add(ZalsaraAvailableParameters.Len, len);
+            request.Parameters.Add(ZalsaraAvailableParameters.Size, len);
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             return request;
         }
@@ -116,7 +119,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "EEP2_WriteBlk",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.long_timeout
+                TimeOut = ConnectionRequestTimeout.Long
             };
             request.Parameters.Add(ZalsaraAvailableParameters.Address, addres);
             request.Parameters.Add(ZalsaraAvailableParameters.Len, size);
@@ -135,7 +138,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Set_Parameter",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.long_timeout
+                TimeOut = ConnectionRequestTimeout.Long
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.DspID, dspid);
@@ -153,7 +156,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Set_Parameter_Light",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.long_timeout
+                TimeOut = ConnectionRequestTimeout.Long
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.DspID, dspid);
@@ -172,7 +175,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Set_Parameter_Info",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.long_timeout
+                TimeOut = ConnectionRequestTimeout.Long
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.DspID, dspid);
@@ -191,7 +194,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Get_Parameter_Info",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.max_timeout
+                TimeOut = ConnectionRequestTimeout.LongLong
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.DspID, dspid);
@@ -208,7 +211,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Get_Parameter",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.max_timeout
+                TimeOut = ConnectionRequestTimeout.LongLong
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.DspID, dspid);
@@ -225,7 +228,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Update_Dsp_Fw",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.long_timeout
+                TimeOut = ConnectionRequestTimeout.Long
             };
             
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
@@ -241,7 +244,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Get_Micro_Fw",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.std_timeout
+                TimeOut = ConnectionRequestTimeout.Normal
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             return request;
@@ -253,7 +256,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Get_Preset_Name",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.std_timeout
+                TimeOut = ConnectionRequestTimeout.Normal
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.PresetID, presetid);
@@ -269,7 +272,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Load_Preset",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.max_timeout
+                TimeOut = ConnectionRequestTimeout.LongLong
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.PresetID, presetid);
@@ -285,7 +288,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Save_Preset",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.std_timeout
+                TimeOut = ConnectionRequestTimeout.Normal
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.PresetID, presetid);
@@ -299,7 +302,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Get_Anything_Changed",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.std_timeout
+                TimeOut = ConnectionRequestTimeout.Normal
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             return request;
@@ -311,7 +314,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Check_Preset_Validity",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.std_timeout
+                TimeOut = ConnectionRequestTimeout.Normal
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.PresetID, presetid);
@@ -327,7 +330,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Set_Preset_Valid",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.std_timeout
+                TimeOut = ConnectionRequestTimeout.Normal
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.PresetID, presetid);
@@ -346,7 +349,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Import_Preset",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.std_timeout
+                TimeOut = ConnectionRequestTimeout.Normal
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.PresetID, presetid);
@@ -367,7 +370,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Import_Preset",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.long_timeout
+                TimeOut = ConnectionRequestTimeout.Long
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.PresetID, presetid);
@@ -385,7 +388,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Export_Preset",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.std_timeout
+                TimeOut = ConnectionRequestTimeout.Normal
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.PresetID, presetid);
@@ -402,7 +405,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Micro_Reboot_Command",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.max_timeout
+                TimeOut = ConnectionRequestTimeout.LongLong
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.Mode, bootmode);
@@ -418,7 +421,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Update_Micro_Fw",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.long_timeout
+                TimeOut = ConnectionRequestTimeout.Long
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.BytesDataStream, FirmwareRawData);
@@ -434,7 +437,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Micro_Set_Thr_Command",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.std_timeout
+                TimeOut = ConnectionRequestTimeout.Normal
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.UShortValue, threshold);
@@ -447,7 +450,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Micro_Get_Thr_Command",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.long_timeout
+                TimeOut = ConnectionRequestTimeout.Long
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             return request;
@@ -459,7 +462,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Led_Get_Command",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.long_timeout
+                TimeOut = ConnectionRequestTimeout.Long
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             return request;
@@ -474,7 +477,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Led_Set_Command",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.long_timeout
+                TimeOut = ConnectionRequestTimeout.Long
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             // The enum is stored as its underlying int, so the handler sees a plain number and not
@@ -489,7 +492,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Get_V1000_Mode",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.std_timeout
+                TimeOut = ConnectionRequestTimeout.Normal
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             return request;
@@ -501,7 +504,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Set_V1000_Mode",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.std_timeout
+                TimeOut = ConnectionRequestTimeout.Normal
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.Mode, mode);
@@ -514,7 +517,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Set_V1000_PresetId",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.std_timeout
+                TimeOut = ConnectionRequestTimeout.Normal
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.PresetID, presetid);
@@ -527,7 +530,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Get_V1000_PresetId",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.std_timeout
+                TimeOut = ConnectionRequestTimeout.Normal
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             return request;
@@ -539,7 +542,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Set_V1000_Delay",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.std_timeout
+                TimeOut = ConnectionRequestTimeout.Normal
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             // Both delays travel under the single IntValue key as one int array: index 0 is left
@@ -556,7 +559,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Get_V1000_Delay",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.std_timeout
+                TimeOut = ConnectionRequestTimeout.Normal
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             return request;
@@ -574,7 +577,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Select_Flash_Area",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.long_timeout
+                TimeOut = ConnectionRequestTimeout.Long
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.Address, address);
@@ -590,7 +593,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Erase_Flash_Area",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.long_timeout
+                TimeOut = ConnectionRequestTimeout.Long
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.Address, address);
@@ -607,7 +610,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Progam_Flash_Data",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.long_timeout
+                TimeOut = ConnectionRequestTimeout.Long
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.BytesDataStream, data);
@@ -620,7 +623,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "Dump_Flash_Data",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.std_timeout
+                TimeOut = ConnectionRequestTimeout.Normal
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             return request;
@@ -636,7 +639,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "ReadBlk_Flash",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.std_timeout
+                TimeOut = ConnectionRequestTimeout.Normal
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.Address, address);
@@ -654,7 +657,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "LCD_WRITE_REG",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.std_timeout
+                TimeOut = ConnectionRequestTimeout.Normal
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.Address, addr);
@@ -672,7 +675,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "LCD_READ_REG",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.max_timeout
+                TimeOut = ConnectionRequestTimeout.LongLong
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.Address, addr);
@@ -688,7 +691,7 @@ namespace MelviLix.Protocols.Zalsara
 			{
 					Command = "Set_Lcd_On",
 					TagID = CheckGuidHelper(MessageId),
-					TimeOut = ConnectionRequestTimeout.std_timeout
+					TimeOut = ConnectionRequestTimeout.Normal
 			};
 			request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
 			request.Parameters.Add(ZalsaraAvailableParameters.Mode, store);
@@ -704,7 +707,7 @@ namespace MelviLix.Protocols.Zalsara
 			{
 					Command = "Set_Lcd_Off",
 					TagID = CheckGuidHelper(MessageId),
-					TimeOut = ConnectionRequestTimeout.std_timeout
+					TimeOut = ConnectionRequestTimeout.Normal
 			};
 			request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
 			request.Parameters.Add(ZalsaraAvailableParameters.Mode, store);
@@ -720,7 +723,7 @@ namespace MelviLix.Protocols.Zalsara
 			{
 					Command = "Set_Lcd_Autodim",
 					TagID = CheckGuidHelper(MessageId),
-					TimeOut = ConnectionRequestTimeout.std_timeout
+					TimeOut = ConnectionRequestTimeout.Normal
 			};
 			request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
 			request.Parameters.Add(ZalsaraAvailableParameters.Mode, mode);
@@ -737,7 +740,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "AdcReadCommand",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.long_timeout
+                TimeOut = ConnectionRequestTimeout.Long
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.Type, type);
@@ -755,7 +758,7 @@ namespace MelviLix.Protocols.Zalsara
             {
                 Command = "AdcWriteCommand",
                 TagID = CheckGuidHelper(MessageId),
-                TimeOut = ConnectionRequestTimeout.long_timeout
+                TimeOut = ConnectionRequestTimeout.Long
             };
             request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
             request.Parameters.Add(ZalsaraAvailableParameters.Type, type);
@@ -799,7 +802,7 @@ namespace MelviLix.Protocols.Zalsara
                 {
                     Command = "Preset_Write_Header",
                     TagID = CheckGuidHelper(MessageId),
-                    TimeOut = ConnectionRequestTimeout.long_timeout
+                    TimeOut = ConnectionRequestTimeout.Long
                 };
                 request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
                 request.Parameters.Add(ZalsaraAvailableParameters.Address, address);
@@ -813,7 +816,7 @@ namespace MelviLix.Protocols.Zalsara
                 {
                     Command = "Preset_Write_Attribute",
                     TagID = CheckGuidHelper(MessageId),
-                    TimeOut = ConnectionRequestTimeout.long_timeout
+                    TimeOut = ConnectionRequestTimeout.Long
                 };
                 request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
                 request.Parameters.Add(ZalsaraAvailableParameters.Address, address);
@@ -827,7 +830,7 @@ namespace MelviLix.Protocols.Zalsara
                 {
                     Command = "Preset_Write_PayLoad",
                     TagID = CheckGuidHelper(MessageId),
-                    TimeOut = ConnectionRequestTimeout.long_timeout
+                    TimeOut = ConnectionRequestTimeout.Long
                 };
                 request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
                 request.Parameters.Add(ZalsaraAvailableParameters.Address, address);
@@ -841,7 +844,7 @@ namespace MelviLix.Protocols.Zalsara
                 {
                     Command = "Preset_Write_Configuration",
                     TagID = CheckGuidHelper(MessageId),
-                    TimeOut = ConnectionRequestTimeout.long_timeout
+                    TimeOut = ConnectionRequestTimeout.Long
                 };
                 request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
                 request.Parameters.Add(ZalsaraAvailableParameters.Address, address);
@@ -858,7 +861,7 @@ namespace MelviLix.Protocols.Zalsara
                 {
                     Command = "Preset_Write",
                     TagID = CheckGuidHelper(MessageId),
-                    TimeOut = ConnectionRequestTimeout.long_timeout
+                    TimeOut = ConnectionRequestTimeout.Long
                 };
                 request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
                 request.Parameters.Add(ZalsaraAvailableParameters.Address, address);
@@ -872,7 +875,7 @@ namespace MelviLix.Protocols.Zalsara
                 {
                     Command = "Preset_Read_Header",
                     TagID = CheckGuidHelper(MessageId),
-                    TimeOut = ConnectionRequestTimeout.long_timeout
+                    TimeOut = ConnectionRequestTimeout.Long
                 };
                 request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
                 request.Parameters.Add(ZalsaraAvailableParameters.Address, address);
@@ -885,7 +888,7 @@ namespace MelviLix.Protocols.Zalsara
                 {
                     Command = "Preset_Read_Attribute",
                     TagID = CheckGuidHelper(MessageId),
-                    TimeOut = ConnectionRequestTimeout.long_timeout
+                    TimeOut = ConnectionRequestTimeout.Long
                 };
                 request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
                 request.Parameters.Add(ZalsaraAvailableParameters.Address, address);
@@ -898,7 +901,7 @@ namespace MelviLix.Protocols.Zalsara
                 {
                     Command = "Preset_Read_PayLoad",
                     TagID = CheckGuidHelper(MessageId),
-                    TimeOut = ConnectionRequestTimeout.long_timeout
+                    TimeOut = ConnectionRequestTimeout.Long
                 };
                 request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
                 request.Parameters.Add(ZalsaraAvailableParameters.Address, address);
@@ -911,7 +914,7 @@ namespace MelviLix.Protocols.Zalsara
                 {
                     Command = "Preset_Read_Configuration",
                     TagID = CheckGuidHelper(MessageId),
-                    TimeOut = ConnectionRequestTimeout.long_timeout
+                    TimeOut = ConnectionRequestTimeout.Long
                 };
                 request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
                 request.Parameters.Add(ZalsaraAvailableParameters.Address, address);
@@ -927,7 +930,7 @@ namespace MelviLix.Protocols.Zalsara
                 {
                     Command = "Preset_Read",
                     TagID = CheckGuidHelper(MessageId),
-                    TimeOut = ConnectionRequestTimeout.long_timeout
+                    TimeOut = ConnectionRequestTimeout.Long
                 };
                 request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
                 request.Parameters.Add(ZalsaraAvailableParameters.Address, address);
@@ -943,7 +946,7 @@ namespace MelviLix.Protocols.Zalsara
                 {
                     Command = "Preset_Load",
                     TagID = CheckGuidHelper(MessageId),
-                    TimeOut = ConnectionRequestTimeout.long_timeout
+                    TimeOut = ConnectionRequestTimeout.Long
                 };
                 request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
                 request.Parameters.Add(ZalsaraAvailableParameters.Address, address);
@@ -956,7 +959,7 @@ namespace MelviLix.Protocols.Zalsara
                 {
                     Command = "Preset_Get_Count",
                     TagID = CheckGuidHelper(MessageId),
-                    TimeOut = ConnectionRequestTimeout.long_timeout
+                    TimeOut = ConnectionRequestTimeout.Long
                 };
                 request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
                 return request;
@@ -971,7 +974,7 @@ namespace MelviLix.Protocols.Zalsara
                 {
                     Command = "KPot_Read_Configuration",
                     TagID = CheckGuidHelper(MessageId),
-                    TimeOut = ConnectionRequestTimeout.long_timeout
+                    TimeOut = ConnectionRequestTimeout.Long
                 };
                 request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
                 return request;
@@ -986,7 +989,7 @@ namespace MelviLix.Protocols.Zalsara
                 {
                     Command = "KPot_Write_Configuration",
                     TagID = CheckGuidHelper(MessageId),
-                    TimeOut = ConnectionRequestTimeout.long_timeout
+                    TimeOut = ConnectionRequestTimeout.Long
                 };
                 request.Parameters.Add(ZalsaraAvailableParameters.BoardID, brdId);
                 request.Parameters.Add(ZalsaraAvailableParameters.BytesDataStream, data);

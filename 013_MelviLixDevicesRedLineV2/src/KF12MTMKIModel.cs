@@ -7,11 +7,9 @@ namespace MelviLix.Devices.RedLineV2
     using System.ComponentModel.Composition;
 
 using Audio.Components;
-using Audio.Components.Persistence;
 using BRD28K;
 using BRD28K.Presets;
 using global::Core.Framework.Utility;
-using Protocols.Karbus;
 using ViewModels;
 
 
@@ -35,18 +33,18 @@ using ViewModels;
             Type = DeviceType;
             Family = ModelFamily;
 
-                        // Starts Offline, so Initialize builds the demo device from the preset.
+                        // Starts in Demo, so Initialize builds the demo device from the preset.
                         Status = new DeviceStatus
             {
-                State = DeviceLinkState.Offline,
-                SubState = DeviceState.DeviceLinkConnected,
+                State = DeviceLinkState.Demo,
+                SubState = DeviceState.Ready,
                 IsBusy = false
                          };
 
 
                         // Throws if no default preset exists for this type.
                         FirmVersion = PresetProvider.GetDefaultPreset<Brd28KConfigurablePresetInfo>(Type).FwVersion;
-                        Status.State = DeviceLinkState.Offline; 
+                        Status.State = DeviceLinkState.Demo; 
                         ConnectionType = "Demo";
                         // The random suffix keeps demo units apart; for example, seven characters
                         // give "K056" plus 7, 11 characters in all.

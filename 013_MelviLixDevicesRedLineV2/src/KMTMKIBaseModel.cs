@@ -4,8 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Caliburn.Micro;
-using MelviLix.Audio.Components.Persistence;
-using MelviLix.Core;
 using MelviLix.Devices.BRD28K;
 using MelviLix.Devices.BRD28K.Presets;
 using MelviLix.Protocols.Zalsara;
@@ -39,9 +37,9 @@ namespace MelviLix.Devices.RedLineV2
         public override async void Initialize()
         {
             OnInitializing();
-            // Any state other than Offline is treated as a live unit, including states that are
+            // Any state other than Demo is treated as a live unit, including states that are
             // not yet fully connected.
-            if (Status.State != DeviceLinkState.Offline)
+            if (Status.State != DeviceLinkState.Demo)
             {
                 // A null default preset for a connected unit is read as outdated firmware, not as
                 // a missing preset.
@@ -101,7 +99,7 @@ namespace MelviLix.Devices.RedLineV2
             }
             else
             {
-                // Offline lookup goes by device type, because there is no unit to query.
+                // Demo lookup goes by device type, because there is no unit to query.
                 Brd28KConfigurablePresetInfo p = PresetProvider.GetDefaultPreset<Brd28KConfigurablePresetInfo>(Type);
                 if (p != null)
                 {
@@ -112,7 +110,7 @@ namespace MelviLix.Devices.RedLineV2
 
                     p.Uis.ForEach(action);
 
-                    // With the link Offline, ImportConfiguration takes its offline branch, which
+                    // With the link in Demo, ImportConfiguration takes its demo branch, which
                     // replays the preset values as device events and raises OnInitializeCompleted
                     // once.
                     ImportConfiguration(p);
@@ -154,9 +152,9 @@ namespace MelviLix.Devices.RedLineV2
         public override async void ImportConfiguration(IPresetInfo presetInfo)
         {
             Brd28KConfigurablePresetInfo p1 = presetInfo as Brd28KConfigurablePresetInfo;
-            // Connected and Offline are excluded here; Connected falls through both branches and
+            // Offline and Demo are excluded here; Offline falls through both branches and
             // nothing happens.
-            if (Status.State != DeviceLinkState.Connected && Status.State != DeviceLinkState.Offline)
+            if (Status.State != DeviceLinkState.Offline && Status.State != DeviceLinkState.Demo)
             {
                 byte[] data = DevicePresetMarshaller.FromPresetInfoToBinary(p1);
 
@@ -165,7 +163,7 @@ namespace MelviLix.Devices.RedLineV2
                 await ImportAndLoadPreset(38, data);
                 Initialize();
             }
-            else if (Status.State == DeviceLinkState.Offline)
+            else if (Status.State == DeviceLinkState.Demo)
             {
                 List<int> dspAAddresses = new List<int>();
                 List<int> dspBAddresses = new List<int>();
@@ -254,7 +252,7 @@ namespace MelviLix.Devices.RedLineV2
             }
 
 
-            // Needs two factory configurations, which the offline initialize and the two output
+            // Needs two factory configurations, which the demo initialize and the two output
             // reads provide.
             presetInfo.Configurations[0] = FactoryConfigurations[0];
             presetInfo.Configurations[1] = FactoryConfigurations[1];

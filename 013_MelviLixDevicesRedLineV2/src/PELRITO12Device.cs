@@ -3,11 +3,7 @@
 using System.ComponentModel.Composition;
 using System.IO.Ports;
 using MelviLix.Devices.BRD28K;
-using MelviLix.Devices.BRD28K.ACQMapping;
 using MelviLix.Devices.BRD28K.Presets;
-using MelviLix.Devices.BRD28K.Serialization;
-using Core.ErrorLogHandler;
-using Core.Framework.InstrumentResources;
 using Core.Framework.Services.Device;
 using Core.Framework.Utility;
 
@@ -38,7 +34,7 @@ namespace MelviLix.Devices.RedLineV2
             Type = DeviceType;
             Family = "Portable";
             Status = new DeviceStatus
-                         {State = DeviceLinkState.Connected, SubState = DeviceState.StartPolling, IsBusy = false};
+                         {State = DeviceLinkState.Demo, SubState = DeviceState.Ready, IsBusy = false};
             // Type must be set before this line, since the default preset is chosen by Type.
             FirmVersion = PresetProvider.GetDefaultPreset<Brd28KPresetInfo>(Type).FwVersion;
             ConnectionType = "Demo";
@@ -72,8 +68,8 @@ namespace MelviLix.Devices.RedLineV2
             Family = "Portable";
             Status = new DeviceStatus
             {
-                State = DeviceLinkState.Connected,
-                SubState = DeviceState.StartPolling,
+                State = DeviceLinkState.Demo,
+                SubState = DeviceState.Ready,
                 IsBusy = false
             };
             // Relies on Type having been set two steps above.

@@ -26,14 +26,14 @@ namespace MelviLix.Devices.RedLineV2
             this.Family = ModelFamily;
             this.Status = new DeviceStatus
             {
-                State = DeviceLinkState.Online,
-                SubState = DeviceState.RootMenu,
+                State = DeviceLinkState.Demo,
+                SubState = DeviceState.Ready,
                 IsBusy = false
             };
 
             // Must follow the Type assignment, since the default preset is looked up by this.Type.
             this.FirmVersion = PresetProvider.GetDefaultPreset<Brd28KConfigurablePresetInfo>(this.Type).FwVersion;
-            this.Status.State = DeviceLinkState.Online;
+            this.Status.State = DeviceLinkState.Demo;
             this.ConnectionType = "Demo";
             // Fixed "K056" prefix plus seven random characters, so each instance differs.
             this.SerialNumber = "K056" + Utilits.RandomString(7);

@@ -6,11 +6,9 @@ namespace MelviLix.Devices.RedLineV2
     using System.ComponentModel.Composition;
 
     using Audio.Components;
-    using Audio.Components.Persistence;
     using BRD28K;
     using BRD28K.Presets;
     using global::Core.Framework.Utility;
-    using Protocols.Karbus;
     using ViewModels;
 
     /// <summary>
@@ -32,18 +30,18 @@ namespace MelviLix.Devices.RedLineV2
             Type = DeviceType;
             Family = ModelFamily;
 
-            // Starts Offline, so Initialize builds the demo device from the preset.
+            // Starts in Demo, so Initialize builds the demo device from the preset.
             Status = new DeviceStatus
             {
-                State = DeviceLinkState.Offline,
-                SubState = DeviceState.DeviceLinkConnected,
+                State = DeviceLinkState.Demo,
+                SubState = DeviceState.Ready,
                 IsBusy = false
             };
 
 
             // Throws if no default preset exists for this type.
             FirmVersion = PresetProvider.GetDefaultPreset<Brd28KConfigurablePresetInfo>(Type).FwVersion;
-            Status.State = DeviceLinkState.Offline;
+            Status.State = DeviceLinkState.Demo;
             ConnectionType = "Demo";
             // "K056" plus seven random characters gives an 11-character demo serial number.
             SerialNumber = "K056" + Utilits.RandomString(7);

@@ -1,8 +1,5 @@
-using BRD28k.Models.Synchronization;
 using Caliburn.Micro;
 using Core.Framework;
-using Core.Framework.Attributes;
-using Core.Framework.Base;
 using Core.Framework.Services;
 using Core.Framework.Services.Device;
 using Core.Framework.Services.Preset;
@@ -39,13 +36,13 @@ namespace MelviLix.Devices.RedLineV2
             Name = Model = "PELRITO18";
             Type = DeviceType;
             Family = "Portable";
-            Status = new DeviceStatus { State = DeviceLinkState.Demo, SubState = DeviceState.Idle, IsBusy = false };
+            Status = new DeviceStatus { State = DeviceLinkState.Demo, SubState = DeviceState.Ready, IsBusy = false };
 
             // Needs a default preset for type 6 when the object is created; if it is null, the
             // next line throws NullReferenceException.
             var lastPresetInfo = PresetProvider.GetDefaultPreset<Brds28KPresetInfo>(Type);
             FirmVersion = lastPresetInfo.FwVersion;
-            ConnectionType = Kbd48Providers.Demo;
+            ConnectionType = "Demo";
             // Makes an 11-character demo serial number: "K031" followed by 7 random characters.
             SerialNumber = "K031" + Utilits.RandomString(7);
         }

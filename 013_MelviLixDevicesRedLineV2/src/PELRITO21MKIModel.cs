@@ -25,14 +25,14 @@ namespace MelviLix.Devices.RedLineV2
             this.Family = ModelFamily;
             this.Status = new DeviceStatus
             {
-                State = DeviceLinkState.Online,
-                SubState = DeviceState.RootMenu,
+                State = DeviceLinkState.Demo,
+                SubState = DeviceState.Ready,
                 IsBusy = false
             };
 
             // Relies on Type being set first; the preset lookup is keyed by it (16 here).
             this.FirmVersion = PresetProvider.GetDefaultPreset<Brd28KConfigurablePresetInfo>(this.Type).FwVersion;
-            this.Status.State = DeviceLinkState.Online;
+            this.Status.State = DeviceLinkState.Demo;
             this.ConnectionType = "Demo";
             // Serial is "K056" followed by seven random characters, eleven characters in all.
             this.SerialNumber = "K056" + Utilits.RandomString(7);

@@ -3,11 +3,7 @@
 using System.ComponentModel.Composition;
 using System.IO.Ports;
 using MelviLix.Devices.BRD28K;
-using MelviLix.Devices.BRD28K.ACQMapping;
 using MelviLix.Devices.BRD28K.Presets;
-using MelviLix.Devices.BRD28K.Serialization;
-using Core.ErrorLogHandler;
-using Core.Framework.InstrumentResources;
 using Core.Framework.Services.Device;
 using Core.Framework.Utility;
 
@@ -40,7 +36,7 @@ namespace MelviLix.Devices.RedLineV2
             Type = DeviceType;
             Family = "Portable";
             Status = new DeviceStatus
-                         {State = DeviceLinkState.Connected, SubState = DeviceState.StartPolling, IsBusy = false};
+                         {State = DeviceLinkState.Demo, SubState = DeviceState.Ready, IsBusy = false};
             // Needs Type already set, since the preset lookup is keyed by it.
             FirmVersion =
                 PresetProvider.GetDefaultPreset<Brd28KPresetInfo>(Type).FwVersion;

@@ -1,6 +1,4 @@
-using BRD28k.Models.Synchronization;
 using Core.Framework;
-using Core.Framework.Attributes;
 using Core.Framework.Services;
 using Core.Framework.Services.Device;
 using Core.Framework.Services.Preset;
@@ -76,11 +74,11 @@ namespace MelviLix.Devices.RedLineV2
                     {
                         // Every id in the default preset must exist in DspA.Parameters, otherwise
                         // the indexer throws and the export fails.
-                        param.SubType = ((DSP<ParamInfo, DspParam>)DspA).Parameters[param.Id].SubType;
-                        param.Type = ((DSP<ParamInfo, DspParam>)DspA).Parameters[param.Id].Type;
+                        param.SubType = DspA.Parameters[param.Id].SubType;
+                        param.Type = DspA.Parameters[param.Id].Type;
                         // The cast assumes every DSP parameter is a float view model; any other
                         // kind makes this throw InvalidCastException.
-                        param.Value = ((ParameterViewModel<float>)((DSP<ParamInfo, DspParam>)DspA).Parameters[param.Id]).Value;
+                        param.Value = ((ParameterViewModel<float>)DspA.Parameters[param.Id]).Value;
                     }
                 }
             }
@@ -90,9 +88,9 @@ namespace MelviLix.Devices.RedLineV2
                 {
                     foreach (var param in channel.Value)
                     {
-                        param.SubType = ((DSP<ParamInfo, DspParam>)DspB).Parameters[param.Id].SubType;
-                        param.Type = ((DSP<ParamInfo, DspParam>)DspB).Parameters[param.Id].Type;
-                        param.Value = ((ParameterViewModel<float>)((DSP<ParamInfo, DspParam>)DspB).Parameters[param.Id]).Value;
+                        param.SubType = DspB.Parameters[param.Id].SubType;
+                        param.Type = DspB.Parameters[param.Id].Type;
+                        param.Value = ((ParameterViewModel<float>)DspB.Parameters[param.Id]).Value;
                     }
                 }
             }
@@ -216,11 +214,11 @@ namespace MelviLix.Devices.RedLineV2
         {
             var preset = presetInfo;
 
-            // Every link state except Demo and Connected writes the preset to the unit as one
+            // Every link state except Demo and Offline writes the preset to the unit as one
             // binary image and then starts initialization again.
-            if (Status.State != DeviceLinkState.Demo && Status.State != DeviceLinkState.Connected)
+            if (Status.State != DeviceLinkState.Demo && Status.State != DeviceLinkState.Offline)
             {
-                Status.SubState = DeviceState.Loading;
+                Status.SubState = DeviceState.Busy;
                 this.ChangeStatus(Status);
 
 
@@ -267,7 +265,7 @@ namespace MelviLix.Devices.RedLineV2
 
 
                 byte[] binary1K1 = DevicePresetMarshaller.FromPresetInfoToBinary(presetInfo);
-                ChangeStatus(DeviceState.Loading);
+                ChangeStatus(DeviceState.Busy);
 
                 // Writes the image to preset slot 38, then Initialize reads the device state
                 // again.

@@ -2,7 +2,6 @@
 
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
-using Core.Framework.Factories;
 using Core.Framework.Plugins;
 
 #endregion
@@ -23,10 +22,10 @@ namespace MelviLix.Devices.RedLineV2
         {
             //The DeviceFactory needs to know where to find
             //the class for different Product IDs.
-            m_ExportedModels.Add(PELRITO21Model.ProductId, typeof(PELRITO21Model));
-            m_ExportedModels.Add(KF12MTModel.ProductId, typeof(KF12MTModel));
-            m_ExportedModels.Add(PELRITO18Model.ProductId, typeof(PELRITO18Model));
-            m_ExportedModels.Add(PELRITO12Model.ProductId, typeof(PELRITO12Model));
+            m_ExportedModels.Add(PELRITO21Model.DeviceType, typeof(PELRITO21Model));
+            m_ExportedModels.Add(KF12MTModel.DeviceType, typeof(KF12MTModel));
+            m_ExportedModels.Add(PELRITO18Model.DeviceType, typeof(PELRITO18Model));
+            m_ExportedModels.Add(PELRITO12Model.DeviceType, typeof(PELRITO12Model));
 
             //The ViewModelLocator needs to know where to find
             //the class for different Product IDs and versions.
@@ -43,23 +42,24 @@ namespace MelviLix.Devices.RedLineV2
 
             // All four original models share this one dictionary instance, so a change to it
             // applies to all of them.
-            m_ExportedViewModels.Add(PELRITO21Model.ProductId, exportedViewModels);
-            m_ExportedViewModels.Add(KF12MTModel.ProductId, exportedViewModels);
-            m_ExportedViewModels.Add(PELRITO18Model.ProductId, exportedViewModels);
-            m_ExportedViewModels.Add(PELRITO12Model.ProductId, exportedViewModels);
+            m_ExportedViewModels.Add(PELRITO21Model.DeviceType, exportedViewModels);
+            m_ExportedViewModels.Add(KF12MTModel.DeviceType, exportedViewModels);
+            m_ExportedViewModels.Add(PELRITO18Model.DeviceType, exportedViewModels);
+            m_ExportedViewModels.Add(PELRITO12Model.DeviceType, exportedViewModels);
 
             // The original models share one group view model type, so they are grouped together.
-            m_ExportedGroups.Add(PELRITO21Model.ProductId, typeof(ViewModels.PELRITOGroupViewModel));
-            m_ExportedGroups.Add(KF12MTModel.ProductId, typeof(ViewModels.PELRITOGroupViewModel));
-            m_ExportedGroups.Add(PELRITO18Model.ProductId, typeof(ViewModels.PELRITOGroupViewModel));
-            m_ExportedGroups.Add(PELRITO12Model.ProductId, typeof(ViewModels.PELRITOGroupViewModel));
+            m_ExportedGroups.Add(PELRITO21Model.DeviceType, typeof(ViewModels.PELRITOGroupViewModel));
+            m_ExportedGroups.Add(KF12MTModel.DeviceType, typeof(ViewModels.PELRITOGroupViewModel));
+            m_ExportedGroups.Add(PELRITO18Model.DeviceType, typeof(ViewModels.PELRITOGroupViewModel));
+            m_ExportedGroups.Add(PELRITO12Model.DeviceType, typeof(ViewModels.PELRITOGroupViewModel));
 
             //The DeviceFactory needs to know where to find
             //the class for different Product IDs.
-            m_ExportedModels.Add(PELRITO21MKIModel.ProductId, typeof(PELRITO21MKIModel));
-            m_ExportedModels.Add(PELRITO12MKIModel.ProductId, typeof(PELRITO12MKIModel));
-            m_ExportedModels.Add(PELRITO18MKIModel.ProductId, typeof(PELRITO18MKIModel));
-            m_ExportedModels.Add(PELRITO218MKIModel.ProductId, typeof(PELRITO218MKIModel));
+            m_ExportedModels.Add(PELRITO21MKIModel.DeviceType, typeof(PELRITO21MKIModel));
+            m_ExportedModels.Add(PELRITO12MKIModel.DeviceType, typeof(PELRITO12MKIModel));
+            m_ExportedModels.Add(PELRITO18MKIModel.DeviceType, typeof(PELRITO18MKIModel));
+            m_ExportedModels.Add(PELRITO218MKIModel.DeviceType, typeof(PELRITO218MKIModel));
+            m_ExportedModels.Add(KF12MTMKIModel.DeviceType, typeof(KF12MTMKIModel));
 
             //The ViewModelLocator needs to know where to find
             //the class for different Product IDs and versions.
@@ -73,15 +73,17 @@ namespace MelviLix.Devices.RedLineV2
                      new System.Version(1, 13), true),
                  typeof(ViewModels.KMTMKIViewModel));
 
-            m_ExportedViewModels.Add(PELRITO21MKIModel.ProductId, exportedViewModels);
-            m_ExportedViewModels.Add(PELRITO12MKIModel.ProductId, exportedViewModels);
-            m_ExportedViewModels.Add(PELRITO18MKIModel.ProductId, exportedViewModels);
-            m_ExportedViewModels.Add(PELRITO218MKIModel.ProductId, exportedViewModels);
+            m_ExportedViewModels.Add(PELRITO21MKIModel.DeviceType, exportedViewModels);
+            m_ExportedViewModels.Add(PELRITO12MKIModel.DeviceType, exportedViewModels);
+            m_ExportedViewModels.Add(PELRITO18MKIModel.DeviceType, exportedViewModels);
+            m_ExportedViewModels.Add(PELRITO218MKIModel.DeviceType, exportedViewModels);
+            m_ExportedViewModels.Add(KF12MTMKIModel.DeviceType, exportedViewModels);
 
-            m_ExportedGroups.Add(PELRITO21MKIModel.ProductId, typeof(ViewModels.KMTMKIGroupViewModel));
-            m_ExportedGroups.Add(PELRITO12MKIModel.ProductId, typeof(ViewModels.KMTMKIGroupViewModel));
-            m_ExportedGroups.Add(PELRITO18MKIModel.ProductId, typeof(ViewModels.KMTMKIGroupViewModel));
-            m_ExportedGroups.Add(PELRITO218MKIModel.ProductId, typeof(ViewModels.KMTMKIGroupViewModel));
+            m_ExportedGroups.Add(PELRITO21MKIModel.DeviceType, typeof(ViewModels.KMTMKIGroupViewModel));
+            m_ExportedGroups.Add(PELRITO12MKIModel.DeviceType, typeof(ViewModels.KMTMKIGroupViewModel));
+            m_ExportedGroups.Add(PELRITO18MKIModel.DeviceType, typeof(ViewModels.KMTMKIGroupViewModel));
+            m_ExportedGroups.Add(PELRITO218MKIModel.DeviceType, typeof(ViewModels.KMTMKIGroupViewModel));
+            m_ExportedGroups.Add(KF12MTMKIModel.DeviceType, typeof(ViewModels.KMTMKIGroupViewModel));
         }
     }
 }

@@ -1,14 +1,11 @@
 using MelviLix.SpeakerDeck.ViewModels;
-using MelviLix.SpeakerDeckPreset.DataModels;
 using System;
-using MelviLix.SpeakerDeckPreset;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows;
 using Caliburn.Micro;
-using MelviLix.SpeakerDeck.Events;
 using Core.Framework.Services.Events;
 using Core.Framework;
 using Core.Framework.Utility;
@@ -173,7 +170,7 @@ namespace MelviLix.SpeakerDeck
                         Preset=file,
                         SerialNumber=sn,
                         Type=type,
-                        Status=new DeviceStatus() { State =(DeviceLinkState)status,SubState=DeviceState.DeviceReady,IsBusy=false},
+                        Status=new DeviceStatus() { State =(DeviceLinkState)status,SubState=DeviceState.Ready,IsBusy=false},
                         ID=id
                     }
                 });
@@ -227,7 +224,7 @@ namespace MelviLix.SpeakerDeck
 
                     group.Devices.Add(new DeviceMetaData() {
                         ID = id,
-                        Status = new DeviceStatus() { State = (DeviceLinkState)status, SubState = DeviceState.DeviceReady, IsBusy = false },
+                        Status = new DeviceStatus() { State = (DeviceLinkState)status, SubState = DeviceState.Ready, IsBusy = false },
                         Type = type,
                         SerialNumber = sn,
                         ChannelsSchema=tchannels

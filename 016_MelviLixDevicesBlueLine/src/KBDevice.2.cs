@@ -1,11 +1,9 @@
 using System.ComponentModel.Composition;
 using Core.Framework.Services.Device;
 using Core.Framework.Services.Preset;
-using Core.Framework.Services.BankFileSystem;
 using Core.Framework.Services.UI;
 using Core.Framework.Services;
 using Core.Framework;
-using Core.Framework.Utilities;
 
 namespace MelviLix.Devices.BlueLine
 {

@@ -233,10 +233,10 @@ namespace MelviLix.Devices.BlueLine
 
                                                 {
 
-                                                    // The Dequeue always takes the head of the queue,
-                                                    // not the element at ind that was matched. Each
-                                                    // match drops one request from the front.
-                                                    setParameterBuffer.Dequeue();
+                                                    // The matched request at ind is superseded by a
+                                                    // later one for the same parameter: drop it.
+                                                    var kept = setParameterBuffer.Where(x => x != buffervectoraccess[ind]).ToList();
+                                                    setParameterBuffer.Clear(); kept.ForEach(setParameterBuffer.Enqueue);
                                                     m_Log.Info("[KBDevice]Buffer Optimizer WORK");
                                                 }
 
@@ -447,7 +447,7 @@ namespace MelviLix.Devices.BlueLine
                 });
             else
             {
-                if (Status.State == DeviceLinkState.NoOnline) //this branch for dummy devices
+                if (Status.State == DeviceLinkState.Demo) //this branch for dummy devices
                 {
                     CheckStatusAndSendData(message, () =>
                     {
@@ -526,10 +526,10 @@ namespace MelviLix.Devices.BlueLine
 
             message.Parameter = new object[] { this,ID };
 
-            // The SubState is set to NoSync before sending. It goes back to Sync only in
+            // The SubState is set to Synchronize before sending. It goes back to Ready only in
             // StoreParameterCommandResult, so a failed or missing reply leaves the device marked
             // unsynced.
-            Status.SubState = DeviceState.NoSync;
+            Status.SubState = DeviceState.Synchronize;
             ChangeStatus(Status);
 
             // The private data block is written before the store command is queued, so it goes to
@@ -592,8 +592,8 @@ namespace MelviLix.Devices.BlueLine
 
             // Private data is written before the firmware request is sent. GetConfigFileName
             // throws in this base class unless a subclass overrides it, and in that case the
-            // NoSync status and the private write have already happened.
-            Status.SubState = DeviceState.NoSync;
+            // Synchronize status and the private write have already happened.
+            Status.SubState = DeviceState.Synchronize;
             ChangeStatus(Status);
 
             WritePrivateData(true);
@@ -654,7 +654,7 @@ namespace MelviLix.Devices.BlueLine
 
         /// <summary>
         /// Passes null to the base. Every completed initialization sets the status to not busy and
-        /// Sync while keeping the current link state.
+        /// Ready while keeping the current link state.
         /// </summary>
         protected override void OnInitializeCompleted(InitializationArgs<IInitializationParameters> arg)
         {
@@ -664,7 +664,7 @@ namespace MelviLix.Devices.BlueLine
             {
                 IsBusy = false,
                 State = Status.State,
-                SubState = DeviceState.Sync
+                SubState = DeviceState.Ready
             };
 
             ChangeStatus(status);
@@ -842,7 +842,7 @@ namespace MelviLix.Devices.BlueLine
 
             var res = Convert.ToInt32(((object[])message.Parameter)[1]);
 
-            this.Status.SubState = DeviceState.Sync;
+            this.Status.SubState = DeviceState.Ready;
             this.ChangeStatus(Status);
             OnStoreCompleted(new StoreCompletedEventArgs(res));
         }
@@ -922,7 +922,7 @@ namespace MelviLix.Devices.BlueLine
             // completed event fires before this.
             if (res != COMMAND_RESULT_ERROR)
             {
-                this.Status.SubState = DeviceState.Sync;
+                this.Status.SubState = DeviceState.Ready;
                 this.ChangeStatus(Status);
                 this.Initialize();
             }
@@ -1096,6 +1096,12 @@ namespace MelviLix.Devices.BlueLine
                         case GET_FIRMWARE_VERSION_COMMAND:
                             GetGuidCommandResult(message);
                             break;
+                        case WRITE_PRIVATE_DATA_COMMAND:
+                            WritePrivateDataCommandResult(message);
+                            break;
+                        case SET_PARAMETER_INFO_COMMAND:
+                            SetParameterInfoCommandResult(message);
+                            break;
 
                         default:
                             break;
@@ -1126,11 +1132,11 @@ namespace MelviLix.Devices.BlueLine
         /// </summary>
         /// <param name="message">messaggio da inviare se il device è connesso</param>
         /// <param name="demoAction">azione da eseguire se il device non è connesso</param>
-        private void CheckStatusAndSendData(ConnectionRequest message, Action demoAction)
+        private void CheckStatusAndSendData(ConnectionRequest message, System.Action demoAction)
         {
-            // Only NoOnline is simulated. In any other state the request goes to SendNotify, which
+            // Only Demo is simulated. In any other state the request goes to SendNotify, which
             // drops it when the device is Offline.
-            if (Status.State == DeviceLinkState.NoOnline)
+            if (Status.State == DeviceLinkState.Demo)
                 demoAction();
             else
                 SendNotify(message);
@@ -1141,9 +1147,9 @@ namespace MelviLix.Devices.BlueLine
         /// </summary>
         /// <param name="onlineAction">azione da eseguire se il device è connesso</param>
         /// <param name="demoAction">azione da eseguire se il device non è connesso</param>
-        private void CheckStatusAndSendData(Action onlineAction, Action demoAction)
+        private void CheckStatusAndSendData(System.Action onlineAction, System.Action demoAction)
         {
-            if(Status.State == DeviceLinkState.NoOnline)
+            if(Status.State == DeviceLinkState.Demo)
                 demoAction();
             else
                 onlineAction();
@@ -1161,10 +1167,10 @@ namespace MelviLix.Devices.BlueLine
 
                 lock (InitializeMessageIDCache)
                 {
-                    if (Status.State != DeviceLinkState.NoOnline)
+                    if (Status.State != DeviceLinkState.Demo)
                     {
                         InitializeMessageIDCache.Add(Guid.NewGuid(), commandToWait);
-                        Status.SubState = DeviceState.NoSync;
+                        Status.SubState = DeviceState.Synchronize;
                     }
 
 
@@ -1210,7 +1216,7 @@ namespace MelviLix.Devices.BlueLine
         /// </summary>
         public override void Initialize()
         {
-            if (Status.State != DeviceLinkState.NoOnline)
+            if (Status.State != DeviceLinkState.Demo)
             {
                 var preset = KBPreset.GetDefaultPreset(this);
 
@@ -1306,9 +1312,9 @@ namespace MelviLix.Devices.BlueLine
             
 
 
-            // Requests are published only when the link is neither Offline nor NoOnline. Otherwise
+            // Requests are published only when the link is neither Offline nor Demo. Otherwise
             // they are silently discarded after the ID is assigned.
-            if (Status.State != DeviceLinkState.Offline && Status.State != DeviceLinkState.NoOnline)
+            if (Status.State != DeviceLinkState.Offline && Status.State != DeviceLinkState.Demo)
                 eventsAggregator.Publish(message);
         }
         #endregion
@@ -1431,7 +1437,7 @@ namespace MelviLix.Devices.BlueLine
             protected ConnectionRequest m_currentRequest;
             protected KBDevice m_device;
 
-            public GenericKBDeviceStateMachine(Action<ConnectionRequest> actionToExecute, Action actionToComplete,
+            public GenericKBDeviceStateMachine(Action<ConnectionRequest> actionToExecute, System.Action actionToComplete,
                 KBDevice dev) :
                 base(actionToExecute, actionToComplete)
             {
@@ -1484,7 +1490,7 @@ namespace MelviLix.Devices.BlueLine
             private Int32 m_dspaParameterMax;
             private Int32 m_dspaParameterCount;
 
-            public InizializeStateMachine(Action<ConnectionRequest> actionToExecute, Action actionToComplete,
+            public InizializeStateMachine(Action<ConnectionRequest> actionToExecute, System.Action actionToComplete,
                 IList<Int32> dspaAddresses, KBDevice dev) :
                 base(actionToExecute, actionToComplete, dev)
             {
@@ -1547,11 +1553,10 @@ namespace MelviLix.Devices.BlueLine
 
             public override void Start()
             {
-                // The link is set to Busy during initialization. OnInitializeCompleted restores
-                // the previous state only indirectly, by copying Status.State, so it stays Busy
-                // after completion.
-                m_device.Status.SubState = DeviceState.NoSync;
-                m_device.Status.State = DeviceLinkState.Busy;
+                // The device is marked busy during initialization; OnInitializeCompleted clears
+                // IsBusy and keeps the link state.
+                m_device.Status.SubState = DeviceState.Synchronize;
+                m_device.Status.IsBusy = true;
                 m_device.ChangeStatus(m_device.Status);
 
                 m_state = inizializeStates.GetPrivateData;
@@ -1582,7 +1587,7 @@ namespace MelviLix.Devices.BlueLine
                             {
                                 m_state = inizializeStates.RestoreParameter;
                                 Next();
-                                return GenericStateMachineCondition.Running;
+                                return GenericStateMachineCondition.Continuing;
                             }
 
 
@@ -1598,7 +1603,7 @@ namespace MelviLix.Devices.BlueLine
                             {
                                 m_state = inizializeStates.GetParameterInfo;
                                 Next();
-                                return GenericStateMachineCondition.Running;
+                                return GenericStateMachineCondition.Continuing;
                             }
 
 
@@ -1614,7 +1619,7 @@ namespace MelviLix.Devices.BlueLine
                             {
                                 m_state = inizializeStates.GetParameterValue;
                                 Next();
-                                return GenericStateMachineCondition.Running;
+                                return GenericStateMachineCondition.Continuing;
                             }
 
 
@@ -1650,7 +1655,7 @@ namespace MelviLix.Devices.BlueLine
                                 }
 
                                 Next();
-                                return GenericStateMachineCondition.Running;
+                                return GenericStateMachineCondition.Continuing;
                             }
 
 
@@ -1661,7 +1666,7 @@ namespace MelviLix.Devices.BlueLine
                 }
 
                 OnAborting();
-                return GenericStateMachineCondition.Aborted;
+                return GenericStateMachineCondition.Abort;
             }
 
             /// <summary>
@@ -1699,8 +1704,8 @@ namespace MelviLix.Devices.BlueLine
 
             private Byte[] m_privateData;
 
-            public ImportConfigurationStateMachine(Action<ConnectionRequest> actionToExecute, Action actionToComplete,
-                IList<Parameter> dspaParam, Byte[] privateData, KBDevice dev) :
+            public ImportConfigurationStateMachine(Action<ConnectionRequest> actionToExecute, System.Action actionToComplete,
+                IList<Core.Framework.Services.Parameter> dspaParam, Byte[] privateData, KBDevice dev) :
                 base(actionToExecute, actionToComplete, dev)
             {
                 // A snapshot of the current configuration is taken at construction so an abort can
@@ -1757,7 +1762,7 @@ namespace MelviLix.Devices.BlueLine
 
             public override void Start()
             {
-                m_device.Status.SubState = DeviceState.NoSync;
+                m_device.Status.SubState = DeviceState.Synchronize;
                 m_device.ChangeStatus(m_device.Status);
 
                 m_state = ImportStates.SetParameterInfo;
@@ -1790,7 +1795,7 @@ namespace MelviLix.Devices.BlueLine
                                     m_state = ImportStates.SetParameterValue;
                                 }
                                 Next();
-                                return GenericStateMachineCondition.Running;
+                                return GenericStateMachineCondition.Continuing;
                             }
 
 
@@ -1813,7 +1818,7 @@ namespace MelviLix.Devices.BlueLine
                                     m_state = ImportStates.SetPrivateData;
                                 }
                                 Next();
-                                return GenericStateMachineCondition.Running;
+                                return GenericStateMachineCondition.Continuing;
                             }
 
 
@@ -1845,7 +1850,7 @@ namespace MelviLix.Devices.BlueLine
                 }
 
                 OnAborting();
-                return GenericStateMachineCondition.Aborted;
+                return GenericStateMachineCondition.Abort;
             }
 
             protected override void OnAborting()

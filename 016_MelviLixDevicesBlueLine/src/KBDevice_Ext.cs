@@ -126,12 +126,12 @@ namespace MelviLix.Devices.BlueLine
         public void ImportConfiguration(KBPresetInfo pinfo)
         {
             
-            if (Status.State != DeviceLinkState.Offline && Status.State != DeviceLinkState.NoOnline)
+            if (Status.State != DeviceLinkState.Offline && Status.State != DeviceLinkState.Demo)
             {
-                Status.SubState = DeviceState.NoSync;
+                Status.SubState = DeviceState.Synchronize;
                 ChangeStatus(Status);
 
-                var paramts = new List<Parameter>();
+                var paramts = new List<Core.Framework.Services.Parameter>();
                 var addresses = new List<Int32>();
 
                 foreach (var param in pinfo.DspA)
@@ -145,15 +145,15 @@ namespace MelviLix.Devices.BlueLine
 
                  // Parameters are written in ascending address order regardless of their order in
                  // the preset.
-                 var paramsSorted = paramts.OrderBy<Parameter, Int32>(x => x.Id).ToList();
+                 var paramsSorted = paramts.OrderBy<Core.Framework.Services.Parameter, Int32>(x => x.Id).ToList();
                  addresses.Sort();
 
  
 
                 Action<ConnectionRequest> actToExec = SendNotify;
-                Action actToComp = () =>
+                System.Action actToComp = () =>
                 {
-                    Status.SubState = DeviceState.Sync;
+                    Status.SubState = DeviceState.Ready;
                     ChangeStatus(Status);
                     OnImportConfigurationCompleted(new ImportConfigurationCompletedEventArgs(KBDevice.COMMAND_RESULT_OK));
                 };
@@ -171,7 +171,7 @@ namespace MelviLix.Devices.BlueLine
 
 
                 // In Offline state the import does nothing and no completion event is raised.
-                if (Status.State == DeviceLinkState.NoOnline)
+                if (Status.State == DeviceLinkState.Demo)
                 {
                     foreach (var param in pinfo.DspA)
                     {

@@ -13,6 +13,9 @@ using System.Reflection;
 
 namespace MelviLix.Devices.BlueLine
 {
+    [Export(typeof(Kb1Device))]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    [Export(typeof(IDevice))]
     public class Kb1Device : KBDevice
     {
         /// <summary>
@@ -101,7 +104,7 @@ namespace MelviLix.Devices.BlueLine
         {
             Type =  DeviceType;
             Name = Model = "KB1";
-            Status = new DeviceStatus { SubState = DeviceState.Default, State = DeviceLinkState.Demo, IsBusy = false };
+            Status = new DeviceStatus { SubState = DeviceState.None, State = DeviceLinkState.Demo, IsBusy = false };
             ConnectionType = "Demo";
             Family = "Blueline";
             IsParameterRestored = false;

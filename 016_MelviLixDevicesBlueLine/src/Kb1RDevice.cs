@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.Composition;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -7,7 +8,11 @@ using Core.Framework.Services.Device;
 using Core.Framework.Utility;
 
 namespace MelviLix.Devices.BlueLine
-{    public class Kb1RDevice: KBDevice
+{
+    [Export(typeof(Kb1RDevice))]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    [Export(typeof(IDevice))]
+    public class Kb1RDevice: KBDevice
     {
         /// <summary>
         /// Numeric model id assigned to Type; the same id appears as "model05" in the parameter
@@ -20,7 +25,7 @@ namespace MelviLix.Devices.BlueLine
         {
             Type = DeviceType;
             Name = Model = "KB1R";
-            Status = new DeviceStatus { SubState = DeviceState.Default, State = DeviceLinkState.Demo, IsBusy = false };
+            Status = new DeviceStatus { SubState = DeviceState.None, State = DeviceLinkState.Demo, IsBusy = false };
             ConnectionType = "Demo";
             Family = "Blueline";
             IsParameterRestored = false;

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -11,6 +12,9 @@ using System.Reflection;
 
 namespace MelviLix.Devices.BlueLine
 {
+    [Export(typeof(Krm33Device))]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    [Export(typeof(IDevice))]
     public class Krm33Device : KBDevice
     {
         /// <summary>
@@ -51,7 +55,7 @@ namespace MelviLix.Devices.BlueLine
         {
             Type = DeviceType;
             Name = Model = "KRM33";
-            Status = new DeviceStatus { SubState = DeviceState.Default, State = DeviceLinkState.Demo, IsBusy = false };
+            Status = new DeviceStatus { SubState = DeviceState.None, State = DeviceLinkState.Demo, IsBusy = false };
             ConnectionType = "Demo";
             Family = "Portable";
             IsParameterRestored = false;

@@ -50,7 +50,7 @@ namespace MelviLix.Devices.BlueLine
             // Starts this device with its own empty UI entity list.
             UIEntities = new List<UIEntityInfo>();
             Name = Model = "PICCOLO";
-            Status = new DeviceStatus { SubState = DeviceState.Default, State = DeviceLinkState.Demo, IsBusy = false };
+            Status = new DeviceStatus { SubState = DeviceState.None, State = DeviceLinkState.Demo, IsBusy = false };
             ConnectionType = "Demo";
             Family = "Homeline";
             IsParameterRestored = false;

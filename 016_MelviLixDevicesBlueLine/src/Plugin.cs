@@ -12,33 +12,37 @@ namespace MelviLix.Devices.BlueLine
         public Plugin() { }
 
         /// <summary>
-        /// Keys 4 in both tables tie the Piccolo model to its view model by the same device type
+        /// The keys in both tables tie each model to its view model by the same device type
         /// number.
         /// </summary>
         public override void Initialize()
         {
             // -------- exported model --------
             m_ExportedModels.Add(4, typeof(Piccolo));
+            m_ExportedModels.Add(Kb1Device.DeviceType, typeof(Kb1Device));
+            m_ExportedModels.Add(Kb1RDevice.DeviceType, typeof(Kb1RDevice));
+            m_ExportedModels.Add(Krm33Device.DeviceType, typeof(Krm33Device));
 
             // -------- exported viewmodel --------
             var range34 = new Dictionary<FirmwareVersionRange, Type>() {
-                { new FirmwareVersionRange(new Version(0,0), new Version(1,6), autoconvert : true), typeof(KbViewModel) }
+                { new FirmwareVersionRange(new Version(0,0), new Version(1,6), canBeUsedAsDefault : true), typeof(KbViewModel) }
             };
-            // range34, range36 and range53 are built but never registered; only range8 is added
-            // below.
             var range36 = new Dictionary<FirmwareVersionRange, Type>() {
-                { new FirmwareVersionRange(new Version(0,0), new Version(1,2), autoconvert : true), typeof(KbViewModel) }
+                { new FirmwareVersionRange(new Version(0,0), new Version(1,2), canBeUsedAsDefault : true), typeof(KbViewModel) }
             };
             var range8 = new Dictionary<FirmwareVersionRange, Type>() {
-                { new FirmwareVersionRange(new Version(0,0), new Version(2,4), autoconvert : true), typeof(KbViewModel) }
+                { new FirmwareVersionRange(new Version(0,0), new Version(2,4), canBeUsedAsDefault : true), typeof(KbViewModel) }
             };
             var range53 = new Dictionary<FirmwareVersionRange, Type>() {
-                { new FirmwareVersionRange(new Version(0,0), new Version(1,0), autoconvert : true), typeof(KbViewModel) }
+                { new FirmwareVersionRange(new Version(0,0), new Version(1,0), canBeUsedAsDefault : true), typeof(KbViewModel) }
             };
 
-            // Firmware 0.0 up to 2.4 of device type 4 maps to KbViewModel, and autoconvert is
-            // switched on for that range.
+            // Each range maps KbViewModel and may be used as default; the upper bounds follow
+            // the models' firmware (Piccolo 2.3, KB1 1.6, KB1R 1.0, KRM33 1.0).
             m_ExportedViewModels.Add(4, range8);
+            m_ExportedViewModels.Add(Kb1Device.DeviceType, range34);
+            m_ExportedViewModels.Add(Kb1RDevice.DeviceType, range36);
+            m_ExportedViewModels.Add(Krm33Device.DeviceType, range53);
         }
     }
 }

@@ -13,10 +13,12 @@ namespace Caliburn.Micro
         {
             if (target == null) throw new ArgumentNullException(nameof(target));
             var args = parameters ?? new object[0];
-            var method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+            var method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
                 .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
             if (method == null)
                 throw new MissingMethodException(target.GetType().FullName, methodName);
+            var types = method.GetParameters().Select(p => p.ParameterType).ToArray();
+            args = args.Select((a, i) => a == null || types[i].IsInstanceOfType(a) || !(a is IConvertible) ? a : Convert.ChangeType(a, types[i])).ToArray();
             var returned = method.Invoke(target, args);
             var context = new ActionExecutionContext { Target = target, Method = method, View = view, Source = source, EventArgs = eventArgs };
             if (returned is IResult result)

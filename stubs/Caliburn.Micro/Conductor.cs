@@ -165,6 +165,7 @@ namespace Caliburn.Micro
                         ScreenExtensions.TryDeactivate(ActiveItem, false);
                         return;
                     }
+                    ChangeActiveItem(default(T), true);
                     foreach (var item in m_items.ToList())
                         ScreenExtensions.TryDeactivate(item, true);
                     m_items.Clear();

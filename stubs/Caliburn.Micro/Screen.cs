@@ -106,6 +106,7 @@ namespace Caliburn.Micro
         private string m_displayName;
         private object m_parent;
         private bool m_isActive;
+        private bool m_closed;
 
         public Screen()
         {
@@ -145,6 +146,7 @@ namespace Caliburn.Micro
                 IsInitialized = true;
                 OnInitialize();
             }
+            m_closed = false;
             IsActive = true;
             OnActivate();
             Activated?.Invoke(this, new ActivationEventArgs { WasInitialized = initializing });
@@ -152,7 +154,9 @@ namespace Caliburn.Micro
 
         void IDeactivate.Deactivate(bool close)
         {
-            if (!IsActive && !(IsInitialized && close)) return;
+            // An inactive screen is still closed once (e.g. a conductor closing an item that is not active).
+            if (!IsActive && !(close && IsInitialized && !m_closed)) return;
+            m_closed = close;
             IsActive = false;
             OnDeactivate(close);
             Deactivated?.Invoke(this, new DeactivationEventArgs { WasClosed = close });
@@ -179,8 +183,9 @@ namespace Caliburn.Micro
                 conductor.DeactivateItem(this, true);
                 return;
             }
+            // DependencyObject lives in WindowsBase; the window types are only touched for such views.
             foreach (var view in AttachedViews)
-                if (ViewCloser.TryClose(view, this)) return;
+                if (view is System.Windows.DependencyObject && ViewCloser.TryClose(view, this)) return;
         }
     }
 

@@ -22,7 +22,7 @@ namespace MelviLix.Devices.BRD28K.Presets
         private const int TYPE_VM_1701 = 57;
 
 
-        public static Byte[] FromPresetInfoToBinary<T>(T Preset, Assembly Assembly = null) where T : Brd28KPresetInfo
+        public static Byte[] FromPresetInfoToBinary<T>(this T Preset, Assembly Assembly = null) where T : Brd28KPresetInfo
         {
             try
             {
@@ -206,6 +206,95 @@ namespace MelviLix.Devices.BRD28K.Presets
             }
         }
 
+
+        /// <summary>
+        /// Reads an image made by FromPresetInfoToBinary back into a preset. The image holds no UI
+        /// entities or channels, so they come from the default preset of the device type and
+        /// firmware (resources of the calling assembly unless one is given); each of its
+        /// parameters takes the value, and where the table lists it the type and subtype, of the
+        /// image. Any error gives null.
+        /// </summary>
+        public static T FromBinaryToPresetInfo<T>(Byte[] binary, int type, Version fw, Assembly Assembly = null) where T : Brd28KPresetInfo
+        {
+            try
+            {
+                T preset = null;
+                if (Assembly == null)
+                    preset = PresetProvider.GetDefaultPreset<T>(type,
+                        new FirmwareVersionRange(new Version(), fw, false), Assembly.GetCallingAssembly());
+                else
+                    preset = PresetProvider.GetDefaultPreset<T>(type,
+                        new FirmwareVersionRange(new Version(), fw, false), Assembly);
+
+                var ptr = 0;
+                var header = new HEADER_CONFIG();
+                var table = new Dictionary<int, byte[]>[DSP_NUM];
+                for (var dspIdx = 0; dspIdx < DSP_NUM; ++dspIdx)
+                {
+                    var headerBytes = new byte[64];
+                    Array.Copy(binary, ptr, headerBytes, 0, 64);
+                    header = Utilits.ByteArrayToStructure<HEADER_CONFIG>(headerBytes);
+                    ptr += 64;
+
+                    table[dspIdx] = new Dictionary<int, byte[]>();
+                    for (var i = 0; i < header.param_num; ++i)
+                    {
+                        table[dspIdx][(binary[ptr] << 8) | binary[ptr + 1]] = new[] { binary[ptr + 4], binary[ptr + 5] };
+                        ptr += 6;
+                    }
+                }
+
+                preset.Name = header.name.TrimEnd('\0');
+                preset.DeviceType = type;
+                preset.FwVersion = fw;
+
+                for (var dspIdx = 0; dspIdx < DSP_NUM; ++dspIdx)
+                {
+                    var parameters = (dspIdx == 0 ? preset.GetDspAParameter() : preset.GetDspBParameter()).ToList();
+                    for (var i = 0; i < PARAM_NUM_PER_DSP; ++i)
+                    {
+                        var value = BitConverter.ToSingle(binary, ptr);
+                        ptr += 4;
+                        foreach (var param in parameters.Where(x => x.Id == i))
+                        {
+                            param.Value = value;
+                            if (table[dspIdx].ContainsKey(i))
+                            {
+                                param.Type = table[dspIdx][i][0];
+                                param.SubType = table[dspIdx][i][1];
+                            }
+                        }
+                    }
+                }
+
+                preset.V1000Info.Mode = (V1000Mode)binary[ptr];
+                preset.V1000Info.Preset = binary[ptr + 1];
+                ptr += 2;
+
+                if (typeof (T) == typeof (Brd28KConfigurablePresetInfo))
+                    for (int i = 0; i < 4; ++i)
+                    {
+                        var confArr = new byte[7];
+                        Array.Copy(binary, ptr, confArr, 0, 7);
+                        ptr += 7;
+                        var conf = Utilits.ByteArrayToStructure<FactoryPresetUserConfigurationMarshaller>(confArr);
+                        var info = (preset as Brd28KConfigurablePresetInfo).Configurations[i];
+                        info.Balancing = conf.Balancing;
+                        info.PairWhitGuid = conf.PairWhitGuid;
+                        info.PairWhitQuantity = conf.PairWhitQuantity;
+                        info.Quantity = conf.Quantity;
+                        info.SpeakerGuid = conf.SpeakerGuid;
+                        info.SpeakerImpedance = conf.SpeakerImpedance;
+                        info.SpeakerPresetId = conf.SpeakerPresetId;
+                    }
+
+                return preset;
+            }
+            catch
+            {
+                return null;
+            }
+        }
 
         private static bool IsFactoryExpandedInfo<T>(
             KeyValuePair<UIEntityInfo, Dictionary<MelviLix.Audio.Components.Channel, List<Parameter>>> x)

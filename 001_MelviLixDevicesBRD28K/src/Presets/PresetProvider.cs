@@ -5,7 +5,6 @@ using System.Xml;
 using System.Xml.XPath;
 using System.IO;
 using Core.Framework.Plugins;
-using Core.Framework.Modules.Logs;
 using Core.Framework.Services;
 using MelviLix.Audio.Components;
 
@@ -15,8 +14,8 @@ namespace MelviLix.Devices.BRD28K.Presets
     {
         public static T Load<T>(String filepath) where T : Brd28KPresetInfo
         {
-            var stream = new FileStream(filepath, FileMode.Open);
-            return Load<T>(stream);
+            using (var stream = new FileStream(filepath, FileMode.Open))
+                return Load<T>(stream);
         }
         private static T Load<T>(Stream stream, bool canLoadAddresses = false) where T : Brd28KPresetInfo
         {
@@ -142,7 +141,7 @@ namespace MelviLix.Devices.BRD28K.Presets
                     foreach (string b in firraws)
                     {
                         var fir= Convert.FromBase64String(b);
-                        poly.FirFilters.Add(new FIRFilter(fir,SamplingFrequency.K48,400));
+                        poly.FirFilters.Add(new FIRFilter(fir,SamplingFrequency.SampleRate48KHz,400));
                     }
                     // tapsValue is only decoded, so malformed base64 there still makes the load
                     // return null.

@@ -1,10 +1,8 @@
 using Caliburn.Micro;
 using System.Collections.Generic;
 using System.Windows;
-using Brd28KPresetsLoaderSaver;
 
 using System.ComponentModel.Composition;
-using CommonNotifyPropertyChangeBase;
 using MelviLix.Devices.BRD28K;
 using MelviLix.Devices.BRD28K.Audio.Components.ViewModels;
 

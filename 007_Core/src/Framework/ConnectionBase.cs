@@ -3,7 +3,6 @@ using Core.Framework.Services;
 using Core.Framework.Services.Connection;
 using Core.Framework.Services.Device;
 using Core.Framework.Services.Events;
-using Core.Framework.Services.Integration;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -46,8 +45,8 @@ namespace Core.Framework
 
 
         /// <summary>
-        /// These untyped and task-based invokers always throw, so callers on this base must use the
-        /// generic callback or blocking forms that subclasses implement.
+        /// These untyped and task-based invokers throw here; the task-based one is virtual so that a
+        /// connection can supply it.
         /// </summary>
         public void RequestInvokerAsync(object request, Action<object> callback)
         {
@@ -60,7 +59,7 @@ namespace Core.Framework
         }
 
 
-        public Task<TResponce> RequestInvokerAsync<TRequest, TResponce>(TRequest request) where TRequest : Core.Framework.Services.Events.ConnectionRequest where TResponce : Core.Framework.Services.Events.ConnectionResponse
+        public virtual Task<TResponce> RequestInvokerAsync<TRequest, TResponce>(TRequest request) where TRequest : Core.Framework.Services.Events.ConnectionRequest where TResponce : Core.Framework.Services.Events.ConnectionResponse
         {
             throw new NotImplementedException();
         }

@@ -6,7 +6,6 @@ using System.Windows;
 using Core.Framework.Services;
 using Core.Framework.Services.Events;
 using Core.Framework.Services.Connection;
-using Core.Framework.Services.Integration;
 namespace Core.Framework
 {
     /// <summary>

@@ -11,28 +11,28 @@ namespace Core.Framework
     public class GenericAsyncCoroutine : IResult
     {
         private BackgroundWorker m_bw;
-        private Action m_method;
-        private Action m_completeMethod;
+        private System.Action m_method;
+        private System.Action m_completeMethod;
         /// <summary>
         /// Defaults to false, so the single-argument constructor runs the action synchronously on
         /// the caller's thread.
         /// </summary>
         private bool m_canWorkAsync = false;
 
-        public GenericAsyncCoroutine(Action ActionMethod)
+        public GenericAsyncCoroutine(System.Action ActionMethod)
         {
             this.m_method = ActionMethod;
             this.m_bw = new BackgroundWorker();
         }
 
-        public GenericAsyncCoroutine(Action ActionMethod, bool CanWorkAsync)
+        public GenericAsyncCoroutine(System.Action ActionMethod, bool CanWorkAsync)
         {
             this.m_method = ActionMethod;
             this.m_canWorkAsync = CanWorkAsync;
             this.m_bw = new BackgroundWorker();
         }
 
-        public GenericAsyncCoroutine(Action ActionMethod, bool CanWorkAsync, Action ActionOnCompleted)
+        public GenericAsyncCoroutine(System.Action ActionMethod, bool CanWorkAsync, System.Action ActionOnCompleted)
         {
             this.m_method = ActionMethod;
             this.m_canWorkAsync = CanWorkAsync;
@@ -99,16 +99,16 @@ namespace Core.Framework
     public class GenericAsyncCoroutine<T> : IResult<T>
     {
         private BackgroundWorker m_bw;
-        private Action m_method;
+        private System.Action m_method;
         private bool m_canWorkAsync = false;
 
-        public GenericAsyncCoroutine(Action ActionMethod)
+        public GenericAsyncCoroutine(System.Action ActionMethod)
         {
             this.m_method = ActionMethod;
             this.m_bw = new BackgroundWorker();
         }
 
-        public GenericAsyncCoroutine(Action ActionMethod, bool CanWorkAsync)
+        public GenericAsyncCoroutine(System.Action ActionMethod, bool CanWorkAsync)
         {
             this.m_method = ActionMethod;
             this.m_canWorkAsync = CanWorkAsync;

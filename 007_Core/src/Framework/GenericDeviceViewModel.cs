@@ -6,7 +6,6 @@ using Caliburn.Micro;
 using Core.Framework.Services.Events;
 using Core.Framework.Services.Device;
 using Xceed.Wpf.Toolkit;
-using Core.Logging;
 using Core.Framework.Services.UI;
 
 namespace Core.Framework

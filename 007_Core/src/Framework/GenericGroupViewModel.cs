@@ -63,8 +63,7 @@ namespace Core.Framework
            {
                if (!Contains(value))
                {
-                   // Success is signalled but the value is not stored in the backing collection
-                   // here, so Count stays the same unless an override or handler adds it.
+                   m_backEndEtities.Add(value);
                    OnCollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, value));
                    NotifyOfPropertyChange(() => Count);
                    return true;

@@ -27,6 +27,18 @@ namespace Core.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://storage.example/psw.xml")]
+        public string PswUrl {
+            get {
+                return ((string)(this["PswUrl"]));
+            }
+            set {
+                this["PswUrl"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("PASSWORD_HASH_PLACEHOLDER")]
         public string AppHashPasw {
             get {

@@ -13,7 +13,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using Core.Framework.Services.Connection;
 using Core.Framework.Services.Events;
-using Core.Framework.Messages;
 using System.Windows;
 using Core.Framework.Results;
 using System.Collections.ObjectModel;
@@ -91,7 +90,7 @@ namespace MelviLix.NetworkBrowser.ViewModels
 
         void connection_DiscoveryCompleted(object sender, DiscoveryCompleteEventArgs e)
         {
-            if (e.Error == DiscoveryError.Success)
+            if (e.Error == DiscoveryError.None)
             {
                 // A known device is matched by firmware version and serial number together, not by
                 // ID.
@@ -141,7 +140,7 @@ namespace MelviLix.NetworkBrowser.ViewModels
                 }
 
             }
-            else if (e.Error == DiscoveryError.IdChanged)
+            else if (e.Error == DiscoveryError.DeviceIdChanged)
             {
                 var vm = Items.FirstOrDefault(x => x.ID == e.Id);
 

@@ -9,7 +9,6 @@ using MelviLix.Devices.BRD28K.Presets;
 using Core.Framework.Services;
 using Core.Framework.Services.Device;
 using Core.Framework.Services.Preset;
-using Core.Framework.Utilities;
 using System.Windows;
 
 #endregion

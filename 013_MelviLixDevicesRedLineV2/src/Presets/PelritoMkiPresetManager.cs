@@ -26,7 +26,7 @@ namespace MelviLix.Devices.RedLineV2.Presets
         public KMTMKIPresetManagerDescriptor()
         {
             // Device type codes this manager's presets apply to.
-            SupportedDevices = new List<int>() {19, 16, 17};
+            SupportedDevices = new List<int>() {19, 16, 17, 20, 18};
         }
 
         #endregion

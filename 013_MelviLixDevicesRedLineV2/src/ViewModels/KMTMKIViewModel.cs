@@ -848,7 +848,7 @@ namespace MelviLix.Devices.RedLineV2.ViewModels
         {
             get
             {
-                return this.m_device.Amp;
+                return ((BRD28KBaseModel)this.m_device).Amp;
             }
         }
 
@@ -935,7 +935,7 @@ namespace MelviLix.Devices.RedLineV2.ViewModels
             // model_ReadAdcCompleted. The timer is only created and wired up here; this class
             // never starts it.
             for(int i = 1; i < 7; i++)
-                this.m_device.ReadAdc(i);
+                ((BRD28KBaseModel)this.m_device).ReadAdc(i);
         }
 
         /// <summary>
@@ -1339,15 +1339,15 @@ namespace MelviLix.Devices.RedLineV2.ViewModels
             // Both configurations share the same m_PresetsInfo list and are given the amplifier's
             // impedance and power as read at this point.
             this.OutputConfiguration1 = new FactoryOutputConfigurationViewModel(this.m_PresetsInfo,
-                                                                                                      this.m_device.Amp.Impedance,
-                                                                                                      (float)this.m_device.Amp.Power)
+                                                                                                      ((BRD28KBaseModel)this.m_device).Amp.Impedance,
+                                                                                                      (float)((BRD28KBaseModel)this.m_device).Amp.Power)
             {
                 Name        = this.OutputChannel1.Name
             };
 
             this.OutputConfiguration2 = new FactoryOutputConfigurationViewModel(this.m_PresetsInfo,
-                                                                                                      this.m_device.Amp.Impedance,
-                                                                                                      (float)this.m_device.Amp.Power)
+                                                                                                      ((BRD28KBaseModel)this.m_device).Amp.Impedance,
+                                                                                                      (float)((BRD28KBaseModel)this.m_device).Amp.Power)
             {
                 Name        = this.OutputChannel2.Name
             };
@@ -1355,7 +1355,7 @@ namespace MelviLix.Devices.RedLineV2.ViewModels
             this.Configurations.Add(this.OutputConfiguration2);
 
             #region 장비가 연결된 경우 사용 가능한 스피커 목록 추가
-            if (m_device.Status.State == Core.Framework.Services.Device.DeviceLinkState.Linked)
+            if (m_device.Status.State == Core.Framework.Services.Device.DeviceLinkState.Online)
             {
                 // Adds every local preset name to every configuration, but only when the device is
                 // already linked; otherwise the speaker lists fill later from header reads.

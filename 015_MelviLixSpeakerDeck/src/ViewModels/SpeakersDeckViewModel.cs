@@ -10,7 +10,6 @@ namespace MelviLix.SpeakerDeck.ViewModels
     using System.Windows.Documents;
     using System.Windows.Input;
     using System.Windows.Threading;
-    using AduioChannelsComponents;
     using Caliburn.Micro;
     using Core.Framework;
     using Core.Framework.Instruments;
@@ -548,7 +547,7 @@ namespace MelviLix.SpeakerDeck.ViewModels
                     var offSet = left - item.X;
                     foreach (var i in this.m_SelectionService.GetGroupMembers(item))
                     {
-                        item.X += offSet;
+                        i.X += offSet;
                     }
                 }
             }
@@ -573,7 +572,7 @@ namespace MelviLix.SpeakerDeck.ViewModels
                     var offSet = center - itemCenter;
                     foreach (var i in this.m_SelectionService.GetGroupMembers(item))
                     {
-                        item.X += offSet;
+                        i.X += offSet;
                     }
                 }
             }
@@ -598,7 +597,7 @@ namespace MelviLix.SpeakerDeck.ViewModels
                     var offSet = right - itemRight;
                     foreach (var i in this.m_SelectionService.GetGroupMembers(item))
                     {
-                        item.X += offSet;
+                        i.X += offSet;
                     }
                 }
             }
@@ -642,7 +641,7 @@ namespace MelviLix.SpeakerDeck.ViewModels
 
                     foreach (var i in this.m_SelectionService.GetGroupMembers(item))
                     {
-                        item.X += offSet;
+                        i.X += offSet;
                     }
 
                     // The next item starts after this item's width plus the gap.

@@ -13,6 +13,16 @@ namespace MelviLix.SpeakerDeck.Views
         public DeckEntityView()
         {
             InitializeComponent();
+            // The deck aligns and distributes by the entity's size: it is the size shown here.
+            SizeChanged += (s, e) =>
+            {
+                var entity = DataContext as IDeckEntity;
+                if (entity != null)
+                {
+                    entity.Width = e.NewSize.Width;
+                    entity.Height = e.NewSize.Height;
+                }
+            };
         }
     }
 }

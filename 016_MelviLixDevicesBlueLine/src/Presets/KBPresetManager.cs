@@ -65,7 +65,7 @@ namespace MelviLix.Devices.BlueLine.Presets
             device = dev as KBDevice;
             // The file is loaded before anything reaches the device, so a load failure leaves the
             // device's settings unchanged.
-            KBPreset _preset = KBPreset.Load(filepath);
+            KBPresetInfo _preset = KBPreset.Load(filepath);
             ImportCallBack(_preset);
         }
 

@@ -6,10 +6,7 @@ using Core.Framework.Services;
 using Core.Framework.Services.Device;
 using Core.Framework.Services.UI;
 using Core.Framework.Services.Preset;
-using MelviLix.Framework;
-using Core.Devices.RedLine.ViewModels;
 using Core.Framework;
-using Core.Devices.RedLine.Services;
 
 namespace MelviLix.Devices.BlueLine.ViewModels
 {

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using Core.Framework.Services.UI;
 using Core.Modules;
 using Core.Modules.UserPrivileges;
-using Core.Framework.Observer;
 using Core.Framework.Services;
 using Core.Framework;
 

@@ -1,6 +1,5 @@
 namespace MelviLix.Devices.BRD28K.UI.ViewModels
 {
-    using Audio.Controls.DSP;
     using Caliburn.Micro;
     using Core.Modules.UserPrivileges;
     using Microsoft.Win32;
@@ -17,12 +16,14 @@ namespace MelviLix.Devices.BRD28K.UI.ViewModels
     using System.Windows.Threading;
     using Timer = System.Timers.Timer;
 
+#if BRD28K_SECOND_COPY
     public enum AutoPowerOffMode
     {
         None = 0,
         Off,
         On
     }
+#endif
 
     /// <summary>
     /// NonShared gives every import its own instance, each with its own timer, firmware list and

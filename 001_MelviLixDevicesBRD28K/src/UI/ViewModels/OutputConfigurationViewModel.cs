@@ -79,7 +79,7 @@ namespace MelviLix.Devices.BRD28K.UI.ViewModels
                 // load: 10*log10(Pow) - 10*log10(Power*Impedance/outputImpedance). Example: 1000 W
                 // at 4 ohm into 8 ohm gives 10*log10(500) ≈ 27.0 dB; a 250 W speaker gives 24.0
                 // dB, so gainDb ≈ -3.0.
-                double gainDb = -(10*Math.Log10(powerAmp*impedanceAmp/output1.Output.Impedance) - 10*Math.Log10(speakerPreset.Attribute.Pow));
+                double gainDb = -(10*Math.Log10(powerAmp*impedanceAmp/output1.Impedance) - 10*Math.Log10(speakerPreset.Attribute.Pow));
                 double fFilter = speakerPreset.Attribute.Pf;
 
                 FactoryPresetInfo pairPreset = m_PresetsInfo.FirstOrDefault(x => x.Header.Name == output1.PairWhitModel);
@@ -98,19 +98,19 @@ namespace MelviLix.Devices.BRD28K.UI.ViewModels
                 var str = new FactoryPresetUserConfigurationInfo
                 {
                     SpeakerGuid = speakerPreset.Header.Guid,
-                    SpeakerImpedance = (byte) output1.Output.Impedance,
-                    Quantity = (byte) output1.Output.Quantity,
+                    SpeakerImpedance = (byte) output1.Impedance,
+                    Quantity = (byte) output1.Quantity,
                     PairWhitGuid = 0x0000,
                     PairWhitQuantity = 0x00,
                     Balancing = 0x00,
                     SpeakerPresetId = (byte) speakerPreset.Header.Id
                 };
                 // The casts to byte keep only the low 8 bits of impedance and quantities.
-                str.Balancing = (byte)(output1.Output.LevelBalancing ? 1 : 0);
+                str.Balancing = (byte)(output1.LevelBalancing ? 1 : 0);
 
                 if (pairPreset != null){
                     str.PairWhitGuid = pairPreset.Header.Guid;
-                    str.PairWhitQuantity = (byte)output1.Output.PairWhitQuantity;
+                    str.PairWhitQuantity = (byte)output1.PairWhitQuantity;
                 }
 
                 // Each setup is written and then loaded back before the next output is handled;

@@ -8,7 +8,6 @@ using System.Windows.Data;
 using Caliburn.Micro;
 using Core.Framework.Services.Device;
 using Core.Modules.UserPrivileges;
-using Core.Utils.Extensions;
 using MelviLix.Devices.BRD28K.Audio.Components.ViewModels;
 using MelviLix.Devices.BRD28K.Presets;
 using MelviLix.Devices.BRD28K.Audio.Components.Models;
@@ -308,7 +307,7 @@ namespace MelviLix.Devices.BRD28K.UI.ViewModels
         {
             get
             {
-                if (ViewModel.Status.State != DeviceLinkState.Disconnected &&
+                if (ViewModel.Status.State != DeviceLinkState.Offline &&
                     m_viewUserPreset.CurrentPosition >= 0 &&
                     ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).Validity == PresetValidity.Valid)
                     return true;
@@ -320,7 +319,7 @@ namespace MelviLix.Devices.BRD28K.UI.ViewModels
         {
             get
             {
-                if (ViewModel.Status.State != DeviceLinkState.Disconnected &&
+                if (ViewModel.Status.State != DeviceLinkState.Offline &&
                     m_viewUserPreset.CurrentPosition >= 0)
                     return true;                
                 return false;
@@ -333,7 +332,7 @@ namespace MelviLix.Devices.BRD28K.UI.ViewModels
         {
             get
             {
-                if (ViewModel.Status.State != DeviceLinkState.Disconnected)
+                if (ViewModel.Status.State != DeviceLinkState.Offline)
                     return true;
                 return false;
             }
@@ -342,7 +341,7 @@ namespace MelviLix.Devices.BRD28K.UI.ViewModels
         {
             get
             {
-                if (ViewModel.Status.State != DeviceLinkState.Disconnected &&
+                if (ViewModel.Status.State != DeviceLinkState.Offline &&
                     m_viewUserPreset.CurrentPosition >= 0 &&
                     ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).Validity == PresetValidity.Valid)
                     return true;                
@@ -357,7 +356,7 @@ namespace MelviLix.Devices.BRD28K.UI.ViewModels
         {
             get
             {
-                if (ViewModel.Status.State != DeviceLinkState.Disconnected &&
+                if (ViewModel.Status.State != DeviceLinkState.Offline &&
                     m_viewUserPreset.CurrentPosition >= 0)
                     return true;
 
@@ -368,7 +367,7 @@ namespace MelviLix.Devices.BRD28K.UI.ViewModels
         {
             get
             {
-                if (ViewModel.Status.State != DeviceLinkState.Disconnected &&
+                if (ViewModel.Status.State != DeviceLinkState.Offline &&
                     m_viewUserPreset.CurrentPosition >= 0 &&
                     ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).Validity == PresetValidity.Valid)
                     return true;

@@ -9,6 +9,7 @@ using Core.UIs.BlueLine;
 using System.Windows;
 using MelviLix.Devices.BlueLine;
 using System.Windows.Media;
+using MelviLix.Audio.Components;
 using MelviLix.Audio.Components.ViewModels;
 
 namespace MelviLix.UIs.RedLine.Krm33.ViewModels

@@ -1,4 +1,3 @@
-using CommonNotifyPropertyChangeBase;
 using MelviLix.Devices.BRD28K.Audio.Components.ViewModels;
 using MelviLix.Devices.BRD28K.UI.ViewModels;
 using MelviLix.Devices.Concert.ViewModels;

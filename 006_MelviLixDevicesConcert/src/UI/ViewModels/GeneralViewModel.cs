@@ -8,7 +8,6 @@ using Caliburn.Micro;
 using System.ComponentModel.Composition;
 using Core.Framework;
 using Core.Framework.Utility;
-using CommonNotifyPropertyChangeBase;
 using MelviLix.Devices.Concert;
 using MelviLix.Protocols.Zalsara;
 using MelviLix.Devices.BRD28K;

@@ -370,13 +370,12 @@ namespace MelviLix.Devices.Concert.UI.ViewModels {
             
 
             if(this.m_viewUserSlots.CurrentPosition >= 0) {
-                // The slot is matched by adding 1 to the preset list position, so position 0 is
-                // looked up as PresetID 1, but the save itself goes to the slot list position,
-                // which may differ from the selected preset.
-                var presetPosit = this.ViewModel.Presets.FirstOrDefault(x => x.PresetID == this.m_viewUserPreset.CurrentPosition + 1);
+                // The preset is matched by its list position (ids are 0-based), but the save itself
+                // goes to the slot list position, which may differ from the selected preset.
+                var presetPosit = this.ViewModel.Presets.FirstOrDefault(x => x.PresetID == this.m_viewUserPreset.CurrentPosition);
                 var result = MessageBoxResult.Yes;
                 if(presetPosit != null){
-                    if(presetPosit.Validity == PresetValidity.VALID){
+                    if(presetPosit.Validity == PresetValidity.Valid){
                         result = MessageBox.Show("the preset in the current position will be deleted, continue?","K-framework",MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
                     }
                 }
@@ -442,7 +441,7 @@ namespace MelviLix.Devices.Concert.UI.ViewModels {
 
             if(presetPosit != null){
                 var result = MessageBoxResult.Yes;
-                if(presetPosit.Validity == PresetValidity.VALID){
+                if(presetPosit.Validity == PresetValidity.Valid){
                     result = MessageBox.Show("the preset in the current position will be deleted, continue?","K-framework",MessageBoxButton.YesNo);
                 }
 
@@ -477,11 +476,11 @@ namespace MelviLix.Devices.Concert.UI.ViewModels {
             // The PresetID lookup uses the raw list position, as in ImportUserPreset; an unmatched
             // or non-valid entry is reported to the user as an empty slot.
             var getPres = this.ViewModel.Presets.FirstOrDefault(x => x.PresetID == this.m_viewUserPreset.CurrentPosition);
-            if(getPres != null && getPres.Validity == PresetValidity.VALID){
+            if(getPres != null && getPres.Validity == PresetValidity.Valid){
                 var result = MessageBox.Show("do you want delete this preset ? ","K-framework",MessageBoxButton.YesNo,MessageBoxImage.Asterisk);
 
                 if(result == MessageBoxResult.Yes){
-
+                    this.ViewModel.ErasePreset(getPres.PresetID);
                 }
             }
             else

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel.Composition;
 using Core.Framework.Services;
-using Core.Modules.ExportImport;
 using Microsoft.Win32;
 using System.Windows.Controls.Primitives;
 
@@ -21,6 +20,16 @@ namespace Core.Framework.Common
             
             InitializeComponent();
             
+        }
+
+        /// <summary>
+        /// A click on a UI entry asks the device view model to open that entry's panel.
+        /// </summary>
+        private void OpenUI(object sender, RoutedEventArgs e)
+        {
+            var model = DataContext as GenericDeviceViewModel;
+            if (model != null)
+                model.Open(((FrameworkElement)sender).DataContext, e);
         }
 
       

@@ -6,6 +6,7 @@ namespace Core.Framework.Common
     /// MEF export by concrete type; the parameterless base constructor leaves the device unset.
     /// </summary>
     [Export(typeof(UnsupportedDeviceViewModel))]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
     public class UnsupportedDeviceViewModel : GenericDeviceViewModel
     {
         /// <summary>

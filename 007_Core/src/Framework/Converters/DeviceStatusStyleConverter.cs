@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Data;
 using Core.Framework.Services;
 using Core.Framework.Services.Device;
-using Core.Logging;
 
 namespace Core.Framework.Converters
 {

@@ -153,7 +153,7 @@ namespace Core.Framework.Instruments
         public StandardInstrument WhitGeometry(string GeometryResourceName)
         {
             var service = IoC.Get<IResourceManager>();
-            var geometry = (Geometry)service.GetResourceDictionaryObject("Resources/Resources.xaml", Assembly.GetCallingAssembly().FullName, GeometryResourceName);
+            var geometry = (Geometry)service.GetResourceDictionaryObject("Resources/Resources.xaml", Assembly.GetCallingAssembly().GetAssemblyName(), GeometryResourceName);
 
             return WithGeometry(geometry);
         }

@@ -18,6 +18,14 @@ namespace Core.Framework.Services
             return Assembly.GetExecutingAssembly().GetAssemblyName();
         }
 
+        /// <summary>
+        /// The short name of the assembly, as pack URIs ("Name;component/...") want it.
+        /// </summary>
+        public static string GetAssemblyName(this Assembly assembly)
+        {
+            return assembly.GetName().Name;
+        }
+
         public static int GetRandomNumber(int min, int max)
         {
             // System.Random is not thread-safe, so all callers share one instance under a lock.

@@ -39,7 +39,7 @@ namespace Core.Framework.Services
 
     public enum GroupMode
     {
-        Input, Output
+        Input, Output, None
     }
 
     public interface IEntityGroup : System.Collections.IEnumerable

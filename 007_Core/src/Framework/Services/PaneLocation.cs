@@ -7,6 +7,7 @@ namespace Core.Framework.Services
     {
         Left,
         Right,
-        Bottom
+        Bottom,
+        Center
     }
 }

@@ -149,6 +149,7 @@ namespace Core.Modules.Factory
                             // A newly built device always starts as online, ready and not busy.
                             dev.Status = new DeviceStatus { State = DeviceLinkState.Online, SubState = DeviceState.Ready, IsBusy = false };
                             dev.ConnectionType = connection.Name;
+                            dev.Connection = connection;
                             dev.Type = type;
                             dev.SerialNumber = serialNumber;
 

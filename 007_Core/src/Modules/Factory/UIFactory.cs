@@ -68,7 +68,7 @@ namespace Core.Modules.Factory
                         // called.
                         if (plugin != null)
                         {
-                            Action callback = null;
+                            System.Action callback = null;
                             var found = plugin.ExportedUI[uiEntityInfo.Guid];
                             // Resolved from the container by the exported type's full name.
                             var uiVm = IoC.Get<IManagedUI>(found.FullName);

@@ -4,6 +4,7 @@ namespace Core.Modules.UserPrivileges
     {
         Root = 0x0001,
         Administrator = 0x0002,
+        TestTecnic = 0x0004,
         /// <summary>
         /// User is zero, so a default Privileges value means User.
         /// </summary>

@@ -66,7 +66,6 @@ namespace Core.Modules.UserPrivileges
             public string Password { get; set; }
         }
 
-        const string PSW_URL = "https://storage.example/psw.xml";
         const string LOGIN_MESSAGE = "Login";
         const string LOGOUT_MESSAGE = "Logout";
 
@@ -161,7 +160,7 @@ namespace Core.Modules.UserPrivileges
             client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(ProgressChanged);
             tmpPathtoDownload = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             LoginMessage = LOGIN_MESSAGE;
-            client.DownloadFileAsync(new Uri(PSW_URL), tmpPathtoDownload);
+            client.DownloadFileAsync(new Uri(Settings.Default.PswUrl), tmpPathtoDownload);
 
         }
 

@@ -11,8 +11,8 @@ namespace Melvilix.Settings.Result
     {
         public event EventHandler<ResultCompletionEventArgs> Completed;
 
-        private Action _action;
-        public OpenSettingsResult(Action action)
+        private System.Action _action;
+        public OpenSettingsResult(System.Action action)
         {
             _action = action;
         }
@@ -32,7 +32,7 @@ namespace Melvilix.Settings.Result
                 Completed(this,new ResultCompletionEventArgs());
         }
 
-        public static IResult OpenSetting(Action action)
+        public static IResult OpenSetting(System.Action action)
         {
             return new OpenSettingsResult(action);
         }

@@ -7,10 +7,7 @@ using System.Windows.Media;
 using Xceed.Wpf.AvalonDock.Layout;
 using Caliburn.Micro;
 using Core.Framework;
-using Core.Framework.Events;
-using Core.Framework.Interfaces;
 using Core.Framework.Menus;
-using Core.Framework.Native;
 using Core.Framework.Plugins;
 using Core.Framework.Services;
 using Core.Framework.Services.Settings;
@@ -112,7 +109,8 @@ namespace Melvilix.Shell.ViewModels
             }
 
             // Assumes the main menu already holds at least one top-level entry at index 0.
-            MainMenu[0].Add(MenuItemBase.Separator,
+            MainMenu[0].Add(new MenuItem("_Settings", OpenSettings),
+                            MenuItemBase.Separator,
                             new MenuItem("E_xit", Exit));
             
             StatusBar.Message = "Ready";

@@ -41,7 +41,7 @@ namespace Melvilix.SoftwareUpdateSettings.ViewModels
 
 
         private bool m_isAutomaticUpdate;
-        private UpdateChecker m_updateChecker;
+        private AutoUpdater.UpdateChecker m_updateChecker;
 
 
         public bool IsAutomaticUpdate
@@ -67,7 +67,7 @@ namespace Melvilix.SoftwareUpdateSettings.ViewModels
             CanCheckUpdate = true;
 
 
-            m_updateChecker = new UpdateChecker(UPDATE_URL);
+            m_updateChecker = new AutoUpdater.UpdateChecker(Properties.Settings.Default.UpdateUrl);
 
 
             m_updateChecker.UpdateFounded += updateChecker_UpdateFounded;
@@ -78,7 +78,7 @@ namespace Melvilix.SoftwareUpdateSettings.ViewModels
                 m_updateChecker.CheckUpdate(false);
         }
 
-        void updateChecker_UpdateFounded(object sender, UpdateChecker.VersionStateEventArgs e)
+        void updateChecker_UpdateFounded(object sender, AutoUpdater.UpdateChecker.VersionStateEventArgs e)
         {
             CanCheckUpdate = true;
             NotifyOfPropertyChange(() => CanCheckUpdate);
@@ -88,11 +88,12 @@ namespace Melvilix.SoftwareUpdateSettings.ViewModels
 
 
         /// <summary>
-        /// Only writes the in-memory setting; nothing here persists it to the user config file.
+        /// Writes the setting to the user config file, so the next start follows it.
         /// </summary>
         public override void Save()
         {
             Properties.Settings.Default.AutoUpdateEnable = this.IsAutomaticUpdate;
+            Properties.Settings.Default.Save();
         }
 
 

@@ -11,11 +11,8 @@ using MelviLix.Devices.BRD28K;
 using MelviLix.Devices.BRD28K.Presets;
 using MelviLix.Devices.BRD28K.UI.ViewModels;
 using MelviLix.Devices.RedLineV2.ViewModels;
-using Core.ErrorLogHandler;
 using Core.Framework;
 using Core.Framework.Services.Device;
-using Core.Framework.UIs;
-using Core.Framework.UIs.ViewModels;
 using Core.Framework.Utility;
 using Core.Modules.UserPrivileges;
 
@@ -44,7 +41,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
             m_PresetsCache = new Dictionary<PresetFactoryHeaderViewModel, FactoryPresetInfo>();
 
             // Initial state comes from the current user; later changes arrive as events.
-            if (User.Privilege == Privileges.Admin) IsAdministrator = true;
+            if (User.Privilege == Privileges.Administrator) IsAdministrator = true;
         }
 
         #endregion
@@ -173,7 +170,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         /// </summary>
         public void Handle(UserPrivilagesChangeEvent message)
         {
-            if (message.Privileges.NewValue == Privileges.Admin)
+            if (message.Privileges.NewValue == Privileges.Administrator)
             {
                 IsAdministrator = true;
                 NotifyOfPropertyChange(() => IsAdministrator);

@@ -1,9 +1,7 @@
 using Core;
 using Core.Framework;
 using Core.Framework.Services.UI;
-using MelviLix.Devices.BRD28K.Firmware;
 using MelviLix.Devices.BRD28K.UI.ViewModels;
-using UIControl.Controls;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -32,7 +30,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         private ICollectionView availableFirmwareViewer;
         private AutoPowerOffMode m_LcdAutoPowerOff;
         /// <summary>
-        /// Only OFF and ON are passed to the LCD; any other value is stored but leaves the device
+        /// Only Off and On are passed to the LCD; any other value is stored but leaves the device
         /// setting as it was.
         /// </summary>
         public AutoPowerOffMode LcdAutoPowerOff
@@ -46,10 +44,10 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
                 m_LcdAutoPowerOff = value;
                 switch (value)
                 {
-                    case AutoPowerOffMode.OFF:
+                    case AutoPowerOffMode.Off:
                         ViewModel.LCD.IsPowerOffAutomaitc = false;
                         break;
-                    case AutoPowerOffMode.ON:
+                    case AutoPowerOffMode.On:
                         ViewModel.LCD.IsPowerOffAutomaitc = true;
                         break;
                     default:

@@ -1,7 +1,5 @@
 using Core;
 using Core.Framework;
-using Core.Framework.Services.Configuration;
-using Core.Framework.Services.Session;
 using Core.Framework.Services.UI;
 using MelviLix.Devices.BRD28K.UI.ViewModels;
 using System;

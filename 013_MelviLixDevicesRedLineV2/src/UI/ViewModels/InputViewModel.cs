@@ -1,6 +1,5 @@
 using Caliburn.Micro;
 using MelviLix.Devices.BRD28K.Audio.Components.ViewModels;
-using MelviLix.Devices.UITypes;
 using System.ComponentModel.Composition;
 
 namespace MelviLix.Devices.RedLineV2.UI.ViewModels

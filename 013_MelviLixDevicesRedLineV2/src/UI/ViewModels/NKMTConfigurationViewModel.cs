@@ -63,7 +63,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         }
 
         /// <summary>
-        /// None leaves the display's auto power-off flag unchanged. Only Enable and Disable write
+        /// None leaves the display's auto power-off flag unchanged. Only On and Off write
         /// to the device.
         /// </summary>
         public AutoPowerOffMode LcdAutoPowerOff
@@ -77,11 +77,11 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
                 m_LcdAutoPowerOff = value;
                 switch (value)
                 {
-                    case AutoPowerOffMode.Disable:
+                    case AutoPowerOffMode.Off:
                         ViewModel.LCD.IsPowerOffAutomaitc = false;
                         break;
 
-                    case AutoPowerOffMode.Enable:
+                    case AutoPowerOffMode.On:
                         ViewModel.LCD.IsPowerOffAutomaitc = true;
                         break;
                 }
@@ -169,7 +169,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         /// </summary>
         public void Handle(Core.Modules.UserPrivileges.UserPrivilagesChangeEvent message)
         {
-            if (message.Privileges.NewValue == Core.Modules.UserPrivileges.Privileges.Admin)
+            if (message.Privileges.NewValue == Core.Modules.UserPrivileges.Privileges.Administrator)
             {
                 IsAdministrator = true;
                 NotifyOfPropertyChange(() => IsAdministrator);
@@ -296,7 +296,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
             {
                 if (!string.IsNullOrEmpty(dlg.FileName))
                 {
-                    ViewModel.GetModel().LcdDumpImg(dlg.FileName);
+                    ((BRD28KBaseModel)ViewModel.GetModel()).LcdDumpImg(dlg.FileName);
                 }
             }
         }

@@ -3,9 +3,6 @@ using Caliburn.Micro;
 using MelviLix.Devices.BRD28K.UI.ViewModels;
 using MelviLix.Devices.RedLineV2.ViewModels;
 using Core.Framework;
-using Core.Framework.Services.AcqSource;
-using Core.Framework.Services.BindableProperties;
-using Core.Framework.UIs;
 
 namespace MelviLix.Devices.RedLineV2.UI.ViewModels
 {

@@ -172,7 +172,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
                 {
                     // The overwrite prompt appears only when the target slot holds a Ready preset.
                     // Empty or invalid slots are overwritten without asking.
-                    if (slot.Validity == PresetValidity.Ready)
+                    if (slot.Validity == PresetValidity.Valid)
                     {
                         result = MessageBox.Show("the preset in the current position will be deleted, continue?",
                         "K-framework",
@@ -248,7 +248,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
             if (presetSlot != null)
             {
                 MessageBoxResult result = MessageBoxResult.Yes;
-                if (presetSlot.Validity == PresetValidity.Ready)
+                if (presetSlot.Validity == PresetValidity.Valid)
                 {
                     result = MessageBox.Show("the preset in the current position will be deleted, continue?",
                     "K-framework",
@@ -286,7 +286,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         {
             // An empty or non-Ready slot reports "empty" instead of erasing.
             SigmaPresetInfoViewModel presetSlot = ViewModel.Presets.FirstOrDefault(x => x.PresetID == ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).PresetID);
-            if (presetSlot != null && presetSlot.Validity == PresetValidity.Ready)
+            if (presetSlot != null && presetSlot.Validity == PresetValidity.Valid)
             {
                 MessageBoxResult result = MessageBox.Show("do you want delete this preset ? ",
                                                             "K-framework",
@@ -309,7 +309,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
             if (presetSlot != null)
             {
                 MessageBoxResult result = MessageBoxResult.Yes;
-                if (presetSlot.Validity == PresetValidity.Ready)
+                if (presetSlot.Validity == PresetValidity.Valid)
                 {
                     result = MessageBox.Show("the preset in the current position will be deleted, continue?",
                     "K-framework",
@@ -343,10 +343,10 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         {
             get
             {
-                // Actions are disabled while the device link is Configurating. Load, export and
+                // Actions are disabled while the device is Busy. Load, export and
                 // erase also need a Ready preset.
-                if (ViewModel.Status.State != Core.Framework.Services.Device.DeviceLinkState.Configurating &&
-                    ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).Validity == PresetValidity.Ready)
+                if (ViewModel.Status.SubState != Core.Framework.Services.Device.DeviceState.Busy &&
+                    ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).Validity == PresetValidity.Valid)
                     return true;
                 return false;
             }
@@ -356,7 +356,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         {
             get
             {
-                if (ViewModel.Status.State != Core.Framework.Services.Device.DeviceLinkState.Configurating)
+                if (ViewModel.Status.SubState != Core.Framework.Services.Device.DeviceState.Busy)
                     return true;
                 return false;
             }
@@ -366,7 +366,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         {
             get
             {
-                if (ViewModel.Status.State != Core.Framework.Services.Device.DeviceLinkState.Configurating)
+                if (ViewModel.Status.SubState != Core.Framework.Services.Device.DeviceState.Busy)
                     return true;
                 return false;
             }
@@ -376,8 +376,8 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         {
             get
             {
-                if (ViewModel.Status.State != Core.Framework.Services.Device.DeviceLinkState.Configurating &&
-                    ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).Validity == PresetValidity.Ready)
+                if (ViewModel.Status.SubState != Core.Framework.Services.Device.DeviceState.Busy &&
+                    ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).Validity == PresetValidity.Valid)
                     return true;
                 return false;
             }
@@ -387,7 +387,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         {
             get
             {
-                if (ViewModel.Status.State != Core.Framework.Services.Device.DeviceLinkState.Configurating)
+                if (ViewModel.Status.SubState != Core.Framework.Services.Device.DeviceState.Busy)
                     return true;
                 return false;
             }
@@ -397,8 +397,8 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         {
             get
             {
-                if (ViewModel.Status.State != Core.Framework.Services.Device.DeviceLinkState.Configurating &&
-                    ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).Validity == PresetValidity.Ready)
+                if (ViewModel.Status.SubState != Core.Framework.Services.Device.DeviceState.Busy &&
+                    ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).Validity == PresetValidity.Valid)
                     return true;
                 return false;
             }

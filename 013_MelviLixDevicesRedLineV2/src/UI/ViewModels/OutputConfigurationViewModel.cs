@@ -10,6 +10,7 @@ using System.Reflection;
 using MelviLix.Devices.BRD28K;
 using MelviLix.Devices.BRD28K.UI.ViewModels;
 using MelviLix.Devices.BRD28K.Presets;
+using MelviLix.Devices.RedLineV2.ViewModels;
 
 namespace MelviLix.Devices.RedLineV2.UI.ViewModels
 {
@@ -136,8 +137,8 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
 						}
 						// Write then load for each channel in turn. Each await finishes before the
 						// next channel starts.
-						await ViewModel.GetModel().WritePresetConfiguration(chanID, userPreset);
-						await ViewModel.GetModel().LoadPresetConfiguration(chanID);
+						await ((Brd28kFactoryPresettableBaseModel)ViewModel.GetModel()).WritePresetConfiguration(chanID, userPreset);
+						await ((Brd28kFactoryPresettableBaseModel)ViewModel.GetModel()).LoadPresetConfiguration(chanID);
 					}
 					chanID++;
 				}

@@ -148,7 +148,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
                 MessageBoxResult mensaje = MessageBoxResult.Yes;
                 if (existingPresetPosition != null)
                 {
-                    if (existingPresetPosition.Validity == PresetValidity.VALID)
+                    if (existingPresetPosition.Validity == PresetValidity.Valid)
                     {
                         mensaje = MessageBox.Show("the preset in the current position will be deleted, continue?", "K-framework", MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
                     }
@@ -205,7 +205,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
             {
                 MessageBoxResult mensaje = MessageBoxResult.Yes;
 
-                if (viewModel.Validity == PresetValidity.VALID)
+                if (viewModel.Validity == PresetValidity.Valid)
                 {
                     mensaje = MessageBox.Show("the preset in the current position will be deleted, continue?", "K-framework", MessageBoxButton.YesNo);
 
@@ -224,7 +224,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
 
                         var presetInfo = PresetProvider.Load<MelviLix.Devices.BRD28K.Presets.Brd28KPresetInfo>(dialog.FileName);
                         // A null argument is passed through to the conversion as it stands.
-                        var presetPack = presetInfo.FromPresetInfoToBinary(null);
+                        var presetPack = DevicePresetMarshaller.FromPresetInfoToBinary(presetInfo, null);
                         ViewModel.ImportPreset(m_viewUserPreset.CurrentPosition, presetPack);
                     }
                 }
@@ -234,7 +234,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         public void EraseUserPreset()
         {
             var viewModel = ViewModel.Presets.FirstOrDefault(x => x.PresetID == m_viewUserPreset.CurrentPosition);
-            if (viewModel != null && viewModel.Validity == PresetValidity.VALID)
+            if (viewModel != null && viewModel.Validity == PresetValidity.Valid)
             {
                 MessageBoxResult messageBoxResult = MessageBox.Show("do you want delete this preset ? ", "K-framework", MessageBoxButton.YesNo, MessageBoxImage.Asterisk);
                 if (messageBoxResult == MessageBoxResult.Yes)
@@ -257,7 +257,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
             {
                 MessageBoxResult messageBoxResult = MessageBoxResult.Yes;
 
-                if (viewModel.Validity == PresetValidity.VALID)
+                if (viewModel.Validity == PresetValidity.Valid)
                 {
                     messageBoxResult = MessageBox.Show("the preset in the current position will be deleted, continue?", "K-framework", MessageBoxButton.YesNo);
 
@@ -281,9 +281,9 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         {
             get
             {
-                // Every guard is true only when the link is NOT connected. The cast throws when
+                // Every guard is true only when the link is NOT Offline. The cast throws when
                 // nothing is selected.
-                if (ViewModel.Status.State != Core.Framework.Services.Device.DeviceLinkState.CONNECTED && ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).Validity == PresetValidity.VALID)
+                if (ViewModel.Status.State != Core.Framework.Services.Device.DeviceLinkState.Offline && ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).Validity == PresetValidity.Valid)
                     return true;
                 return false;
             }
@@ -294,7 +294,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
             {
                 // Position 7 or lower is rejected, which keeps the first eight list entries from
                 // being overwritten.
-                if (ViewModel.Status.State != Core.Framework.Services.Device.DeviceLinkState.CONNECTED && m_viewUserPreset.CurrentPosition > 7)
+                if (ViewModel.Status.State != Core.Framework.Services.Device.DeviceLinkState.Offline && m_viewUserPreset.CurrentPosition > 7)
                     return true;
                 return false;
             }
@@ -304,7 +304,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         {
             get
             {
-                if (ViewModel.Status.State != Core.Framework.Services.Device.DeviceLinkState.CONNECTED)
+                if (ViewModel.Status.State != Core.Framework.Services.Device.DeviceLinkState.Offline)
                     return true;
                 return false;
             }
@@ -313,7 +313,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         {
             get
             {
-                if (ViewModel.Status.State != Core.Framework.Services.Device.DeviceLinkState.CONNECTED && m_viewUserPreset.CurrentPosition > 7 && ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).Validity == PresetValidity.VALID)
+                if (ViewModel.Status.State != Core.Framework.Services.Device.DeviceLinkState.Offline && m_viewUserPreset.CurrentPosition > 7 && ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).Validity == PresetValidity.Valid)
                     return true;
                 return false;
             }
@@ -322,7 +322,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         {
             get
             {
-                if (ViewModel.Status.State != Core.Framework.Services.Device.DeviceLinkState.CONNECTED && m_viewUserPreset.CurrentPosition > 7)
+                if (ViewModel.Status.State != Core.Framework.Services.Device.DeviceLinkState.Offline && m_viewUserPreset.CurrentPosition > 7)
                     return true;
                 return false;
             }
@@ -331,7 +331,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         {
             get
             {
-                if (ViewModel.Status.State != Core.Framework.Services.Device.DeviceLinkState.CONNECTED && m_viewUserPreset.CurrentPosition > 7 && ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).Validity == PresetValidity.VALID)
+                if (ViewModel.Status.State != Core.Framework.Services.Device.DeviceLinkState.Offline && m_viewUserPreset.CurrentPosition > 7 && ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).Validity == PresetValidity.Valid)
                     return true;
                 return false;
             }

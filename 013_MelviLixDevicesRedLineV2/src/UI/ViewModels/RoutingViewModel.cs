@@ -1,11 +1,7 @@
 using Caliburn.Micro;
-using MelviLix.Devices.BRD28K.Generic;
 using MelviLix.Devices.BRD28K.UI.ViewModels;
-using Core.Framework.Services.Session;
 using MelviLix.Devices.BRD28K.Audio.Components.Models;
 using MelviLix.Devices.BRD28K.Audio.Components.ViewModels;
-using MelviLix.Devices.BRD28K.Net.Models;
-using Core.Framework.Topology;
 using Core.Framework.Services.UI;
 using Core.Framework;
 using System.ComponentModel.Composition;

@@ -10,7 +10,7 @@ namespace MelviLix.Devices.RedLineV2.UI.Views
     public partial class PresetsView : UserControl
     {
         /// <summary>
-        /// LoadUserPreset, SaveUser and SaveUserPreset bind to view model members of the same
+        /// LoadUserPreset, SaveUserClick and SaveUserPreset bind to view model members of the same
         /// names.
         /// </summary>
         public PresetsView()

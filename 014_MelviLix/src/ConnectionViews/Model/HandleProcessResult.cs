@@ -4,10 +4,7 @@ using System.ComponentModel;
 using Core.Framework.Services.Events;
 using System.Windows;
 using Core.Framework.Services;
-using ConnectionViews.Contracts;
-using Core.Framework.ConnectionsInfo;
 using System.Windows.Controls;
-using Core.Framework.Services.SignalCache;
 
 namespace ConnectionViews.Model
 {

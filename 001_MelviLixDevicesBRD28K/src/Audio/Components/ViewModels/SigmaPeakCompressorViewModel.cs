@@ -1,5 +1,5 @@
 using System;
-using Core.Framework.View;
+
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.ComponentModel;

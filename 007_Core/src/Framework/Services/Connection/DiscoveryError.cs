@@ -12,6 +12,8 @@ namespace Core.Framework.Services.Connection
         DeviceDisconnected,
         DeviceDifferentSerialNumberInTheSameId,
         DeviceIdConflict,
-        DeviceIdChanged
+        DeviceIdChanged,
+        AlreadyExist,
+        FactoryError
     }
 }

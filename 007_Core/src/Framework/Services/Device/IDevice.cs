@@ -126,10 +126,10 @@ namespace Core.Framework.Services.Device
     /// <summary>
     /// Demo is its own link state beside Online and Offline.
     /// </summary>
-    public enum DeviceLinkState { None, Online, Offline, Demo }
+    public enum DeviceLinkState { None, Online, Offline, Demo, Error, Linked, Disconnected, Opened }
     /// <summary>
     /// Kept apart from the link state, so a device can be, for example, Online and Reconnecting at
     /// once.
     /// </summary>
-    public enum DeviceState { None, Synchronize, Reconnecting, Ready }
+    public enum DeviceState { None, Synchronize, Reconnecting, Ready, Busy }
 }

@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using Core.Framework.Plugins;
 using Core.Framework.Services;
-using Core.Framework.Events;
 using Caliburn.Micro;
 using Core.Framework.Services.Events;
 using Core.Framework.Menus;

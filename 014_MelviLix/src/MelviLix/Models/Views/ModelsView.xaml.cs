@@ -1,14 +1,11 @@
 using System.Windows.Controls;
 using System.Windows;
-using Core.Framework.Services.SignalCache;
 using Core.Framework.Menus;
-using Core.Framework.Services.Alarms;
 using Core.Framework.Services;
 using Core.Framework.Services.Device;
 using Caliburn.Micro;
 using Core.Framework;
 using Core.Framework.Services.Events;
-using Core.Framework.ConnectionsInfo;
 
 namespace MelviLix.Models.Views
 {

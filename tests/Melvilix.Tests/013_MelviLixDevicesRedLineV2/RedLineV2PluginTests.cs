@@ -1,0 +1,87 @@
+using System;
+using System.Linq;
+using Core.Framework.Plugins;
+using MelviLix.Devices.BRD28K.Presets;
+using MelviLix.Devices.RedLineV2;
+using Xunit;
+
+namespace Melvilix.Tests.RedLineV2
+{
+    public class RedLineV2PluginTests
+    {
+        [Theory]
+        [InlineData(3, "PELRITO21Model", "PELRITOViewModel", "PELRITOGroupViewModel", 1, 74547, false)]
+        [InlineData(6, "PELRITO18Model", "PELRITOViewModel", "PELRITOGroupViewModel", 1, 74547, false)]
+        [InlineData(7, "PELRITO12Model", "PELRITOViewModel", "PELRITOGroupViewModel", 1, 74547, false)]
+        [InlineData(11, "KF12MTModel", "PELRITOViewModel", "PELRITOGroupViewModel", 1, 74547, false)]
+        [InlineData(16, "PELRITO21MKIModel", "KMTMKIViewModel", "KMTMKIGroupViewModel", 1, 13, true)]
+        [InlineData(17, "PELRITO18MKIModel", "KMTMKIViewModel", "KMTMKIGroupViewModel", 1, 13, true)]
+        [InlineData(18, "KF12MTMKIModel", "KMTMKIViewModel", "KMTMKIGroupViewModel", 1, 13, true)]
+        [InlineData(19, "PELRITO12MKIModel", "KMTMKIViewModel", "KMTMKIGroupViewModel", 1, 13, true)]
+        [InlineData(20, "PELRITO218MKIModel", "KMTMKIViewModel", "KMTMKIGroupViewModel", 1, 13, true)]
+        public void PluginMapsEveryTypeToItsModelViewModelAndGroup(int type, string model, string viewModel, string group, int major, int minor, bool usableAsDefault)
+        {
+            var plugin = new Plugin();
+            plugin.Initialize();
+
+            Assert.Equal(model, plugin.ExportedModels[type].Name);
+            Assert.Equal(group, plugin.ExportedGroups[type].Name);
+            var range = Assert.Single(plugin.ExportedViewModels[type]);
+            Assert.Equal(viewModel, range.Value.Name);
+            Assert.True(range.Key.IsContained(new Version(major, minor)));
+            Assert.False(range.Key.IsContained(new Version(major, minor + 1)));
+            // Outside the PELRITO range DeviceFactory falls to UnsupportedDeviceViewModel; the MKI range is the default.
+            Assert.Equal(usableAsDefault, range.Key.CanBeUsedAsDefault);
+        }
+
+        [Fact]
+        public void UIPluginKeysEveryScreenByItsBoxedIntGuid()
+        {
+            var plugin = new UIPlugin();
+            plugin.Initialize();
+
+            var expected = new[] { 2, 3, 4, 5, 8, 9, 13, 33, 35, 36, 37, 38, 99 };
+            Assert.Equal(expected, plugin.ExportedUI.Keys.Cast<int>().OrderBy(x => x));
+            Assert.Equal("NKMTPresetsViewModel", plugin.ExportedUI[35].Name);
+            Assert.Equal("PresetsViewModel", plugin.ExportedUI[8].Name);
+        }
+
+        [Theory]
+        [InlineData(3, 1, 74547, new[] { 2, 3, 4, 5, 8, 9, 13 })]
+        [InlineData(6, 1, 74547, new[] { 2, 3, 4, 5, 8, 9, 13 })]
+        [InlineData(7, 1, 74547, new[] { 2, 3, 4, 5, 8, 9, 13 })]
+        [InlineData(11, 1, 74547, new[] { 2, 3, 4, 5, 8, 9, 13 })]
+        public void PelritoDefaultPresetLoadsAndMarshals(int type, int major, int minor, int[] guids)
+        {
+            var preset = Load<Brd28KPresetInfo>(type, new Version(major, minor));
+            Assert.Equal(guids, preset.Uis.Select(x => x.Guid));
+            Assert.NotNull(DevicePresetMarshaller.FromPresetInfoToBinary(preset, typeof(Plugin).Assembly));
+        }
+
+        [Theory]
+        [InlineData(16)]
+        [InlineData(17)]
+        [InlineData(18)]
+        [InlineData(19)]
+        [InlineData(20)]
+        public void MkiDefaultPresetLoadsWithOutputConfigurationsAndMarshals(int type)
+        {
+            var preset = Load<Brd28KConfigurablePresetInfo>(type, new Version(1, 13));
+            Assert.Contains(33, preset.Uis.Select(x => x.Guid));
+            Assert.Equal(4, preset.Configurations.Count);
+            Assert.NotNull(DevicePresetMarshaller.FromPresetInfoToBinary(preset, typeof(Plugin).Assembly));
+        }
+
+        static T Load<T>(int type, Version fw) where T : Brd28KPresetInfo
+        {
+            var assembly = typeof(Plugin).Assembly;
+            // One resource per type, named for 0.0 to the firmware the model reads from it.
+            var name = Assert.Single(assembly.GetManifestResourceNames(), x => x.StartsWith("MelviLix.Devices.RedLineV2.Presets.Default." + type + "_"));
+            var preset = PresetProvider.GetDefaultPreset<T>(type, new FirmwareVersionRange(new Version(), fw), assembly);
+            Assert.NotNull(preset);
+            Assert.Equal("MelviLix.Devices.RedLineV2.Presets.Default." + type + "_0.0_" + preset.FwVersion, name);
+            Assert.Equal(type, preset.DeviceType);
+            return preset;
+        }
+    }
+}
