@@ -191,6 +191,8 @@ namespace MelviLix.Connection.USB
 
 
             }
+            if (result == 1 || deviceNum == 0)
+                OnDiscoveryCompleted(new DiscoveryCompleteEventArgs((IDevice)null, -1, DiscoveryError.DeviceNotFound));
 
         }
 

@@ -270,6 +270,13 @@ namespace AutoUpdater
                         break;
                 }
             }
+            else if (m_state == UpdateState.CheckNewVersion)
+            {
+                OnUpdateFounded(VersionState.ErrorRetrivingVersion);
+                MessageBox.Show("Error Retreiving update", "Software Updater",
+                        MessageBoxButton.OK,
+                        MessageBoxImage.Warning);
+            }
         }
         #endregion       
 

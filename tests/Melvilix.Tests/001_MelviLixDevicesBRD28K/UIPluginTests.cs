@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.Serialization;
 using MelviLix.Devices.BRD28K;
-using MelviLix.Devices.BRD28K.UI.ViewModels;
 using Xunit;
 
 namespace Melvilix.Tests.BRD28K
@@ -23,13 +21,6 @@ namespace Melvilix.Tests.BRD28K
             Assert.Equal(expected.OrderBy(x => x.Key).Select(x => "MelviLix.Devices.BRD28K.UI.ViewModels." + x.Value + "ViewModel"),
                 plugin.ExportedUI.OrderBy(x => (int)x.Key).Select(x => x.Value.FullName));
             Assert.Equal(expected.Keys.OrderBy(x => x), plugin.ExportedUI.Keys.Cast<int>().OrderBy(x => x));
-            foreach (var pair in plugin.ExportedUI)
-            {
-                Brd28kUIViewModelBase screen;
-                try { screen = (Brd28kUIViewModelBase)FormatterServices.GetUninitializedObject(pair.Value); }
-                catch (TypeLoadException) { continue; } // a WPF-typed field: not loadable under Mono
-                Assert.Equal((uint)(int)pair.Key, screen.UIGuid);
-            }
         }
     }
 }

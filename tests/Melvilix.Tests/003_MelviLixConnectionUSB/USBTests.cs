@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Caliburn.Micro;
+using Core.Framework.Services.Connection;
 using Core.Framework.Services.Events;
 using MelviLix.Connection.USB;
 using Xunit;
@@ -110,6 +111,8 @@ namespace Melvilix.Tests.USB
             try { connection = new ConnectionUSB(events, null); }
             finally { IoC.GetInstance = getInstance; }
 
+            var completed = new BlockingCollection<DiscoveryError>();
+            connection.DiscoveryCompleted += (s, e) => completed.Add(e.Error);
             connection.Discovery();
             var requests = Enumerable.Range(0, 2).Select(i =>
             {
@@ -126,6 +129,9 @@ namespace Melvilix.Tests.USB
             while (results.TryTake(out _)) { }
             connection.Discovery();
             Assert.Equal((byte)0, Run("Discovery")[1]);
+            DiscoveryError error;
+            Assert.True(completed.TryTake(out error, 10000));
+            Assert.Equal(DiscoveryError.DeviceNotFound, error);
             Assert.Empty(probe.Requests);
         }
     }
