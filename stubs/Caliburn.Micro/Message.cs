@@ -10,7 +10,7 @@ namespace Caliburn.Micro
 {
     /// <summary>
     /// When the element raises E, calls M on the nearest DataContext (from the element up) that has it.
-    /// Arguments: $eventArgs, $source (the element), $view (the target's view), $dataContext, or a literal.
+    /// Arguments: $eventArgs, $source (the element), $view (the target's view), $dataContext, an element's name or name.Property, or a literal.
     /// </summary>
     public static class Message
     {
