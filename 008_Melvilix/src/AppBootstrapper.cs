@@ -62,7 +62,6 @@ namespace Melvilix
             var batch = new CompositionBatch();
             batch.AddExportedValue<IWindowManager>(new WindowManager());
             batch.AddExportedValue<IEventAggregator>(new EventAggregator());
-            batch.AddExportedValue(m_container);
             m_container.Compose(batch);
 
             LogManager.GetLog = type => new Logger(type);

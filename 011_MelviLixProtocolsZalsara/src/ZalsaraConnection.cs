@@ -26,6 +26,8 @@ namespace MelviLix.Protocols.Zalsara
         private static readonly object m_line = new object();
 
         private readonly IEventAggregator m_events;
+        // The bus of this connection's replies, to which the devices it builds subscribe.
+        private readonly IEventAggregator m_bus = new EventAggregator();
         private readonly ZalsaraProtocolManager m_protocolManager = new ZalsaraProtocolManager();
         private SerialPort m_port;
 
@@ -33,7 +35,6 @@ namespace MelviLix.Protocols.Zalsara
         public ZalsaraConnection(IEventAggregator events)
         {
             m_events = events;
-            m_events.Subscribe(this);
         }
 
         public override string Name
@@ -67,7 +68,8 @@ namespace MelviLix.Protocols.Zalsara
         }
 
         /// <summary>
-        /// Requests reach this connection through the RequestInvoker forms; nothing publishes them.
+        /// The Zalsara devices send through the RequestInvoker forms; the requests published on the
+        /// aggregator are the USB devices', so this connection does not subscribe to them.
         /// </summary>
         public override void Handle(ConnectionRequest message)
         {
@@ -117,14 +119,15 @@ namespace MelviLix.Protocols.Zalsara
 
         /// <summary>
         /// Asks every address for its header, firmware and serial number. An address whose first
-        /// answer fails is skipped; each board that answers is handed to the device factory.
+        /// answer fails is skipped; each board that answers is handed to the device factory, and a
+        /// run that finds none reports DeviceNotFound.
         /// </summary>
         public override void Discovery()
         {
             Task.Run(() =>
             {
                 var addresses = m_protocolManager.GetDiscoveryRequests();
-                int done = 0;
+                int done = 0, found = 0;
                 foreach (var address in addresses)
                 {
                     var responses = new List<ConnectionResponse>();
@@ -135,10 +138,15 @@ namespace MelviLix.Protocols.Zalsara
                         responses.Add(response);
                     }
                     if (responses.Count == address.Value.Count())
+                    {
+                        found++;
                         FactorizeDevice(m_protocolManager.GetDiscoveryResponce(responses));
+                    }
                     OnDiscoveryProgressChanged(new ValueEventArgs<double>(100.0 * ++done / addresses.Count));
                 }
                 OnDiscoveryProgressChanged(new ValueEventArgs<double>(0));
+                if (found == 0)
+                    OnDiscoveryCompleted(new DiscoveryCompleteEventArgs((IDevice)null, -1, DiscoveryError.DeviceNotFound));
             });
         }
 
@@ -152,12 +160,12 @@ namespace MelviLix.Protocols.Zalsara
             request.Parameters.Add(DeviceFactoryAvailableParameters.ID, id);
             request.Parameters.Add(DeviceFactoryAvailableParameters.SerialNumber, discovery.Parameters[ProtocolManagerGenericParameter.SerialNumber]);
             request.Parameters.Add(DeviceFactoryAvailableParameters.ErrorCallback, new Action<int>(x =>
-                OnDiscoveryCompleted(new DiscoveryCompleteEventArgs((IDevice)null, x, DiscoveryError.DeviceNotFound))));
+                OnDiscoveryCompleted(new DiscoveryCompleteEventArgs((IDevice)null, x, DiscoveryError.FactoryError))));
             request.Parameters.Add(DeviceFactoryAvailableParameters.FactorizedCallback, new Action<IDevice>(device =>
             {
-                device.Connection = this;
                 // The device model takes its versions and serial number from this reply.
-                m_events.Publish(discovery);
+                device.ConnectionBus = m_bus;
+                m_bus.Publish(discovery);
                 OnDiscoveryCompleted(new DiscoveryCompleteEventArgs(device, id, DiscoveryError.None));
             }));
             m_events.Publish(request);

@@ -6,8 +6,6 @@ namespace MelviLix.Audio.Components
     public enum SamplingFrequency
     {
         SampleRate48KHz = 48,
-        SampleRate96KHz = 96,
-        Frequency48kHz = SampleRate48KHz,
-        K48 = SampleRate48KHz
+        SampleRate96KHz = 96
     }
 }

@@ -2,7 +2,7 @@ namespace MelviLix.Devices.RedLineV2
 {
     /// <summary>
     /// Keys of the screens in UIPlugin: the int guid each screen declares as UIGuid, boxed as
-    /// UIFactory looks it up (the values of PelritoUITypes).
+    /// UIFactory looks it up (the values of PelritoUITypes, but OutputConfiguration's UIGuid is 99).
     /// </summary>
     internal static class UIPluginId
     {

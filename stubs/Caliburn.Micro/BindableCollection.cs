@@ -9,7 +9,6 @@ namespace Caliburn.Micro
 {
     public interface IObservableCollection<T> : IList<T>, INotifyPropertyChanged, INotifyCollectionChanged
     {
-        void AddRange(IEnumerable<T> items);
         void RemoveRange(IEnumerable<T> items);
     }
 
@@ -39,12 +38,6 @@ namespace Caliburn.Micro
         protected override void OnPropertyChanged(PropertyChangedEventArgs e)
         {
             if (!m_suspended) base.OnPropertyChanged(e);
-        }
-
-        public virtual void AddRange(IEnumerable<T> items)
-        {
-            var list = items.ToList();
-            Execute.OnUIThread(() => Batch(() => { foreach (var item in list) base.InsertItem(Count, item); }));
         }
 
         public virtual void RemoveRange(IEnumerable<T> items)

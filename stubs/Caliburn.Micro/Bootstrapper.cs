@@ -8,7 +8,7 @@ namespace Caliburn.Micro
 {
     /// <summary>
     /// Created with useApplication = true (the default, e.g. as an App.xaml resource) it hooks the current
-    /// Application's Startup/Exit and binds Execute to the UI dispatcher. With useApplication = false it touches
+    /// Application's Startup and binds Execute to the UI dispatcher. With useApplication = false it touches
     /// no WPF type, so its composition (SelectAssemblies, Configure, IoC) can run in a test without WPF.
     /// No member signature holds a WPF type, so subclasses load where WPF is missing.
     /// </summary>
@@ -62,9 +62,6 @@ namespace Caliburn.Micro
         /// <summary>Runs on Application.Startup (e is the StartupEventArgs).</summary>
         protected virtual void OnStartup(object sender, EventArgs e) { }
 
-        /// <summary>Runs on Application.Exit (e is the ExitEventArgs).</summary>
-        protected virtual void OnExit(object sender, EventArgs e) { }
-
         /// <summary>Shows the model of the given type, taken from IoC, as a window through the IWindowManager from IoC.</summary>
         protected void DisplayRootViewFor(Type viewModelType)
         {
@@ -72,8 +69,6 @@ namespace Caliburn.Micro
         }
 
         internal void RaiseStartup(object sender, EventArgs e) { OnStartup(sender, e); }
-
-        internal void RaiseExit(object sender, EventArgs e) { OnExit(sender, e); }
     }
 
     public class Bootstrapper<TRootModel> : Bootstrapper
@@ -95,7 +90,6 @@ namespace Caliburn.Micro
             var application = System.Windows.Application.Current;
             if (application == null) return;
             application.Startup += bootstrapper.RaiseStartup;
-            application.Exit += bootstrapper.RaiseExit;
         }
     }
 }

@@ -63,32 +63,10 @@ namespace Caliburn.Micro
         }
     }
 
-    /// <summary>Conducts one item at a time.</summary>
-    public partial class Conductor<T> : ConductorBaseWithActiveItem<T> where T : class
+    /// <summary>Holds the collection conductor the parts derive from (Conductor&lt;T&gt;.Collection.OneActive).</summary>
+    public class Conductor<T> where T : class
     {
-        public override void ActivateItem(T item)
-        {
-            if (item != null && item.Equals(ActiveItem))
-            {
-                if (IsActive) ScreenExtensions.TryActivate(item);
-                return;
-            }
-            AskCanClose(ActiveItem, canClose => { if (canClose) ChangeActiveItem(item, true); });
-        }
-
-        public override void DeactivateItem(T item, bool close)
-        {
-            if (item == null || !item.Equals(ActiveItem)) return;
-            if (!close) ScreenExtensions.TryDeactivate(item, false);
-            else AskCanClose(item, canClose => { if (canClose) ChangeActiveItem(default(T), true); });
-        }
-
-        protected override void OnDeactivate(bool close)
-        {
-            ScreenExtensions.TryDeactivate(ActiveItem, close);
-        }
-
-        public partial class Collection
+        public class Collection
         {
             /// <summary>Conducts many items, of which one is active.</summary>
             public class OneActive : ConductorBaseWithActiveItem<T>

@@ -16,7 +16,6 @@ namespace Caliburn.Micro
     public interface IEventAggregator
     {
         void Subscribe(object instance);
-        void Unsubscribe(object instance);
         void Publish(object message);
     }
 
@@ -33,12 +32,6 @@ namespace Caliburn.Micro
                 if (m_subscribers.Any(x => ReferenceEquals(x.Target, instance))) return;
                 m_subscribers.Add(new WeakReference(instance));
             }
-        }
-
-        public virtual void Unsubscribe(object instance)
-        {
-            lock (m_subscribers)
-                m_subscribers.RemoveAll(x => !x.IsAlive || ReferenceEquals(x.Target, instance));
         }
 
         /// <summary>Delivers the message on the caller's thread to every live subscriber handling its type, before returning.</summary>

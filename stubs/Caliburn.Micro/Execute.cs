@@ -17,16 +17,6 @@ namespace Caliburn.Micro
             DispatcherBinding.Bind(out s_checkAccess, out s_invoke, out s_post);
         }
 
-        /// <summary>Goes back to running everything inline.</summary>
-        public static void ResetWithoutDispatcher()
-        {
-            s_checkAccess = null;
-            s_invoke = null;
-            s_post = null;
-        }
-
-        public static bool InDesignMode => false;
-
         public static void OnUIThread(this System.Action action)
         {
             if (s_invoke == null || s_checkAccess()) action();

@@ -9,22 +9,14 @@ namespace Caliburn.Micro
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public bool IsNotifying { get; set; } = true;
-
         public virtual void NotifyOfPropertyChange(string propertyName)
         {
-            if (IsNotifying)
-                Execute.OnUIThread(() => OnPropertyChanged(new PropertyChangedEventArgs(propertyName)));
+            Execute.OnUIThread(() => OnPropertyChanged(new PropertyChangedEventArgs(propertyName)));
         }
 
         public void NotifyOfPropertyChange<TProperty>(Expression<Func<TProperty>> property)
         {
             NotifyOfPropertyChange(GetMemberName(property));
-        }
-
-        public void Refresh()
-        {
-            NotifyOfPropertyChange(string.Empty);
         }
 
         protected void OnPropertyChanged(PropertyChangedEventArgs e)

@@ -11,27 +11,15 @@ namespace Caliburn.Micro
         string DisplayName { get; set; }
     }
 
-    public class ActivationEventArgs : EventArgs
-    {
-        public bool WasInitialized { get; set; }
-    }
-
     public class DeactivationEventArgs : EventArgs
     {
         public bool WasClosed { get; set; }
-    }
-
-    public class ViewAttachedEventArgs : EventArgs
-    {
-        public object View { get; set; }
-        public object Context { get; set; }
     }
 
     public interface IActivate
     {
         bool IsActive { get; }
         void Activate();
-        event EventHandler<ActivationEventArgs> Activated;
     }
 
     public interface IDeactivate
@@ -59,7 +47,6 @@ namespace Caliburn.Micro
     {
         void AttachView(object view, object context = null);
         object GetView(object context = null);
-        event EventHandler<ViewAttachedEventArgs> ViewAttached;
     }
 
     public interface IScreen : IHaveDisplayName, IActivate, IDeactivate, IGuardClose, INotifyPropertyChanged
@@ -72,13 +59,10 @@ namespace Caliburn.Micro
         private static readonly object s_defaultContext = new object();
         private readonly Dictionary<object, object> m_views = new Dictionary<object, object>();
 
-        public event EventHandler<ViewAttachedEventArgs> ViewAttached;
-
         public virtual void AttachView(object view, object context = null)
         {
             m_views[context ?? s_defaultContext] = view;
             OnViewAttached(view, context);
-            ViewAttached?.Invoke(this, new ViewAttachedEventArgs { View = view, Context = context });
         }
 
         public virtual object GetView(object context = null)
@@ -133,15 +117,12 @@ namespace Caliburn.Micro
 
         public bool IsInitialized { get; private set; }
 
-        public event EventHandler<ActivationEventArgs> Activated;
-
         public event EventHandler<DeactivationEventArgs> Deactivated;
 
         void IActivate.Activate()
         {
             if (IsActive) return;
-            var initializing = !IsInitialized;
-            if (initializing)
+            if (!IsInitialized)
             {
                 IsInitialized = true;
                 OnInitialize();
@@ -149,7 +130,6 @@ namespace Caliburn.Micro
             m_closed = false;
             IsActive = true;
             OnActivate();
-            Activated?.Invoke(this, new ActivationEventArgs { WasInitialized = initializing });
         }
 
         void IDeactivate.Deactivate(bool close)

@@ -50,18 +50,24 @@ namespace Caliburn.Micro
 
     public static class ViewModelBinder
     {
-        /// <summary>Sets the view's DataContext, applies the name conventions, attaches the view to the model and reports its first Loaded.</summary>
+        // Set on a view once it has been bound: a view shown again (the model's cached view) keeps its conventions and Loaded report.
+        private static readonly DependencyProperty BoundProperty =
+            DependencyProperty.RegisterAttached("Bound", typeof(bool), typeof(ViewModelBinder), new PropertyMetadata(false));
+
+        /// <summary>Sets the view's DataContext, applies the name conventions once, attaches the view to the model and reports its first Loaded.</summary>
         public static void Bind(object model, DependencyObject view, object context)
         {
             var element = view as FrameworkElement;
             if (element == null) return;
+            var firstBind = !(bool)element.GetValue(BoundProperty);
+            element.SetValue(BoundProperty, true);
             if (!ReferenceEquals(element, model))
             {
                 element.DataContext = model;
-                ApplyConventions(model, element);
+                if (firstBind) ApplyConventions(model, element);
             }
             (model as IViewAware)?.AttachView(view, context);
-            if (model is ViewAware aware)
+            if (firstBind && model is ViewAware aware)
             {
                 if (element.IsLoaded) aware.RaiseViewLoaded(view);
                 else

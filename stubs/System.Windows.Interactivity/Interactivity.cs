@@ -17,26 +17,18 @@ namespace System.Windows.Interactivity
 
         DependencyObject IAttachedObject.AssociatedObject => m_associatedObject;
 
-        public void Attach(DependencyObject dependencyObject) { m_associatedObject = dependencyObject; OnAttached(); }
+        public void Attach(DependencyObject dependencyObject) { m_associatedObject = dependencyObject; }
 
-        public void Detach() { OnDetaching(); m_associatedObject = null; }
-
-        protected virtual void OnAttached() { }
-
-        protected virtual void OnDetaching() { }
+        public void Detach() { m_associatedObject = null; }
     }
 
     public abstract class TriggerAction : DependencyObject, IAttachedObject
     {
         public DependencyObject AssociatedObject { get; private set; }
 
-        public void Attach(DependencyObject dependencyObject) { AssociatedObject = dependencyObject; OnAttached(); }
+        public void Attach(DependencyObject dependencyObject) { AssociatedObject = dependencyObject; }
 
-        public void Detach() { OnDetaching(); AssociatedObject = null; }
-
-        protected virtual void OnAttached() { }
-
-        protected virtual void OnDetaching() { }
+        public void Detach() { AssociatedObject = null; }
 
         protected abstract void Invoke(object parameter);
 

@@ -186,7 +186,7 @@ int main(int argc, char **argv)
     }
 
     for (;;) {
-        if (read(fd, &c, 1) != 1) { usleep(10000); continue; }
+        if (read(fd, &c, 1) != 1) return 0; /* the other end of the line is gone */
         if (k == 0 && c != 0x02) continue;
         f[k++] = c;
         if (k == 5) { len = (f[3] << 8) | f[4]; if (len < 1 || len > 1017) k = 0; }

@@ -28,7 +28,7 @@ namespace MelviLix.Devices.RedLineV2.ViewModels
     /// </summary>
     [Export(typeof(KMTMKIViewModel))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    public class KMTMKIViewModel : BRD28KViewModelBase
+    public class KMTMKIViewModel : BRD28KViewModelBase, IFactoryConfigurable
     {
         /// <summary>
         /// DSP A Identification Value
@@ -724,6 +724,8 @@ namespace MelviLix.Devices.RedLineV2.ViewModels
         /// Configuration List
         /// </summary>
         public BindableCollection<FactoryOutputConfigurationViewModel> Configurations { get; protected set; }
+
+        IObservableCollection<FactoryOutputConfigurationViewModel> IFactoryConfigurable.Configurations { get { return Configurations; } }
 
         /// <summary>
         /// DSP1 Channel 1 Output SUB Mute

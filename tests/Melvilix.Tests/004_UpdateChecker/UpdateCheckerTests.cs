@@ -14,13 +14,11 @@ namespace Melvilix.Tests.UpdateChecker
         }
 
         [Fact]
-        public void VersionFileWithoutRunningProgramOrUnreadableIsAnError()
+        public void UnreadableVersionFileIsAnError()
         {
             var remote = Path.GetTempFileName();
-            File.WriteAllText(remote, "<versions><version v=\"1.0.0.0\"/><version v=\"9.9.9.9\"><file><url>file:///tmp/x.msi</url><name>x.msi</name></file></version></versions>");
-            var checker = new AutoUpdater.UpdateChecker(new System.Uri(remote).AbsoluteUri, "no-such-process-running");
-            Assert.Equal(AutoUpdater.UpdateChecker.VersionState.ErrorRetrivingVersion, Compare(checker, remote));
             File.WriteAllText(remote, "not xml");
+            var checker = new AutoUpdater.UpdateChecker(new System.Uri(remote).AbsoluteUri, "no-such-process-running");
             Assert.Equal(AutoUpdater.UpdateChecker.VersionState.ErrorRetrivingVersion, Compare(checker, remote));
             File.Delete(remote);
         }

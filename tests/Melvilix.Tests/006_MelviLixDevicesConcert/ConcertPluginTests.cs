@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Core.Framework.Plugins;
+using Core.Framework.Services.Preset;
 using MelviLix.Devices.BRD28K.Presets;
 using MelviLix.Devices.Concert;
 using Xunit;
@@ -28,6 +29,9 @@ namespace Melvilix.Tests.Concert
             Assert.True(range.Key.IsContained(new Version(1, 50)));
             Assert.False(range.Key.IsContained(new Version(1, 88)));
             Assert.True(range.Key.CanBeUsedAsDefault);
+            // PresetManagerFactory hands the .khp manager to the types its descriptor lists.
+            var presets = (IPresetManagerInfo)Activator.CreateInstance(typeof(DevicePlugin).Assembly.GetType("MelviLix.Devices.Concert.Presets.ConcertPresetManagerDescriptor"), true);
+            Assert.Contains(type, presets.SupportedDevices);
         }
 
         [Fact]

@@ -132,7 +132,7 @@ namespace Melvilix.Tests.Core
             }
             finally { User.Privilege = Privileges.User; }
 
-            Assert.Equal(new[] { 37 }, provider.GetUIEntityInfoForDevice(16, Privileges.Root).Select(x => x.Guid));
+            Assert.Equal(new[] { 31, 37 }, provider.GetUIEntityInfoForDevice(16, Privileges.Root).Select(x => x.Guid));
             Assert.Equal(new[] { "Concert Generic" }, provider.GetPresettableUIEntityInfoForDevice(12).Select(x => x.Name));
             Assert.Equal(Enumerable.Range(1, 10), provider.GetAddressForDeviceUI(8, "Input", 0));
             Assert.Empty(provider.GetAddressForDeviceUI(8, "Input", 1));

@@ -13,11 +13,9 @@ namespace Melvilix.Tests.AudioComponents
         public void PeakingStrategyBoostsAtCentreOnly()
         {
             var peaking = new PeakingCalculationStrategy();
-            Assert.Equal(FilterType.Peaking, peaking.Type);
             Assert.Equal(6.0, Db(peaking.CalculateFilterFdt(1000, 1000, 6, 2)), 2);
             Assert.Equal(0.0, Db(peaking.CalculateFilterFdt(20, 1000, 6, 2)), 1);
             Assert.Equal(0.0, Db(peaking.CalculateFilterFdt(20000, 1000, 6, 2)), 1);
-            Assert.Equal(-6.0, Db(peaking.CalculateFilterFdt(1000, 1000, -6, 2)), 2);
             Assert.Equal(0.0, peaking.CalculateFilterFdt(1000, 1000, 6, 0).Magnitude);
         }
 

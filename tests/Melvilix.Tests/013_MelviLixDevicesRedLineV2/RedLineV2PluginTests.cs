@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Core.Framework.Plugins;
+using Core.Framework.Services.Preset;
 using MelviLix.Devices.BRD28K.Presets;
 using MelviLix.Devices.RedLineV2;
 using Xunit;
@@ -32,6 +33,20 @@ namespace Melvilix.Tests.RedLineV2
             Assert.False(range.Key.IsContained(new Version(major, minor + 1)));
             // Outside the PELRITO range DeviceFactory falls to UnsupportedDeviceViewModel; the MKI range is the default.
             Assert.Equal(usableAsDefault, range.Key.CanBeUsedAsDefault);
+        }
+
+        [Fact]
+        public void EveryRegisteredTypeHasOnePresetManager()
+        {
+            var plugin = new Plugin();
+            plugin.Initialize();
+            // The managers' descriptors (the managers hold a model field, which does not load under Mono).
+            var descriptors = new[] { "PELRITOPresetManagerInfo", "KMTMKIPresetManagerDescriptor" }
+                .Select(x => (IPresetManagerInfo)Activator.CreateInstance(typeof(Plugin).Assembly.GetType("MelviLix.Devices.RedLineV2.Presets." + x), true));
+
+            // PresetManagerFactory answers a type only through a manager that lists it.
+            foreach (int type in plugin.ExportedModels.Keys)
+                Assert.Single(descriptors, x => x.SupportedDevices.Contains(type));
         }
 
         [Fact]
@@ -67,7 +82,10 @@ namespace Melvilix.Tests.RedLineV2
         public void MkiDefaultPresetLoadsWithOutputConfigurationsAndMarshals(int type)
         {
             var preset = Load<Brd28KConfigurablePresetInfo>(type, new Version(1, 13));
-            Assert.Contains(33, preset.Uis.Select(x => x.Guid));
+            // UIFactory opens each listed screen by its guid: 001's Input, Output, Factory and 013's own.
+            var screens = new UIPluginBase[] { new UIPlugin(), new MelviLix.Devices.BRD28K.UIPlugin() };
+            foreach (var x in screens) x.Initialize();
+            Assert.All(preset.Uis, ui => Assert.Contains(screens, x => x.ExportedUI.ContainsKey(ui.Guid)));
             Assert.Equal(4, preset.Configurations.Count);
             Assert.NotNull(DevicePresetMarshaller.FromPresetInfoToBinary(preset, typeof(Plugin).Assembly));
         }

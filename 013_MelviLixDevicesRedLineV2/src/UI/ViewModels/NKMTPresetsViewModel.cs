@@ -170,7 +170,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
                 MessageBoxResult result = MessageBoxResult.Yes;
                 if (slot != null)
                 {
-                    // The overwrite prompt appears only when the target slot holds a Ready preset.
+                    // The overwrite prompt appears only when the target slot holds a Valid preset.
                     // Empty or invalid slots are overwritten without asking.
                     if (slot.Validity == PresetValidity.Valid)
                     {
@@ -284,7 +284,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
 
         public void EraseUserPreset()
         {
-            // An empty or non-Ready slot reports "empty" instead of erasing.
+            // An empty or non-Valid slot reports "empty" instead of erasing.
             SigmaPresetInfoViewModel presetSlot = ViewModel.Presets.FirstOrDefault(x => x.PresetID == ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).PresetID);
             if (presetSlot != null && presetSlot.Validity == PresetValidity.Valid)
             {
@@ -344,7 +344,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
             get
             {
                 // Actions are disabled while the device is Busy. Load, export and
-                // erase also need a Ready preset.
+                // erase also need a Valid preset.
                 if (ViewModel.Status.SubState != Core.Framework.Services.Device.DeviceState.Busy &&
                     ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).Validity == PresetValidity.Valid)
                     return true;
