@@ -150,7 +150,7 @@ namespace MelviLix.Devices.BlueLine.Presets
 
                 stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
             }
-            else if (device.Status.State == Core.Framework.Services.Device.DeviceLinkState.Disconnected)
+            else if (device.Status.State == Core.Framework.Services.Device.DeviceLinkState.Offline)
             {
                 String[] names = Assembly.GetExecutingAssembly().GetManifestResourceNames();
                 var kbps = names.Where(x => x.EndsWith(".kbp"));

@@ -126,7 +126,7 @@ namespace Core.Framework.Services.Device
     /// <summary>
     /// Demo is its own link state beside Online and Offline.
     /// </summary>
-    public enum DeviceLinkState { None, Online, Offline, Demo, Error, Linked, Disconnected, Opened }
+    public enum DeviceLinkState { None, Online, Offline, Demo, Error, Linked, Opened }
     /// <summary>
     /// Kept apart from the link state, so a device can be, for example, Online and Reconnecting at
     /// once.
