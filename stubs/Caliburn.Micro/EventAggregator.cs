@@ -1,4 +1,4 @@
-// Stand-in for Caliburn.Micro 1.x: IHandle, IEventAggregator and a synchronous EventAggregator holding subscribers weakly.
+// Stand-in for Caliburn.Micro 1.x: IHandle, IEventAggregator and an EventAggregator holding subscribers weakly, delivering on the UI thread.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,7 +34,7 @@ namespace Caliburn.Micro
             }
         }
 
-        /// <summary>Delivers the message on the caller's thread to every live subscriber handling its type, before returning.</summary>
+        /// <summary>Delivers the message on the UI thread (Execute.OnUIThread) to every live subscriber handling its type, before returning.</summary>
         public virtual void Publish(object message)
         {
             if (message == null) throw new ArgumentNullException(nameof(message));
@@ -45,16 +45,19 @@ namespace Caliburn.Micro
                 targets = m_subscribers.Select(x => x.Target).Where(x => x != null).ToArray();
             }
             var messageType = message.GetType();
-            foreach (var target in targets)
+            Execute.OnUIThread(() =>
             {
-                foreach (var handler in target.GetType().GetInterfaces())
+                foreach (var target in targets)
                 {
-                    if (!handler.IsGenericType || handler.GetGenericTypeDefinition() != typeof(IHandle<>)) continue;
-                    if (!handler.GetGenericArguments()[0].IsAssignableFrom(messageType)) continue;
-                    try { handler.GetMethod("Handle").Invoke(target, new[] { message }); }
-                    catch (TargetInvocationException e) { throw e.InnerException ?? e; }
+                    foreach (var handler in target.GetType().GetInterfaces())
+                    {
+                        if (!handler.IsGenericType || handler.GetGenericTypeDefinition() != typeof(IHandle<>)) continue;
+                        if (!handler.GetGenericArguments()[0].IsAssignableFrom(messageType)) continue;
+                        try { handler.GetMethod("Handle").Invoke(target, new[] { message }); }
+                        catch (TargetInvocationException e) { throw e.InnerException ?? e; }
+                    }
                 }
-            }
+            });
         }
     }
 }

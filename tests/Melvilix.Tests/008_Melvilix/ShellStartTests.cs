@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using Caliburn.Micro;
@@ -61,6 +62,26 @@ namespace Melvilix.Tests.Shell
                 AppDomain.Unload(domain);
                 Directory.Delete(cache, true);
             }
+        }
+
+        [Fact]
+        public void ProgramsConfigCarriesTheAddressSettingsWithTheirDefaults()
+        {
+            var config = ConfigurationManager.OpenMappedExeConfiguration(
+                new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "K-framework.exe.config") }, ConfigurationUserLevel.None);
+            var read = config.GetSectionGroup("userSettings").Sections.Cast<ClientSettingsSection>()
+                .SelectMany(section => section.Settings.Cast<SettingElement>().Select(setting => new
+                {
+                    Name = section.SectionInformation.Name + "." + setting.Name,
+                    Value = setting.Value.ValueXml.InnerText,
+                    // The settings class of the section's name, in the assembly beside the tests that holds it.
+                    Default = new[] { "Core", "K-framework", "MelviLix.Protocols.Zalsara" }.Select(a => Type.GetType(section.SectionInformation.Name + ", " + a)).Single(t => t != null)
+                        .GetProperty(setting.Name).GetCustomAttributes(typeof(DefaultSettingValueAttribute), false).Cast<DefaultSettingValueAttribute>().Single().Value,
+                })).ToArray();
+
+            Assert.Equal(new[] { "Core.Properties.Settings.PswUrl", "Melvilix.Properties.Settings.UpdateUrl", "MelviLix.Protocols.Zalsara.Properties.Settings.PortName", "MelviLix.Protocols.Zalsara.Properties.Settings.BaudRate" },
+                         read.Select(x => x.Name));
+            Assert.All(read, x => Assert.Equal(x.Default, x.Value));
         }
     }
 }
