@@ -77,6 +77,7 @@ namespace MelviLix.Devices.BRD28K
         public BRD28KGroupBase()
         {
             this.CanAcceptItem = true;
+            this.CanAssignSelectedChannelToGroup = true;
             this.IsManaged = false;
             m_EventAggregator = IoC.Get<IEventAggregator>();
             m_EventAggregator.Subscribe(this);

@@ -233,9 +233,12 @@ namespace MelviLix.Devices.Concert
       preset.FirFilters = new List<FIRFilter>();
       var eventFirA = await DumpFir(0);
       var eventFirB = await DumpFir(1);
-      // Both filters are stored at 48 kHz with 400 as the last argument, whatever the dump held.
-      preset.FirFilters.Add(new FIRFilter(eventFirA.Data.ToArray(), SamplingFrequency.SampleRate48KHz, 400));
-      preset.FirFilters.Add(new FIRFilter(eventFirB.Data.ToArray(), SamplingFrequency.SampleRate48KHz, 400));
+      // Each filter whose dump succeeded is stored at 48 kHz with 400 as the last argument, whatever
+      // the dump held; an empty slot (EEPROM 13 bit clear) adds none.
+      if (eventFirA.Result == KarbusProtocolManager.KARBUS_OK)
+        preset.FirFilters.Add(new FIRFilter(eventFirA.Data.ToArray(), SamplingFrequency.SampleRate48KHz, 400));
+      if (eventFirB.Result == KarbusProtocolManager.KARBUS_OK)
+        preset.FirFilters.Add(new FIRFilter(eventFirB.Data.ToArray(), SamplingFrequency.SampleRate48KHz, 400));
       return preset;
     }
 

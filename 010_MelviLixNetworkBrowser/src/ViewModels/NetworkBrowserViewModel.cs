@@ -186,6 +186,9 @@ namespace MelviLix.NetworkBrowser.ViewModels
             {
                 viewModel.GetModel().Initialize();
                 this.ActivateItem(viewModel);
+                var aliveCheck = viewModel as ISupportAliveCheck;
+                if (aliveCheck != null)
+                    Execute.OnUIThread(aliveCheck.StartCheck);
             }
         }
 

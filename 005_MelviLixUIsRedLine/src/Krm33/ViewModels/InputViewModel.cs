@@ -17,6 +17,7 @@ namespace MelviLix.UIs.RedLine.Krm33.ViewModels
     /// <summary>
     /// Exported through MEF both as a managed UI and under its own type.
     /// </summary>
+    [PartCreationPolicy(CreationPolicy.NonShared)]
     [Export(typeof(IManagedUI))]
     [Export(typeof(InputViewModel))]
     class InputViewModel : ViewModelBase
