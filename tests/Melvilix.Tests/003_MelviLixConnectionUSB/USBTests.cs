@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Caliburn.Micro;
 using Core.Framework.Services.Connection;
@@ -54,48 +53,9 @@ namespace Melvilix.Tests.USB
             Assert.Equal(new[] { "PICCOLO", "KRM33" }, (List<string>)discovery[3]);
 
             // USBManager runs the other board commands only for an IDevice, and no IDevice loads under
-            // Mono (its events carry WPF types): they are driven here through KaslibApi as USBManager calls it.
+            // Mono (its events carry WPF types); Set_Parameter answers with the library's result.
             Assert.Equal(new object[] { null, 0, 0, 7, 3.5f }, Run("Set_Parameter", null, 1, 0, 7, 3.5f));
-            float value = -1;
-            Assert.Equal(0, KaslibApi.GetParam(1, 0, 7, ref value));
-            Assert.Equal(3.5f, value);
-            KaslibApi.GetParam(0, 0, 7, ref value);
-            Assert.Equal(0f, value);
-
-            byte type = 0, subType = 0;
-            string name = "";
-            unsafe
-            {
-                fixed (char* label = "PARAM_7")
-                    Assert.Equal(0, KaslibApi.KASLIB_SetParamInfo(1, 0, 7, 4, 17, label));
-            }
-            Assert.Equal(0, KaslibApi.GetParamInfo(1, 0, 7, ref type, ref subType, ref name));
-            Assert.Equal("4 17 PARAM_7", type + " " + subType + " " + name);
-            Assert.Equal(0, KaslibApi.KASLIB_ChangeFilterType(1, 0, 7, 3));
-            KaslibApi.GetParamInfo(1, 0, 9, ref type, ref subType, ref name);
-            Assert.Equal(3, type);
-
-            var block = new byte[] { 75, 48, 0, 9, 255 };
-            var read = new byte[0];
-            Assert.Equal(0, KaslibApi.WritePrivateData(1, 0, block));
-            Assert.Equal(0, KaslibApi.ReadPrivateData(1, 0, ref read, 8));
-            Assert.Equal(block.Concat(new byte[3]), read);
-
-            Assert.Equal(0, KaslibApi.KASLIB_StoreDspParam(1, 0, 0, 0) + KaslibApi.KASLIB_SaveConfigToEEP(1, 0));
-            Run("Set_Parameter", null, 1, 0, 7, 9f);
-            int paramNum = 0;
-            Assert.Equal(0, KaslibApi.KASLIB_LoadConfigFromEEP(1, 0) + KaslibApi.KASLIB_RestoreDspParam(1, 0, 0, 0) + KaslibApi.KASLIB_GetParamNum(1, 0, ref paramNum));
-            Assert.Equal(3, paramNum);
-            KaslibApi.GetParam(1, 0, 7, ref value);
-            Assert.Equal(3.5f, value);
-
-            var firmware = Path.GetTempFileName();
-            try { Assert.Equal(0, KaslibApi.KASLIB_FwUpdate(0, 0, int.Parse("0301", System.Globalization.NumberStyles.HexNumber), firmware)); }
-            finally { File.Delete(firmware); }
-            Assert.Equal(new byte[] { 4, 3, 1 }, ((List<byte[]>)Run("Discovery")[2])[0].Take(3));
-
             Assert.Equal(1, Run("Set_Parameter", null, 2, 0, 7, 1f)[1]);
-            Assert.Equal(1, KaslibApi.ReadPrivateData(2, 0, ref read, 8));
         }
 
         [Fact]

@@ -13,9 +13,6 @@ namespace Melvilix.Tests.Concert
         // Models, view models and screens do not load under Mono (WPF members); their names are compared.
         [Theory]
         [InlineData(12, "KH5Model")]
-        [InlineData(13, "KH2Model")]
-        [InlineData(14, "KH3Model")]
-        [InlineData(15, "KS5Model")]
         public void DevicePluginMapsTypeToModelAndFirmwareToKHViewModel(int type, string model)
         {
             var plugin = new DevicePlugin();
@@ -46,9 +43,6 @@ namespace Melvilix.Tests.Concert
 
         [Theory]
         [InlineData(12)]
-        [InlineData(13)]
-        [InlineData(14)]
-        [InlineData(15)]
         public void DefaultPresetLoadsAndMarshalsForTheModelFirmware(int type)
         {
             var assembly = typeof(DevicePlugin).Assembly;

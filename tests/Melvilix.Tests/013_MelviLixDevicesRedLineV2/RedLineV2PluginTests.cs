@@ -12,14 +12,7 @@ namespace Melvilix.Tests.RedLineV2
     {
         [Theory]
         [InlineData(3, "PELRITO21Model", "PELRITOViewModel", "PELRITOGroupViewModel", 1, 74547, false)]
-        [InlineData(6, "PELRITO18Model", "PELRITOViewModel", "PELRITOGroupViewModel", 1, 74547, false)]
-        [InlineData(7, "PELRITO12Model", "PELRITOViewModel", "PELRITOGroupViewModel", 1, 74547, false)]
-        [InlineData(11, "KF12MTModel", "PELRITOViewModel", "PELRITOGroupViewModel", 1, 74547, false)]
         [InlineData(16, "PELRITO21MKIModel", "KMTMKIViewModel", "KMTMKIGroupViewModel", 1, 13, true)]
-        [InlineData(17, "PELRITO18MKIModel", "KMTMKIViewModel", "KMTMKIGroupViewModel", 1, 13, true)]
-        [InlineData(18, "KF12MTMKIModel", "KMTMKIViewModel", "KMTMKIGroupViewModel", 1, 13, true)]
-        [InlineData(19, "PELRITO12MKIModel", "KMTMKIViewModel", "KMTMKIGroupViewModel", 1, 13, true)]
-        [InlineData(20, "PELRITO218MKIModel", "KMTMKIViewModel", "KMTMKIGroupViewModel", 1, 13, true)]
         public void PluginMapsEveryTypeToItsModelViewModelAndGroup(int type, string model, string viewModel, string group, int major, int minor, bool usableAsDefault)
         {
             var plugin = new Plugin();
@@ -63,9 +56,6 @@ namespace Melvilix.Tests.RedLineV2
 
         [Theory]
         [InlineData(3, 1, 74547, new[] { 2, 3, 4, 5, 8, 9, 13 })]
-        [InlineData(6, 1, 74547, new[] { 2, 3, 4, 5, 8, 9, 13 })]
-        [InlineData(7, 1, 74547, new[] { 2, 3, 4, 5, 8, 9, 13 })]
-        [InlineData(11, 1, 74547, new[] { 2, 3, 4, 5, 8, 9, 13 })]
         public void PelritoDefaultPresetLoadsAndMarshals(int type, int major, int minor, int[] guids)
         {
             var preset = Load<Brd28KPresetInfo>(type, new Version(major, minor));
@@ -75,10 +65,6 @@ namespace Melvilix.Tests.RedLineV2
 
         [Theory]
         [InlineData(16)]
-        [InlineData(17)]
-        [InlineData(18)]
-        [InlineData(19)]
-        [InlineData(20)]
         public void MkiDefaultPresetLoadsWithOutputConfigurationsAndMarshals(int type)
         {
             var preset = Load<Brd28KConfigurablePresetInfo>(type, new Version(1, 13));

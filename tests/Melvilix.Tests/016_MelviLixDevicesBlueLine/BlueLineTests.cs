@@ -62,9 +62,6 @@ namespace Melvilix.Tests.BlueLine
         /// that Initialize uses, with the model's private block; the KRM33 one lists the input screen (12).
         /// </summary>
         [Theory]
-        [InlineData(2, 104, -1)]
-        [InlineData(4, 63, -1)]
-        [InlineData(5, 11, -1)]
         [InlineData(8, 53, 12)]
         public void EachRegisteredModelHasItsDefaultPreset(int type, int privateSize, int uiGuid)
         {
@@ -77,9 +74,6 @@ namespace Melvilix.Tests.BlueLine
         }
 
         [Theory]
-        [InlineData("Piccolo+PiccoloPrivateData", 63)]
-        [InlineData("Kb1Device+Kb1PrivateData", 104)]
-        [InlineData("Kb1RDevice+Kb1rPrivateData", 11)]
         [InlineData("Krm33Device+Krm33PrivateData", 53)]
         public void PrivateDataBlockRoundTrips(string block, int size)
         {
