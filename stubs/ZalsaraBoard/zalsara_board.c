@@ -5,7 +5,8 @@
  * It opens one end of a serial line (e.g. a socat pty) and answers the frames addressed to
  * the boards given on the command line, from the state it keeps: what is written is read back.
  *
- * usage: zalsara_board <tty> <id>:<type>:<name>:<serial> [...]
+ * usage: zalsara_board <tty> <id>:<type>:<name>:<serial>[:<mcu major>.<minor>:<dsp major>.<minor>] [...]
+ * (firmware versions default to MCU 1.4, DSP 2.5)
  */
 #include <fcntl.h>
 #include <stdio.h>
@@ -23,7 +24,7 @@
 struct board {
     int id;
     unsigned char eep[0x10000], eep2[0x10000];
-    unsigned char dsp[2][256][4], info[2][256][2];
+    unsigned char mcu[2], dsp[2][256][4], info[2][256][2];
     char preset_name[PRESETS][49];
     unsigned char preset_valid[PRESETS], preset_dsp[PRESETS][2][256][4];
     int changed;
@@ -64,7 +65,7 @@ static void handle(struct board *b, int group, int cmd, unsigned char *d, int n)
     switch (group) {
     case 0x80: /* micro */
         switch (cmd) {
-        case 0x80: out[0] = 1; out[1] = 4; reply(b->id, group, cmd, out, 2); return;
+        case 0x80: reply(b->id, group, cmd, b->mcu, 2); return;
         case 0x95: a = d[0] % PRESETS; i = strlen(b->preset_name[a]); memcpy(out, b->preset_name[a], i + 1); reply(b->id, group, cmd, out, i + 1); return;
         case 0x92: a = d[0] % PRESETS; if (b->preset_valid[a]) memcpy(b->dsp, b->preset_dsp[a], sizeof b->dsp);
             out[0] = b->preset_valid[a] ? 0 : 1; reply(b->id, group, cmd, out, 1); return;
@@ -167,7 +168,7 @@ int main(int argc, char **argv)
     unsigned char f[1100], c;
     int k = 0, len = 0, i;
 
-    if (argc < 3) { fprintf(stderr, "usage: %s <tty> <id>:<type>:<name>:<serial> ...\n", argv[0]); return 2; }
+    if (argc < 3) { fprintf(stderr, "usage: %s <tty> <id>:<type>:<name>:<serial>[:<mcu>:<dsp>] ...\n", argv[0]); return 2; }
     fd = open(argv[1], O_RDWR | O_NOCTTY);
     if (fd < 0) { perror(argv[1]); return 1; }
     tcgetattr(fd, &t); cfmakeraw(&t); tcsetattr(fd, TCSANOW, &t);
@@ -175,11 +176,13 @@ int main(int argc, char **argv)
     for (i = 2; i < argc && nboards < MAX_BOARDS; i++) {
         struct board *b = &boards[nboards++];
         char name[64] = "", serial[16] = "";
-        int type = 0, j;
-        sscanf(argv[i], "%d:%d:%47[^:]:%10s", &b->id, &type, name, serial);
+        int type = 0, j, mcu_major = 1, mcu_minor = 4, dsp_major = 2, dsp_minor = 5;
+        sscanf(argv[i], "%d:%d:%47[^:]:%10[^:]:%d.%d:%d.%d", &b->id, &type, name, serial,
+               &mcu_major, &mcu_minor, &dsp_major, &dsp_minor);
         memcpy(b->eep + 0x4007, name, strlen(name));   /* header: name at 7..54 */
         b->eep[0x4038] = type;                           /* device type */
-        b->eep[0x4039] = 2; b->eep[0x403A] = 5;          /* DSP firmware 2.5 */
+        b->eep[0x4039] = dsp_major; b->eep[0x403A] = dsp_minor; /* DSP firmware */
+        b->mcu[0] = mcu_major; b->mcu[1] = mcu_minor;    /* MCU firmware */
         memcpy(b->eep + 0x6000, serial, strlen(serial)); /* serial number, NUL-terminated */
         for (j = 0; j < PRESETS; j++) snprintf(b->preset_name[j], 49, "Preset %d", j);
         b->preset_valid[0] = 1;

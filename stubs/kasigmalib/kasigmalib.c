@@ -3,9 +3,10 @@
  * loads for DllImport("kasigmalib.dll")). It simulates the boards in memory: no USB, no canned replies.
  *
  * Boards come from the environment variable KASLIB_SIM_BOARDS, read by KASLIB_Discovery:
- *   "<model>,<fw major>.<fw minor>,<name>;<model>,..."   e.g. "4,2.3,PICCOLO;8,1.0,KRM33"
+ *   "<model>,<fw major>.<fw minor>,<name>[,<file>];<model>,..."   e.g. "4,2.3,PICCOLO;8,1.0,KRM33"
  * one entry per board (at most maxBoard), addressed 0..n-1; a board found again with the same model
- * and name keeps its memory. Each board keeps its DSP parameters
+ * and name keeps its memory. <file> holds the board's starting private block, as shipped (raw bytes,
+ * at most 256; without it the block starts zeroed). Each board keeps its DSP parameters
  * (value, type, subtype, name), an EEPROM copy of them, its private data block and its firmware
  * version; what is set is what is read back. Calls need KASLIB_Open first; a board that is not
  * there answers KASLIB_ERROR.
@@ -69,7 +70,10 @@ int KASLIB_Discovery(int mode, int maxBoard)
     for (entry = strtok_r(spec, ";", &save); entry && board_num < maxBoard; entry = strtok_r(NULL, ";", &save)) {
         int model = 0, major = 0, minor = 0, n = 0;
         board_t *b = &boards[board_num++];
+        char *file;
+        FILE *f;
         if (sscanf(entry, " %d , %d . %d , %n", &model, &major, &minor, &n) < 3) { board_num--; continue; }
+        if ((file = strchr(entry + n, ','))) *file++ = 0;
         /* A board found again (same model and name) keeps its memory, firmware included. */
         if (b->guid[0] == model && !strncmp(b->name, entry + n, sizeof b->name - 1) && b->name[0]) continue;
         memset(b, 0, sizeof *b);
@@ -77,6 +81,11 @@ int KASLIB_Discovery(int mode, int maxBoard)
         b->guid[1] = (unsigned char)major;
         b->guid[2] = (unsigned char)minor;
         strncpy(b->name, entry + n, sizeof b->name - 1);
+        /* The block the board was shipped with, in its RAM and its EEPROM copy. */
+        if (file && (f = fopen(file, "rb"))) {
+            if (fread(b->priv, 1, PRIV_SIZE, f)) memcpy(b->eep_priv, b->priv, PRIV_SIZE);
+            fclose(f);
+        }
     }
     return KASLIB_OK;
 }
@@ -159,10 +168,12 @@ int KASLIB_StoreDspParam(unsigned char brd, unsigned char dev, unsigned short ad
     return KASLIB_OK;
 }
 
+/* The configuration is the parameter table as it stands (what a .kapm load set) and the private block. */
 int KASLIB_SaveConfigToEEP(unsigned char brd, unsigned char dev)
 {
     board_t *b = board(brd);
     if (!b) return KASLIB_ERROR;
+    memcpy(b->eep, b->dsp, sizeof b->eep);
     memcpy(b->eep_priv, b->priv, PRIV_SIZE);
     return KASLIB_OK;
 }
@@ -232,4 +243,12 @@ int KASLIB_LoadConfigFromKapm(unsigned char brd, unsigned char dev, const char *
 int KASLIB_LoadComprCurve(unsigned char brd, unsigned char dev, unsigned char pid, const char *file)
 {
     return board(brd) && readable(file) ? KASLIB_OK : KASLIB_ERROR;
+}
+
+/* The vendor's per-subtype scaling is not known here: the raw value is given plainly as a float
+ * (subType and max_app_val are not used). */
+int KASLIB_ConvToFloat(int subType, unsigned int app_data, float *param_value, unsigned int max_app_val)
+{
+    *param_value = (float)app_data;
+    return KASLIB_OK;
 }
