@@ -155,7 +155,7 @@ namespace MelviLix.Devices.BlueLine
 
             //setParameter buffering handler-----------
             setParameterBuffer = new Queue<ConnectionRequest>();
-            setParameterThread = new Thread(setParameterWorker);
+            setParameterThread = new Thread(setParameterWorker) { IsBackground = true };
             setParameterThreadGuard = new AutoResetEvent(false);
             setParameterWriteGuard = new AutoResetEvent(false);
             setParameterWaitGuid = Guid.Empty;
@@ -257,15 +257,18 @@ namespace MelviLix.Devices.BlueLine
 
 
 
-                    // The TagID is filled in by SendNotify, so setParameterWaitGuid is read only
-                    // after the send. Handle compares incoming responses against this value.
+                    // The TagID is given and setParameterWaitGuid set before the send, so a fast
+                    // reply is not missed. Handle compares incoming responses against this value.
                     var tmp = setParameterBuffer.Dequeue();
+                    lock (setParameterGuidLocker)
+                    {
+                        ((ConnectionRequestResponce)tmp).TagID = Guid.NewGuid();
+                        setParameterWaitGuid = ((ConnectionRequestResponce)tmp).TagID;
+                    }
                     SendNotify(tmp);
 
-                    setParameterWaitGuid = ((ConnectionRequestResponce)tmp).TagID;
 
-
-                    // This blocks forever if no response with a matching TagID arrives. Nothing
+                    // This waits until a response with a matching TagID arrives. Nothing
                     // else signals setParameterWriteGuard.
                     setParameterWriteGuard.WaitOne();
                     lock (setParameterGuidLocker)
@@ -475,7 +478,7 @@ namespace MelviLix.Devices.BlueLine
                         // ended. Two concurrent work items can both see a dead thread here.
                         if (!setParameterThread.IsAlive)
                         {
-                            setParameterThread = new Thread(setParameterWorker); //restart optimizer thread
+                            setParameterThread = new Thread(setParameterWorker) { IsBackground = true }; //restart optimizer thread
                             setParameterThread.Start();
                         }
                                

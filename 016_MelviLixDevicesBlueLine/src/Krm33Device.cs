@@ -188,6 +188,7 @@ namespace MelviLix.Devices.BlueLine
              // throws before base.OnReadPrivateDataCompleted runs.
              if (x1 != null && x2 != null && x3 != null)
              {
+                 compCurve.Clear();
                  compCurve.Add(new CompressorCurve(FACTORY_RMS_HR_CURVE_ADDR, x2, CompressorFactoryRMS));
                  compCurve.Add(new CompressorCurve(FACTORY_PEAK_CURVE_ADDR, x1, CompressorFactoryPeak));
                  compCurve.Add(new CompressorCurve(ENHANCE_RMS_HR_CURVE_ADDR, x3, CompressorEnhanceRMS));

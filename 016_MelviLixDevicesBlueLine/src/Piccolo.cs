@@ -157,6 +157,7 @@ namespace MelviLix.Devices.BlueLine
             // and the base handler is skipped.
             if (x1 != null && x2 != null)
             {
+                compCurve.Clear();
                 compCurve.Add(new CompressorCurve(CH1_COMP_CURVE_ADDR, x1, CompressorCh1));
                 compCurve.Add(new CompressorCurve(CH2_COMP_CURVE_ADDR, x2, CompressorCh2));
             }
