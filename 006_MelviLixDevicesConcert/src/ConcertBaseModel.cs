@@ -123,8 +123,8 @@ namespace MelviLix.Devices.Concert
         {
           if (!presetRawData.SequenceEqual(exportPresetCompletedEventArgs.PresetRawData.ToArray()))
           {
-            // With two filters both slots are written, otherwise only slot 0; the preset needs at
-            // least one filter.
+            // With two filters both slots are written, with one only slot 0; a preset without
+            // filters writes none.
             if (preset.FirFilters.Count == 2)
             {
               var firfilterA = preset.FirFilters[0];
@@ -132,7 +132,7 @@ namespace MelviLix.Devices.Concert
               var firfilterB = preset.FirFilters[1];
               await UploadFIR(firfilterB.RawFir.ToArray(), 1);
             }
-            else
+            else if (preset.FirFilters.Count == 1)
             {
               var firfilterA = preset.FirFilters[0];
               await UploadFIR(firfilterA.RawFir.ToArray(), 0);
