@@ -5,8 +5,10 @@
  * It opens one end of a serial line (e.g. a socat pty) and answers the frames addressed to
  * the boards given on the command line, from the state it keeps: what is written is read back.
  *
- * usage: zalsara_board <tty> <id>:<type>:<name>:<serial>[:<mcu major>.<minor>:<dsp major>.<minor>] [...]
- * (firmware versions default to MCU 1.4, DSP 2.5)
+ * usage: zalsara_board <tty> <id>:<type>:<name>:<serial>[:<mcu major>.<minor>:<dsp major>.<minor>[:<table>]] [...]
+ * (firmware versions default to MCU 1.4, DSP 2.5). <table> is a default preset XML of 006/013
+ * (<type>_0.0_<version>.xml): the board starts with its parameters' info, addresses and values.
+ * Preset slot s is the image in flash area 80 + s, laid out as 001's DevicePresetMarshaller does.
  */
 #include <fcntl.h>
 #include <stdio.h>
@@ -16,17 +18,16 @@
 #include <unistd.h>
 
 #define MAX_BOARDS 8
-#define PRESETS 32
+#define PRESETS 256
 #define FACTORY_SLOTS 16
-#define FLASH_AREAS 256
+#define FLASH_AREAS (80 + PRESETS)
 #define FLASH_AREA_SIZE 6144
 
 struct board {
     int id;
     unsigned char eep[0x10000], eep2[0x10000];
-    unsigned char mcu[2], dsp[2][256][4], info[2][256][2];
-    char preset_name[PRESETS][49];
-    unsigned char preset_valid[PRESETS], preset_dsp[PRESETS][2][256][4];
+    unsigned char mcu[2], dsp[2][256][4], info[2][256][2], addr[2][256][2];
+    unsigned char preset_valid[PRESETS];
     int changed;
     unsigned char v1000_mode, v1000_preset, v1000_delay[4];
     unsigned char lcd_on, lcd_dim, lcd_reg[256][2];
@@ -57,6 +58,64 @@ static void reply(int id, int group, int cmd, const unsigned char *data, int n)
 
 static void status(struct board *b, int group, int cmd) { unsigned char s = 0; reply(b->id, group, cmd, &s, 1); }
 
+static void swap4(unsigned char *to, const unsigned char *from) { to[0] = from[3]; to[1] = from[2]; to[2] = from[1]; to[3] = from[0]; }
+
+/* The image: per DSP a 64-byte header (version 1, entry count, entry bytes: little-endian; name
+ * at 8) and 6-byte entries (id, address: big-endian; type, subtype) of the parameters with info,
+ * then 2 x 256 values (little-endian floats), then the V1000 mode and preset. */
+static void save_slot(struct board *b, int slot, const char *name)
+{
+    unsigned char *p = flash[b - boards][80 + slot], *h;
+    int d, i, n;
+
+    memset(p, 0xFF, FLASH_AREA_SIZE);
+    for (d = 0; d < 2; d++) {
+        h = p; memset(h, 0, 64); p += 64;
+        for (i = n = 0; i < 256; i++)
+            if (b->info[d][i][0] || b->info[d][i][1]) {
+                p[0] = 0; p[1] = i; memcpy(p + 2, b->addr[d][i], 2); memcpy(p + 4, b->info[d][i], 2); p += 6; n++;
+            }
+        h[0] = 1; h[2] = n; h[3] = n >> 8; h[4] = n * 6; h[5] = n * 6 >> 8;
+        strncpy((char *)h + 8, name, 31);
+    }
+    for (d = 0; d < 2; d++) for (i = 0; i < 256; i++, p += 4) swap4(p, b->dsp[d][i]);
+    p[0] = b->v1000_mode; p[1] = b->v1000_preset;
+}
+
+static int load_slot(struct board *b, int slot)
+{
+    unsigned char *p = flash[b - boards][80 + slot];
+    int d, i, k;
+
+    for (d = k = 0; d < 2 && k <= FLASH_AREA_SIZE - 64; d++) k += 64 + 6 * (p[k + 2] | p[k + 3] << 8);
+    if (!b->preset_valid[slot] || k > FLASH_AREA_SIZE - 2050) return 1;
+    for (d = 0; d < 2; d++) for (i = 0; i < 256; i++, k += 4) swap4(b->dsp[d][i], p + k);
+    b->v1000_mode = p[k]; b->v1000_preset = p[k + 1];
+    return 0;
+}
+
+/* Reads the <dsp id="..."> lines and the parameter lines of a default preset XML. */
+static void load_table(struct board *b, const char *path)
+{
+    char l[1024], *p;
+    int d = 0, id, t, s, a;
+    unsigned u;
+    float v;
+    FILE *f = fopen(path, "r");
+
+    if (!f) { perror(path); exit(1); }
+    while (fgets(l, sizeof l, f)) {
+        if ((p = strstr(l, "<dsp id=\""))) d = atoi(p + 9) & 1;
+        if ((p = strstr(l, "<parameter id=\"")) &&
+            sscanf(p, "<parameter id=\"%d\"><type>%d</type><stype>%d</stype><value>%f</value><address>%d<", &id, &t, &s, &v, &a) == 5) {
+            id &= 0xFF; memcpy(&u, &v, 4);
+            b->info[d][id][0] = t; b->info[d][id][1] = s; b->addr[d][id][0] = a >> 8; b->addr[d][id][1] = a;
+            b->dsp[d][id][0] = u >> 24; b->dsp[d][id][1] = u >> 16; b->dsp[d][id][2] = u >> 8; b->dsp[d][id][3] = u;
+        }
+    }
+    fclose(f);
+}
+
 static void handle(struct board *b, int group, int cmd, unsigned char *d, int n)
 {
     unsigned char out[1024];
@@ -66,14 +125,15 @@ static void handle(struct board *b, int group, int cmd, unsigned char *d, int n)
     case 0x80: /* micro */
         switch (cmd) {
         case 0x80: reply(b->id, group, cmd, b->mcu, 2); return;
-        case 0x95: a = d[0] % PRESETS; i = strlen(b->preset_name[a]); memcpy(out, b->preset_name[a], i + 1); reply(b->id, group, cmd, out, i + 1); return;
-        case 0x92: a = d[0] % PRESETS; if (b->preset_valid[a]) memcpy(b->dsp, b->preset_dsp[a], sizeof b->dsp);
-            out[0] = b->preset_valid[a] ? 0 : 1; reply(b->id, group, cmd, out, 1); return;
-        case 0x93: a = d[0] % PRESETS; snprintf(b->preset_name[a], 49, "%.*s", n - 2, (char *)d + 1);
-            memcpy(b->preset_dsp[a], b->dsp, sizeof b->dsp); b->preset_valid[a] = 1; status(b, group, cmd); return;
+        case 0x95: a = d[0]; if (b->preset_valid[a]) snprintf((char *)out, 32, "%.31s", (char *)flash[b - boards][80 + a] + 8);
+            else snprintf((char *)out, 32, "Preset %d", a);
+            i = strlen((char *)out); reply(b->id, group, cmd, out, i + 1); return;
+        case 0x92: out[0] = load_slot(b, d[0]); reply(b->id, group, cmd, out, 1); return;
+        case 0x93: snprintf((char *)out, 32, "%.*s", n - 2, (char *)d + 1);
+            save_slot(b, d[0], (char *)out); b->preset_valid[d[0]] = 1; status(b, group, cmd); return;
         case 0x98: out[0] = b->changed; b->changed = 0; reply(b->id, group, cmd, out, 1); return;
-        case 0x96: out[0] = b->preset_valid[d[0] % PRESETS]; reply(b->id, group, cmd, out, 1); return;
-        case 0x97: b->preset_valid[d[0] % PRESETS] = d[1]; status(b, group, cmd); return;
+        case 0x96: out[0] = b->preset_valid[d[0]]; reply(b->id, group, cmd, out, 1); return;
+        case 0x97: b->preset_valid[d[0]] = d[1]; status(b, group, cmd); return;
         case 0x83: case 0x84: return; /* reboot: no answer */
         case 0x9D: out[0] = 0; memcpy(out + 1, b->kpot, 32); reply(b->id, group, cmd, out, 33); return;
         case 0x9E: memcpy(b->kpot, d, n < 32 ? n : 32); status(b, group, cmd); return;
@@ -168,24 +228,24 @@ int main(int argc, char **argv)
     unsigned char f[1100], c;
     int k = 0, len = 0, i;
 
-    if (argc < 3) { fprintf(stderr, "usage: %s <tty> <id>:<type>:<name>:<serial>[:<mcu>:<dsp>] ...\n", argv[0]); return 2; }
+    if (argc < 3) { fprintf(stderr, "usage: %s <tty> <id>:<type>:<name>:<serial>[:<mcu>:<dsp>[:<table>]] ...\n", argv[0]); return 2; }
     fd = open(argv[1], O_RDWR | O_NOCTTY);
     if (fd < 0) { perror(argv[1]); return 1; }
     tcgetattr(fd, &t); cfmakeraw(&t); tcsetattr(fd, TCSANOW, &t);
 
     for (i = 2; i < argc && nboards < MAX_BOARDS; i++) {
         struct board *b = &boards[nboards++];
-        char name[64] = "", serial[16] = "";
-        int type = 0, j, mcu_major = 1, mcu_minor = 4, dsp_major = 2, dsp_minor = 5;
-        sscanf(argv[i], "%d:%d:%47[^:]:%10[^:]:%d.%d:%d.%d", &b->id, &type, name, serial,
-               &mcu_major, &mcu_minor, &dsp_major, &dsp_minor);
+        char name[64] = "", serial[16] = "", table[256] = "";
+        int type = 0, mcu_major = 1, mcu_minor = 4, dsp_major = 2, dsp_minor = 5;
+        sscanf(argv[i], "%d:%d:%47[^:]:%10[^:]:%d.%d:%d.%d:%255s", &b->id, &type, name, serial,
+               &mcu_major, &mcu_minor, &dsp_major, &dsp_minor, table);
         memcpy(b->eep + 0x4007, name, strlen(name));   /* header: name at 7..54 */
         b->eep[0x4038] = type;                           /* device type */
         b->eep[0x4039] = dsp_major; b->eep[0x403A] = dsp_minor; /* DSP firmware */
         b->mcu[0] = mcu_major; b->mcu[1] = mcu_minor;    /* MCU firmware */
         memcpy(b->eep + 0x6000, serial, strlen(serial)); /* serial number, NUL-terminated */
-        for (j = 0; j < PRESETS; j++) snprintf(b->preset_name[j], 49, "Preset %d", j);
-        b->preset_valid[0] = 1;
+        if (table[0]) load_table(b, table);
+        save_slot(b, 0, "Preset 0"); b->preset_valid[0] = 1;
     }
 
     for (;;) {
