@@ -87,8 +87,10 @@ namespace MelviLix.Devices.BRD28K.Audio.Components.ViewModels
 
             ParamVolume.LinkWith(objectToLink.ParamVolume);
 
-            // Unlike Unlink, no change notification is raised here for IsSomeOneLinedWhitMe.
+            // As in Unlink, a change notification is raised here for IsSomeOneLinedWhitMe.
             m_IsSomeOneLinedWhitMe = true;
+
+            NotifyOfPropertyChange(() => IsSomeOneLinedWhitMe);
         }
 
         /// <summary>
