@@ -34,9 +34,9 @@ namespace MelviLix.Devices.BRD28K.Audio.Components.ViewModels
             // The type change is forwarded with this filter as sender so the handler knows which
             // filter changed.
             Type = new ParameterViewModel<FilterType>((x, y) => actionOnTypeChanged(this, y));
-            // The strategy comes from the IoC container, not from the calculationProvider
+            // The strategy comes from the calculationProvider
             // argument.
-            this.CalculationStrategy = IoC.Get<IFilterCalcuationProvider>();
+            this.CalculationStrategy = calculationProvider;
             this.CalculationStrategy.Precision = 1024;
             // The module is computed once here so the curve has data before any parameter changes.
             this.CalculationStrategy.CalculateFilterModule(this);
