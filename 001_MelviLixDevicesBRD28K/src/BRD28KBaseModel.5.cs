@@ -500,7 +500,7 @@ namespace MelviLix.Devices.BRD28K
             {
                 // The order is: write the firmware image, then detach, store the version on the
                 // uC, and reboot into the application.
-                WithOperatingProcess("DSP Firmware Update for debug... Writing Dsp Firmware", () =>
+                await WithOperatingProcess("DSP Firmware Update for debug... Writing Dsp Firmware", () =>
                 {
                     // In demo mode progress is reported as 0 of 100 with the DSP status message.
                     return StatusDependentCommandInvokerHelper(KarbusRequestFactory.DspFirmwareWrite(ID, dspFirmwareRawData, progressStart, progressPercent),
@@ -510,7 +510,7 @@ namespace MelviLix.Devices.BRD28K
                 }, args: args);
 
 
-                WithOperatingProcess("DSP Firmware Update...", async () =>
+                await WithOperatingProcess("DSP Firmware Update...", async () =>
                 {
                     await DeviceDetach();
                     await uC.SetDspFirmwareVersion(version);
@@ -547,7 +547,7 @@ namespace MelviLix.Devices.BRD28K
 
             try
             {
-                WithOperatingProcess("uC Firmware Update...", () =>
+                await WithOperatingProcess("uC Firmware Update...", () =>
                 {
                     var request = KarbusRequestFactory.uCFirmwareWrite(ID, uCFirmwareRawData, progressStart, progressPercent);
 
@@ -838,7 +838,7 @@ namespace MelviLix.Devices.BRD28K
                 Guid guid = Guid.Empty;
 
                 // DSP_
-                WithOperatingProcess(Assets.SavePresetWithDSP, async () =>
+                await WithOperatingProcess(Assets.SavePresetWithDSP, async () =>
                 {
                     ulog.Debug("Save Preset by " + this.ModelCode.ToString());
 
@@ -864,7 +864,7 @@ namespace MelviLix.Devices.BRD28K
                 });
 
                 // uC_
-                WithOperatingProcess(Assets.SavePresetWithuC, async () =>
+                await WithOperatingProcess(Assets.SavePresetWithuC, async () =>
                 {
                     // Preset IDによってデータサイズを決める
                     var index = 32;
