@@ -167,20 +167,17 @@ namespace MelviLix.Devices.BRD28K
                 msg = "The new channels will be aligned whit the group.";
             List<SigmaChannelViewModel> needToLink = new List<SigmaChannelViewModel>();
             List<SigmaChannelViewModel> needToUnlik = new List<SigmaChannelViewModel>();
-            // The enabled flags change here, before the dialog, so they stay changed even if the
-            // user answers No.
+            // Only the lists are built here; the enabled flags change once the user answers Yes.
             foreach (var item in this.DevicesChannelsSchema)
             {
                 DeviceWrapperViewModel device = item;
                 foreach (var chan in device.Channels.Where(x =>!x.IsSelected && ((SigmaChannelViewModel)x.Channel).IsLinked))
                 {
                     needToUnlik.Add((SigmaChannelViewModel)chan.Channel);
-                    ((SigmaChannelViewModel)chan.Channel).IsEnabled = true;
                 }
                 foreach (var channel in device.Channels.Where(x => x.IsSelected && !((SigmaChannelViewModel)x.Channel).IsLinked))
                 {
                     needToLink.Add((SigmaChannelViewModel)channel.Channel);
-                    ((SigmaChannelViewModel)channel.Channel).IsEnabled = false;
                 }
             }
             // If the selection already matches the links, nothing needs doing and the user is
@@ -189,6 +186,10 @@ namespace MelviLix.Devices.BRD28K
             {
                 if (MessageBox.Show(msg, "K-framework", MessageBoxButton.YesNo, MessageBoxImage.Asterisk) == MessageBoxResult.Yes)
                 {
+                    foreach (var chan in needToUnlik)
+                        chan.IsEnabled = true;
+                    foreach (var chan in needToLink)
+                        chan.IsEnabled = false;
                     // Unlinks run before links so a channel is never tied to the master twice
                     // during the switch.
                     if (this.Mode == GroupMode.Input)
