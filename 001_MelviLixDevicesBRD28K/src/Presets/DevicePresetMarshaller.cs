@@ -79,11 +79,11 @@ namespace MelviLix.Devices.BRD28K.Presets
                 });
 
                 // Each table entry is 6 bytes, so 10 parameters give 60.
-                headConfigArray[0].bin_dataSize = (uint) (dspAParams[0].Count*6);
-                headConfigArray[1].bin_dataSize = (uint) (dspAParams[1].Count*6);
+                headConfigArray[0].bin_dataSize = (uint) (dspAParams[0].Count(x => !(x.Type == 0 && x.SubType == 0))*6);
+                headConfigArray[1].bin_dataSize = (uint) (dspAParams[1].Count(x => !(x.Type == 0 && x.SubType == 0))*6);
 
-                headConfigArray[0].param_num = (ushort) dspAParams[0].Count;
-                headConfigArray[1].param_num = (ushort) dspAParams[1].Count;
+                headConfigArray[0].param_num = (ushort) dspAParams[0].Count(x => !(x.Type == 0 && x.SubType == 0));
+                headConfigArray[1].param_num = (ushort) dspAParams[1].Count(x => !(x.Type == 0 && x.SubType == 0));
 
                 headConfigArray[0].ver = 1;
                 headConfigArray[1].ver = 1;
@@ -109,8 +109,7 @@ namespace MelviLix.Devices.BRD28K.Presets
                             continue;
                         }
 
-                        // This entry is skipped but was still counted in param_num, so paramsLeft
-                        // cannot reach zero and the method returns null.
+                        // This entry is skipped and was not counted in param_num.
                         if (param.Type == 0 && param.SubType == 0)
                             continue;
 

@@ -60,6 +60,8 @@ namespace Melvilix.Tests.BRD28K
         {
             var asm = typeof(BRD28KPresetTests).Assembly;
             var preset = MakePreset<Brd28KPresetInfo>();
+            // A parameter with no type (type and subtype 0) has no table entry; its value is kept.
+            preset.DspA.Values.Single().Values.Single().Add(new Parameter(0, 5) { Type = 0, SubType = 0, Value = 2f });
             var image = DevicePresetMarshaller.FromPresetInfoToBinary(preset, asm);
             Assert.Equal(6144, image.Length);
             // DSP A table: id 3 at address 259 (0x0103), type 4, subtype 1, after the 64-byte header.
