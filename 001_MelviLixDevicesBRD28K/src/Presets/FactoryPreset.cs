@@ -330,8 +330,8 @@ namespace MelviLix.Devices.BRD28K.Presets
 
         /// <summary>
         /// Writes the preset as indented UTF-8 XML, mirroring the element names and nesting that
-        /// Load queries. Exceptions are swallowed, so a failed save leaves a partial file and gives
-        /// no sign to the caller.
+        /// Load queries. Exceptions are passed on to the caller, and a failed save may leave a
+        /// partial file.
         /// </summary>
         public static void Save(FactoryPresetInfo presetInfo, string filepath)
         {
@@ -418,20 +418,15 @@ namespace MelviLix.Devices.BRD28K.Presets
                 
                 writer.WriteEndElement();
 
-                // Close runs only on success; if an exception is swallowed, the writer and file
-                // handle are left open.
                 writer.Flush();
-                writer.Close();
 
-
-            }
-            catch
-            {
 
             }
             finally
             {
                 Thread.CurrentThread.CurrentCulture = oldCulture;
+                // Close runs in finally, so the writer and file handle are released on failure too.
+                writer.Close();
             }
         }
 

@@ -97,6 +97,10 @@ namespace Melvilix.Tests.BRD28K
                 Assert.Equal(new object[] { "0.2", "5", "1.5", "3", "2", "0.5", "4", "480", "1", "-6", "1000", "1.41" },
                     new[] { "comprms/rmstc", "comprms/hold", "comprms/decay", "comprms/curve", "comppeak/hold", "comppeak/decay", "comppeak/curve", "delay", "phase", "volume", "filters/filter[2]/frequency", "filters/filter[2]/q" }
                         .Select(q => x.GetData("//data/" + q)));
+
+                // A preset that cannot be written (no firmware version) is an error to the caller.
+                preset.FwVersion = null;
+                Assert.ThrowsAny<Exception>(() => FactoryPresetProvider.Save(preset, path));
             }
             finally { File.Delete(path); }
         }
