@@ -162,9 +162,9 @@ namespace MelviLix.Devices.BRD28K.UI.ViewModels
         {
             if (m_viewUserSlots.CurrentPosition >= 0)
             {
-                // Casts the selected item with no null check; CanSaveUserPreset only checks the
-                // link, so this runs even with no preset selected.
-                var preset = this.ViewModel.Presets.FirstOrDefault(x => x.PresetID == ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).PresetID);
+                // Looks up the preset in the chosen target slot, using the same ID-equals-position
+                // lookup as import.
+                var preset = this.ViewModel.Presets.FirstOrDefault(x => x.PresetID == m_viewUserSlots.CurrentPosition);
                 var result = MessageBoxResult.Yes;
                 if (preset != null)
                 {
