@@ -101,6 +101,11 @@ namespace AutoUpdater
                 {
                     localVersionString = processes[0].MainModule.FileVersionInfo.FileVersion;
                 }
+                else
+                {
+                    List<object> localVersions = new List<object>(new XPathManager(localFile).GetAllData("//version/@v"));
+                    localVersionString = (string)localVersions[localVersions.Count() - 1];
+                }
                 localVerions = new Version(localVersionString);
                 if (remoteVersionNumber > localVerions)
                 {
