@@ -28,8 +28,10 @@ namespace MelviLix.UIs.RedLine.Converter
             string parameterString = parameter as string;
             if ( parameterString == null )
                 return System.Windows.DependencyProperty.UnsetValue;
-            // Unchecking a button still returns the parameter's enum value, so the bound property
-            // follows whichever button was last touched.
+            // Unchecking a button leaves the bound property as it is; checking one returns the
+            // parameter's enum value.
+            if ( value is bool && !(bool)value )
+                return Binding.DoNothing;
             return Enum.Parse(targetType, parameterString);
         }
     }
