@@ -680,7 +680,7 @@ namespace MelviLix.Devices.Concert.ViewModels
             FactoryChannels.Add(Factory);
             Channels.Add(UserInput);
             Channels.Add(Factory);
-            MainPolarity = this.DspB.Parameters[48];
+            MainPolarity = this.DspB.Parameters[CONCERT_USER_PHASE1_ADDR];
 
             // The callback casts m_device to ConcertBaseModel each time the LED is set. On any
             // other model type, toggling throws InvalidCastException. True maps to LedValue.Good
