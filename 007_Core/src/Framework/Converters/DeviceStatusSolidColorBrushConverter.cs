@@ -17,13 +17,15 @@ namespace Core.Framework.Converters
         {
             DeviceStatus status = (DeviceStatus)value;
             SolidColorBrush brush = new SolidColorBrush();
+            if (status == null)
+                return brush;
 
             if (status.State == DeviceLinkState.Demo)
                 brush = new SolidColorBrush(Color.FromArgb(255, 51, 51, 51));
             else if (status.State == DeviceLinkState.Online)
-                brush = new SolidColorBrush(Color.FromArgb(0, 26, 102, 0));
+                brush = new SolidColorBrush(Color.FromArgb(255, 26, 102, 0));
             else if (status.State == DeviceLinkState.Offline)
-                brush = new SolidColorBrush(Color.FromArgb(0, 102, 26, 0));
+                brush = new SolidColorBrush(Color.FromArgb(255, 102, 26, 0));
 
             return brush;
         }
