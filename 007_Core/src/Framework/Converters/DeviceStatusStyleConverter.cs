@@ -19,7 +19,7 @@ namespace Core.Framework.Converters
             DeviceStatus status = values[1] as DeviceStatus;
             Style style;
 
-            if (status.State == DeviceLinkState.Online || status.State == DeviceLinkState.Demo)
+            if (status != null && (status.State == DeviceLinkState.Online || status.State == DeviceLinkState.Demo))
             {
                 // TryFindResource returns null when the key is absent, so the binding then
                 // receives no style.
