@@ -59,6 +59,12 @@ namespace Core.Framework
 
                 m_bw.RunWorkerCompleted += (sender, e) =>
                 {
+                    if (e.Error != null)
+                    {
+                        if (Completed != null)
+                            Completed(this, new ResultCompletionEventArgs { Error = e.Error });
+                        return;
+                    }
                     OnCompleted();
                 };
 
@@ -130,6 +136,12 @@ namespace Core.Framework
 
                 m_bw.RunWorkerCompleted += (sender, e) =>
                 {
+                    if (e.Error != null)
+                    {
+                        if (Completed != null)
+                            Completed(this, new ResultCompletionEventArgs { Error = e.Error });
+                        return;
+                    }
                     OnCompleted();
                 };
 
