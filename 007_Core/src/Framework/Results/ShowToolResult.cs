@@ -41,14 +41,18 @@ namespace Core.Framework.Results
 
             // The result completes only when the tool is deactivated, and only after the optional
             // shutdown callback has run.
-            tool.Deactivated +=
+            EventHandler<DeactivationEventArgs> onDeactivated = null;
+            onDeactivated =
               (s, e) =>
               {
+                  tool.Deactivated -= onDeactivated;
+
                   if (_onShutDown != null)
                       _onShutDown(tool);
 
                   OnCompleted(null);
               };
+            tool.Deactivated += onDeactivated;
 
             _shell.ShowTool(tool);
 
