@@ -102,6 +102,30 @@ namespace Melvilix.Tests.Core
             gate.Set();
             Thread.Sleep(200);
             Assert.Equal(new[] { 0 }, ran.ToArray());
+            var afterCancel = new ManualResetEventSlim();
+            stopped.EnqueueAction(x => afterCancel.Set(), 3);
+            Assert.True(afterCancel.Wait(5000));
+
+            // A throwing action does not stop the queue, and an action queued while the last one
+            // runs waits for it.
+            var serial = new SerialActionExecutor<int>();
+            int running = 0, overlaps = 0;
+            var secondStarted = new ManualResetEventSlim();
+            var last = new ManualResetEventSlim();
+            serial.EnqueueAction(x => { throw new InvalidOperationException(); }, 0);
+            Action<int> work = x =>
+            {
+                if (Interlocked.Increment(ref running) > 1) Interlocked.Increment(ref overlaps);
+                secondStarted.Set();
+                Thread.Sleep(100);
+                Interlocked.Decrement(ref running);
+                if (x == 2) last.Set();
+            };
+            serial.EnqueueAction(work, 1);
+            Assert.True(secondStarted.Wait(5000));
+            serial.EnqueueAction(work, 2);
+            Assert.True(last.Wait(5000));
+            Assert.Equal(0, overlaps);
         }
 
         class Step : State

@@ -35,8 +35,8 @@ namespace Core.Framework.Threading
             lock (m_syncRoot)
             {
                 if(m_latestTask == null)
-                    m_latestTask = Task.Factory.StartNew(() => { action();
-                    Completing();
+                    m_latestTask = Task.Factory.StartNew(() => { try { action(); }
+                    finally { Completing(); }
                     }, m_cancToken.Token);
                 else
                     m_tasks.Enqueue(new Task(action));
@@ -57,10 +57,11 @@ namespace Core.Framework.Threading
                 {
                     if (m_tasks.TryDequeue(out m_latestTask))
                     {
+                        var next = m_latestTask;
                         task.ContinueWith(tsk =>
                                               {
-                                                  m_latestTask.Start();
-                                                  Completing(m_latestTask);
+                                                  next.Start();
+                                                  next.ContinueWith(t => Completing(t));
                                               });
                         
                     }
@@ -88,10 +89,11 @@ namespace Core.Framework.Threading
                     var lastTask = m_latestTask;
                     if (m_tasks.TryDequeue(out m_latestTask))
                     {
+                        var next = m_latestTask;
                         lastTask.ContinueWith(tsk =>
                         {
-                            m_latestTask.Start();
-                            Completing(m_latestTask);
+                            next.Start();
+                            next.ContinueWith(t => Completing(t));
                         });
 
                     }
@@ -111,9 +113,13 @@ namespace Core.Framework.Threading
         /// </summary>
         public void Cancel()
         {
-            m_cancToken.Cancel();
-            m_latestTask = null;
-            Clear();
+            lock (m_syncRoot)
+            {
+                m_cancToken.Cancel();
+                m_cancToken = new CancellationTokenSource();
+                m_latestTask = null;
+                Clear();
+            }
         }
 
         private void Clear()
@@ -150,8 +156,8 @@ namespace Core.Framework.Threading
                 if (m_latestTask == null)
                     m_latestTask = Task.Factory.StartNew((k) =>
                     {
-                        action((T)k);
-                        Completing();
+                        try { action((T)k); }
+                        finally { Completing(); }
                     }, obj, m_cancToken.Token);
                 else
                     m_tasks.Enqueue(new Task((k) => action((T)k), obj, m_cancToken.Token));
@@ -169,8 +175,8 @@ namespace Core.Framework.Threading
                 if (m_latestTask == null)
                     m_latestTask = Task.Factory.StartNew((k) =>
                     {
-                        action((T)k);
-                        Completing();
+                        try { action((T)k); }
+                        finally { Completing(); }
                     }, obj, m_cancToken.Token);
                 else
                     m_tasks.Enqueue(new Task((k) => action((T)k), obj, m_cancToken.Token));
@@ -194,10 +200,11 @@ namespace Core.Framework.Threading
                 {
                     if (m_tasks.TryDequeue(out m_latestTask))
                     {
+                        var next = m_latestTask;
                         task.ContinueWith(tsk =>
                         {
-                            m_latestTask.Start();
-                            Completing(m_latestTask);
+                            next.Start();
+                            next.ContinueWith(t => Completing(t));
                         });
 
                     }
@@ -224,10 +231,11 @@ namespace Core.Framework.Threading
                     var lastTask = m_latestTask;
                     if (m_tasks.TryDequeue(out m_latestTask))
                     {
+                        var next = m_latestTask;
                         lastTask.ContinueWith(tsk =>
                         {
-                            m_latestTask.Start();
-                            Completing(m_latestTask);
+                            next.Start();
+                            next.ContinueWith(t => Completing(t));
                         });
 
                     }
@@ -243,13 +251,17 @@ namespace Core.Framework.Threading
 
         /// <summary>
         /// Cancels the shared source, so queued tasks built with its token will not run, and the
-        /// source stays cancelled for later use.
+        /// source is replaced by a fresh one for later use.
         /// </summary>
         public void Cancel()
         {
-            m_cancToken.Cancel();
-            m_latestTask = null;
-            Clear();
+            lock (m_syncRoot)
+            {
+                m_cancToken.Cancel();
+                m_cancToken = new CancellationTokenSource();
+                m_latestTask = null;
+                Clear();
+            }
         }
 
         private void Clear()
