@@ -27,6 +27,9 @@ namespace Core.Framework.Utility
         private static readonly Random _rng = new Random();
         private const string _chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
       
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         private static BitmapSource loadBitmap(System.Drawing.Bitmap source)
         {
             var ip = source.GetHbitmap();
@@ -39,6 +42,7 @@ namespace Core.Framework.Utility
 
             finally
             {
+                DeleteObject(ip);
             }
             return bs;
         }
@@ -91,15 +95,16 @@ namespace Core.Framework.Utility
                 // The Bitmap reads pixels straight from this pointer and does not copy them, so
                 // the array must stay pinned until the image is disposed. That is why the using
                 // block sits inside the fixed block.
-                fixed (byte* ptr = rawImage)
+                fixed (byte* ptr = rawImagePadded)
                 {
 
-                    using (Bitmap image = new Bitmap(widtha, heighta, widtha * 3,
-                        System.Drawing.Imaging.PixelFormat.Format24bppRgb, new IntPtr(ptr)))
+                    using (Bitmap image = new Bitmap(widtha, heighta, widtha * 4,
+                        System.Drawing.Imaging.PixelFormat.Format32bppRgb, new IntPtr(ptr)))
                     {
                         // A null or empty path skips saving.
                         if (!String.IsNullOrEmpty(filepathWhereSave)  || !String.IsNullOrWhiteSpace(filepathWhereSave) )
                             image.Save(filepathWhereSave);
+                        bitmap = new Bitmap(image);
                     }
                 }
 
@@ -261,7 +266,7 @@ namespace Core.Framework.Utility
             byte[] rawdata = new byte[rawsize];
 
             IntPtr ptr = Marshal.AllocHGlobal(rawsize);
-            Marshal.StructureToPtr(msg, ptr, true);
+            Marshal.StructureToPtr(msg, ptr, false);
             Marshal.Copy(ptr, rawdata, 0, rawsize);
             Marshal.FreeHGlobal(ptr);
             return rawdata;
@@ -334,7 +339,7 @@ namespace Core.Framework.Utility
                 }
             }
             else
-                if (imageSource.BaseUri != null)
+                if (imageSource != null && imageSource.BaseUri != null)
             {
 
                 data = Utilits.FileToByteArray(imageSource.BaseUri.LocalPath);
@@ -453,8 +458,8 @@ namespace Core.Framework.Utility
 
         public static double[] GetDoubles<T>(byte[] values, int sizeofT)
         {
-            double[] r = new double[values.Length * sizeofT];
-            System.Buffer.BlockCopy(values, 0, r, 0, r.Length);
+            double[] r = new double[values.Length / sizeofT];
+            System.Buffer.BlockCopy(values, 0, r, 0, r.Length * sizeofT);
             return r;
         }
 
