@@ -51,7 +51,7 @@ namespace Core.Modules.Log
 
         public void Error(Exception exception)
         {
-            if (ExcludeAssembly(_excludedAssembly.ToArray())) CreateLogMessage(exception.ToString(), "ERROR");
+            if (ExcludeAssembly(_excludedAssembly.ToArray())) CreateLogMessage("{0}", "ERROR", exception.ToString());
         }
 
         public void Info(string format, params object[] args)
