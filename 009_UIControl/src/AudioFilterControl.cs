@@ -152,20 +152,20 @@ namespace UIControl
             {
                 nw.CollectionChanged += newValueINotifyCollectionChanged_CollectionChanged;
             }
-            // An empty new source leaves the old filters and renderers in place. Only a non-empty
-            // source replaces them, and only a null source clears them.
+            // Any new source replaces the old filters and renderers, and a null source clears
+            // them.
             if (ItemsSource != null)
             {
+                if (_itemsSource.Count > 0)
+                {
+                    OnRemoveAction();
+                }
                 if (ItemsSource.Count() > 0)
                 {
-                    if (_itemsSource.Count > 0)
-                    {
-                        OnRemoveAction();
-                    }
                     foreach (IFilter f in newValue)
                         OnAddAction(f);
-                    PlotData(true);
                 }
+                PlotData(true);
             }
             else
             {
@@ -184,17 +184,26 @@ namespace UIControl
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
-                    // Only the first item of Add and Remove notifications is handled. Replace and
-                    // Move are ignored.
-                    OnAddAction((IFilter)e.NewItems[0]);
+                    // Every item of Add, Remove and Replace notifications is handled. Move is
+                    // ignored.
+                    foreach (IFilter f in e.NewItems)
+                        OnAddAction(f);
                     break;
                 case NotifyCollectionChangedAction.Remove:
-                    OnRemoveAction((IFilter)e.OldItems[0]);
+                    foreach (IFilter f in e.OldItems)
+                        OnRemoveAction(f);
+                    break;
+                case NotifyCollectionChangedAction.Replace:
+                    foreach (IFilter f in e.OldItems)
+                        OnRemoveAction(f);
+                    foreach (IFilter f in e.NewItems)
+                        OnAddAction(f);
                     break;
                 case NotifyCollectionChangedAction.Reset:
                     OnResetAction();
                     break;
             }
+            PlotData(true);
         }
 
         private void OnAddAction(IFilter filter)
@@ -839,9 +848,8 @@ namespace UIControl
             double freq;
             double prevfreq = 0, boostTemp = 0;
             int j = 1;//indice dei punti dellarray di output
-            // The loop bound uses ItemsSource while the body indexes _itemsSource. The two must
-            // hold the same items in the same order.
-            for (int i = 0; i < ItemsSource.Count(); i++)
+            // The loop bound and the body both use _itemsSource.
+            for (int i = 0; i < _itemsSource.Count; i++)
             {
                 if (_itemsSource[i].IsChanged)
                     _itemsSource[i].CalculateFilterModule(precision);
@@ -963,7 +971,7 @@ namespace UIControl
             double freq;
             double prevfreq = 0, boostTemp = 0,boosttmp = 0;
             int j = 1;//indice dei punti dellarray di output
-            for (int i = 0; i < ItemsSource.Count(); i++)
+            for (int i = 0; i < _itemsSource.Count; i++)
             {
                 if (_itemsSource[i].IsChanged)
                     _itemsSource[i].CalculateFilterFase(precision);
