@@ -325,6 +325,11 @@ namespace UIControl
 
             // Залил графий эквалайзера
             var FirstFilter = m_Filters.FirstOrDefault().Key;
+            if (FirstFilter == null)
+            {
+                // Нет фильтров: ровная линия посередине
+                return new System.Windows.Point[] { new System.Windows.Point(0, ActualHeight / 2), new System.Windows.Point(ActualWidth, ActualHeight / 2) };
+            }
             foreach (KeyValuePair<double, double> kvp in FirstFilter.CalculationStrategy.Module)
             {
                 shelving = 0;
