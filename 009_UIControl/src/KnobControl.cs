@@ -251,7 +251,7 @@ namespace UIControl
         public static DependencyProperty KnobColorProperty = DependencyProperty.Register("KnobColor", typeof(string), typeof(KnobControl), new FrameworkPropertyMetadata("Marine"));
         public static DependencyProperty TextProperty = DependencyProperty.Register("TextVal", typeof(string), typeof(KnobControl), new FrameworkPropertyMetadata("0"));
         public static readonly DependencyProperty AddressProperty = DependencyProperty.Register("Address", typeof(int), typeof(KnobControl), new FrameworkPropertyMetadata(0));
-        public static DependencyProperty ValProperty = DependencyProperty.Register("Val", typeof(double), typeof(KnobControl), new FrameworkPropertyMetadata(1.0));
+        public static DependencyProperty ValProperty = DependencyProperty.Register("Val", typeof(double), typeof(KnobControl), new FrameworkPropertyMetadata(1.0, new PropertyChangedCallback(OnValPropertyChanged)));
         public static DependencyProperty RealValProperty = DependencyProperty.Register("RealVal", typeof(double), typeof(KnobControl), new FrameworkPropertyMetadata((double)Double.NaN, new PropertyChangedCallback(OnRealValPropertyChanged)));
         public static DependencyProperty CanOpenPrecisViewProperty = DependencyProperty.Register("CanOpenPrecisView", typeof(bool), typeof(KnobControl), new FrameworkPropertyMetadata(true));
         /// <summary>
@@ -270,6 +270,14 @@ namespace UIControl
 
 
 
+
+        private static void OnValPropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
+        {
+            KnobControl knob = source as KnobControl;
+            knob.angle = (double)e.NewValue;
+            if (knob._dial != null)
+                knob.ruota(knob.angle);
+        }
 
         static KnobControl()
         {
