@@ -182,7 +182,7 @@ namespace UIControl
         {
             _children.Add(CreateDrawingVisualRectangle());
 
-            return _children.Count;
+            return _children.Count - 1;
         }
 
         /// <summary>
