@@ -1090,9 +1090,9 @@ namespace MelviLix.Protocols.Zalsara
     }
 
     /// <summary>
-    /// Unlike the other event arguments, this type exposes only Value, with no Result or TagId.
+    /// Exposes Value together with the Result and TagId of the call.
     /// </summary>
-    public class GetValueCompleteddEventArgs<T> : EventArgs
+    public class GetValueCompleteddEventArgs<T> : ZalsaraEventArgs
     {
         private T value;
 
@@ -1103,10 +1103,10 @@ namespace MelviLix.Protocols.Zalsara
         }
 
         /// <summary>
-        /// Only the value is kept. The result and tag id parameters are accepted but not stored,
-        /// and no member returns them.
+        /// The value, result and tag id are all kept and returned by Value, Result and TagId.
         /// </summary>
         public GetValueCompleteddEventArgs(int result, Guid tagid, T value)
+            : base(result, tagid)
         {
             this.Value = value;
         }
