@@ -188,6 +188,8 @@ namespace MelviLix.Protocols.Zalsara
                     if (recData == ZALSARA_PARSER_STX)
                     {
                         State = ZalsaraParserState.BoardDest;
+                        RxDataLen = 0;
+                        DataXor = 0;
                         RxData[RxDataLen++] = recData;   //put data to buffer
                     }
                     else
@@ -220,9 +222,9 @@ namespace MelviLix.Protocols.Zalsara
                 case ZalsaraParserState.LenL:
                     Len |= recData;
                     DataXor ^= recData;
-                    // Lengths of 1024 or more could not fit in the buffer, so they abort the
-                    // frame.
-                    if (Len < ZALSARA_MAX_DATA_LEN)
+                    // Lengths whose whole frame (5 header bytes, data, checksum and EOX) could not
+                    // fit in the buffer abort the frame.
+                    if (Len + 7 <= ZALSARA_MAX_DATA_LEN)
                     {
                         State = ZalsaraParserState.Data;
                         RxData[RxDataLen++] = recData;
