@@ -23,8 +23,8 @@ namespace MelviLix.Protocols.Zalsara
 
 
         /// <summary>
-        /// Each entry pairs the encoded bytes with the request they came from. Convert adds an
-        /// entry on every call, and nothing shown here removes one.
+        /// Each entry pairs the encoded bytes with the request they came from. Convert replaces
+        /// the entry on every call, so only the latest request is kept.
         /// </summary>
         private List<Tuple<byte[], ZalsaraRequest>> m_pendingRequest = new List<Tuple<byte[], ZalsaraRequest>>();
 
@@ -45,6 +45,7 @@ namespace MelviLix.Protocols.Zalsara
             byte[] byteRequest = ProtocolToByteConverter.Convert(request);
             MemoryStream ms = new MemoryStream(byteRequest);
 
+            m_pendingRequest.Clear();
             m_pendingRequest.Add(new Tuple<byte[], ZalsaraRequest>(byteRequest, request));
 
             // Resets the parser on every send, so any partly received reply to an earlier request
