@@ -334,7 +334,7 @@ namespace MelviLix.Audio.Components.ViewModels
 
                 if (logPos != prevLogPos)
                 {
-                    faseValue = (CalculateFilterFdt(logPos, Freq, Boost, Q, Type).Phase * 180 / Math.PI);
+                    faseValue = CalculateFilterFdt(logPos, Freq, Boost, Q, Type).Phase;
                     FaseList.Add(faseValue);
                 }
             }
@@ -619,9 +619,9 @@ namespace MelviLix.Audio.Components.ViewModels
                     else if (FilterType == 0)
                     {
                         result = ((20 * Math.Log10(1 / Math.Sqrt(1 + Math.Pow(cexpn, 4)))) + boost);
-                        // This branch adds boost to a linear value and sets no imaginary part, so
-                        // its phase is always 0.
-                        resultFase = new Complex(((1 / Math.Sqrt(1 + Math.Pow(cexpn, 4))) + boost), 0);
+                        // This branch scales a linear value by the boost gain and sets no imaginary
+                        // part, so its phase is always 0.
+                        resultFase = new Complex(((1 / Math.Sqrt(1 + Math.Pow(cexpn, 4))) * Math.Pow(10, boost / 20)), 0);
                     }
                     else if (FilterType == 48)
                     {
