@@ -18,6 +18,7 @@ namespace MelviLix.Audio.Components.ViewModels
         public ParameterViewModel() { }
         public ParameterViewModel(Action<IParameter, T> actionOnValueChanged) { m_ActionOnChange = actionOnValueChanged; }
         private T m_Value;
+        private bool m_IsSettingValue;
 
         public T Value
         {
@@ -26,15 +27,18 @@ namespace MelviLix.Audio.Components.ViewModels
             {
                 // The old value is captured first so both the changing and changed events can
                 // report it.
+                if (m_IsSettingValue) return;
                 var actualValue = m_Value;
                 OnValueChanging(actualValue, value);
                
                   m_Value = value;
               
                   // The value is pushed to each linked parameter through its setter, so their own
-                  // linked lists and actions run too; two parameters linked to each other would
-                  // recurse without end.
-                  m_LinkedEntities.ForEach(x => ((IRemotableComponent<T>)x).Value = value);
+                  // linked lists and actions run too; a parameter already pushing its value ignores
+                  // assignments that come back to it.
+                  m_IsSettingValue = true;
+                  try { m_LinkedEntities.ForEach(x => ((IRemotableComponent<T>)x).Value = value); }
+                  finally { m_IsSettingValue = false; }
                   // Runs the change action and then raises ValueChanged; the property notification
                   // comes last so bindings see the value after handlers have run.
                   OnValueChanged(actualValue,m_Value);
@@ -60,26 +64,34 @@ namespace MelviLix.Audio.Components.ViewModels
         /// stored as given.
         /// </summary>
         private T m_Max;
+        private bool m_IsSettingMax;
         public T Maximum
         {
             get { return m_Max; }
             set
             {
+                if (m_IsSettingMax) return;
                 m_Max = value;
                 // Linked parameters get the new limit as well, so linked parameters share one
                 // range.
-                m_LinkedEntities.ForEach(x => x.Maximum = value);
+                m_IsSettingMax = true;
+                try { m_LinkedEntities.ForEach(x => x.Maximum = value); }
+                finally { m_IsSettingMax = false; }
                 NotifyOfPropertyChange(()=>Maximum);
             }
         }
 
         private T m_Min;
+        private bool m_IsSettingMin;
         public T Minimum
         {
             get { return m_Min; }
             set {
+                if (m_IsSettingMin) return;
                 m_Min = value;
-                m_LinkedEntities.ForEach(x => x.Minimum = value);
+                m_IsSettingMin = true;
+                try { m_LinkedEntities.ForEach(x => x.Minimum = value); }
+                finally { m_IsSettingMin = false; }
                 NotifyOfPropertyChange(()=>Minimum); 
             }
         }
