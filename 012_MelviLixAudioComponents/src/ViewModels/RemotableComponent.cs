@@ -39,8 +39,8 @@ namespace MelviLix.Audio.Components.ViewModels
         public RemotableComponent(Action<T> actionToExecute) {
             m_actionToExecute = actionToExecute;
         }
-        protected virtual void OnRemoteStateChanging(RoutedPropertyChangedEventArgs<T> e) { if (this.ValueChanging != null) this.ValueChanging(this, e); }
-        protected virtual void OnRemoteStateChanged(RoutedPropertyChangedEventArgs<T> e) { if (this.ValueChanged != null) this.ValueChanged(this, e); }
+        protected virtual void OnRemoteStateChanging(RoutedPropertyChangedEventArgs<T> e) { if (this.ValueChanging != null) this.ValueChanging(this, e); if (m_ExplicitRemoteChanging != null) m_ExplicitRemoteChanging(this, new RoutedPropertyChangedEventArgs<object>(e.OldValue, e.NewValue)); }
+        protected virtual void OnRemoteStateChanged(RoutedPropertyChangedEventArgs<T> e) { if (this.ValueChanged != null) this.ValueChanged(this, e); if (m_ExplicitRemoteChanged != null) m_ExplicitRemoteChanged(this, new RoutedPropertyChangedEventArgs<object>(e.OldValue, e.NewValue)); }
 
 
         /// <summary>
