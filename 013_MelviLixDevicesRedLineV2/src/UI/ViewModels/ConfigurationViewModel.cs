@@ -157,9 +157,11 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
             // result does not depend on how the process was started.
             string currentDirectory = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
             string devicesAvailableFirmwareDirectory = String.Concat(currentDirectory, @"\", @"Firmware", @"\", ViewModel.Model);
-            // Directory.GetFiles throws if the model's firmware folder does not exist, so
-            // OnInitialize fails in that case.
-            string[] firmwarePackageFiles = Directory.GetFiles(devicesAvailableFirmwareDirectory, @"*.rfwpk");
+            // Directory.GetFiles throws if the model's firmware folder does not exist, so in that
+            // case the list is left empty.
+            string[] firmwarePackageFiles = Directory.Exists(devicesAvailableFirmwareDirectory)
+                ? Directory.GetFiles(devicesAvailableFirmwareDirectory, @"*.rfwpk")
+                : new string[0];
             foreach (var firmwarePackageFilePath in firmwarePackageFiles)
             {
 
