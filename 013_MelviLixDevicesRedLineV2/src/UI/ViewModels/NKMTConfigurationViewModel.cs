@@ -182,19 +182,26 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         }
 
         /// <summary>
-        /// async void, so an exception from a read is not observed by the timer. Channels 0 to 6
+        /// async void, so an exception from a read is caught here, not by the timer. Channels 0 to 6
         /// are read one after another, never in parallel. If a cycle takes more than 5 s, the next
         /// Elapsed can overlap it.
         /// </summary>
         async void m_Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            await ViewModel.ReadAdc(0);
-            await ViewModel.ReadAdc(1);
-            await ViewModel.ReadAdc(2);
-            await ViewModel.ReadAdc(3);
-            await ViewModel.ReadAdc(4);
-            await ViewModel.ReadAdc(5);
-            await ViewModel.ReadAdc(6);
+            try
+            {
+                await ViewModel.ReadAdc(0);
+                await ViewModel.ReadAdc(1);
+                await ViewModel.ReadAdc(2);
+                await ViewModel.ReadAdc(3);
+                await ViewModel.ReadAdc(4);
+                await ViewModel.ReadAdc(5);
+                await ViewModel.ReadAdc(6);
+            }
+            catch (Exception)
+            {
+                // A failed read is skipped; the next poll tries again.
+            }
         }
 
         public override uint UIGuid
@@ -308,11 +315,11 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
                 // CurrentItem is a display name, and every name in the list was added to the map
                 // together with its path, so the lookup finds it.
                 var update = availableFullFirmwareFilePath[(string)availableFirmwareViewer.CurrentItem];
-                ViewModel.UpdateSystemFirmware(update);
                 // Stops sensor polling for the rest of the update, so ADC reads are not sent while
                 // flashing.
                 m_IsUpdating = true;
                 m_Timer.Stop();
+                ViewModel.UpdateSystemFirmware(update);
             }
         }
 
