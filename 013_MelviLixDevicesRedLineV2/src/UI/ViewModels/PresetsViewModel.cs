@@ -121,28 +121,28 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
 
         }
         /// <summary>
-        /// The list position of the selected preset is reused as the slot position; the first slot
-        /// is used when nothing is selected.
+        /// The slot matching the selected preset's position is chosen; the first slot is used when
+        /// no slot matches.
         /// </summary>
         public void SaveUserClick()
         {
             UserPresetName = ViewModel.LastLoadedPresets.PresetName;
-            if (m_viewUserPreset.CurrentPosition >= 0)
-                m_viewUserSlots.MoveCurrentToPosition(m_viewUserPreset.CurrentPosition);
+            int slotIndex = UserSlots.IndexOf(m_viewUserPreset.CurrentPosition);
+            if (slotIndex >= 0)
+                m_viewUserSlots.MoveCurrentToPosition(slotIndex);
             else
                 m_viewUserSlots.MoveCurrentToFirst();
 
         }
         /// <summary>
-        /// The overwrite check uses the selected preset's ID, but the save goes to the selected
-        /// slot position.
+        /// The overwrite check and the save both use the slot number chosen in the slot list.
         /// </summary>
         public void SaveUserPreset()
         {
             if (m_viewUserSlots.CurrentPosition >= 0)
             {
-                // The cast throws if nothing is selected in the preset view.
-                var existingPresetPosition = ViewModel.Presets.FirstOrDefault(x => x.PresetID == ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).PresetID);
+                // The preset already stored in the chosen slot, if any.
+                var existingPresetPosition = ViewModel.Presets.FirstOrDefault(x => x.PresetID == UserSlots[m_viewUserSlots.CurrentPosition]);
 
 
                 MessageBoxResult mensaje = MessageBoxResult.Yes;
@@ -167,7 +167,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
                     }
                     if (mensaje2 == MessageBoxResult.Yes)
                     {
-                        ViewModel.SavePreset(m_viewUserSlots.CurrentPosition, this.UserPresetName);
+                        ViewModel.SavePreset(UserSlots[m_viewUserSlots.CurrentPosition], this.UserPresetName);
                     }
                 }
             }
