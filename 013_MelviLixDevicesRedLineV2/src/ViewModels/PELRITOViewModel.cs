@@ -568,10 +568,9 @@ namespace MelviLix.Devices.RedLineV2.ViewModels
             filterCrossoverA2.Add(new SigmaFilterViewModel(DspA.Parameters[FCT2_CROSS_F4_FREQ_ADDR], DspA.Parameters[FCT2_CROSS_F4_BOOST_ADDR], DspA.Parameters[FCT2_CROSS_F4_Q_ADDR], (x, y) => ChangeFilterTypeHelper(x, y)));
             var fact2PeakCompressor = new SigmaPeakCompressorViewModel(DspA.Parameters[FCT2_PK_HOLD_ADDR], DspA.Parameters[FCT2_PK_DECAY_ADDR], DspA.Parameters[FCT2_PK_CURVE_ADDR]);
             var fact2RMSCompressor = new SigmaRMSCompressorViewModel(DspA.Parameters[FCT2_HR_RMSTC_ADDR], DspA.Parameters[FCT2_HR_HOLD_ADDR], DspA.Parameters[FCT2_HR_DECAY_ADDR], DspA.Parameters[FCT2_HR_CURVE_ADDR]);
-            // The first level parameter of this channel is taken from DspB, while every other
-            // parameter of the channel is taken from DspA.
+            // Every parameter of this channel, including the first level, is taken from DspA.
             FactoryChannel2 = new SigmaFactoryChannelViewModel(
-                DspB.Parameters[FCT2_LEVEL1_ADDR],
+                DspA.Parameters[FCT2_LEVEL1_ADDR],
                 filterCrossoverA2,
                 fact2RMSCompressor,
                 fact2PeakCompressor,
