@@ -245,8 +245,11 @@ namespace MelviLix.Models.ViewModels
 
 
 
-                            // This assumes the factory replied during Publish. If it did not, vm
-                            // is null here.
+                            // The factory may not reply during Publish. If it did not, vm is null
+                            // here and the model is skipped.
+                            if (vm == null)
+                                continue;
+
                             vm.GetModel().Initialize();
 
                             Callback.Invoke(vm);
