@@ -269,13 +269,14 @@ namespace MelviLix.SpeakerDeck
         {
             // Any exception while writing, including a failing device preset export, is reported
             // as Error instead of being thrown to the caller.
+            XmlTextWriter writer = null;
             try
             {
                 string currentPresetName = String.Empty;
 
                 // The XML file must be named workspace.xml, because Import looks for a file whose
                 // name without extension is "workspace".
-                XmlTextWriter writer = new XmlTextWriter(filepath + "\\" + "workspace.xml", System.Text.Encoding.UTF8);
+                writer = new XmlTextWriter(filepath + "\\" + "workspace.xml", System.Text.Encoding.UTF8);
                 writer.Formatting = Formatting.Indented;
                 writer.WriteStartDocument();
 
@@ -428,6 +429,8 @@ namespace MelviLix.SpeakerDeck
             }
             catch
             {
+                if (writer != null)
+                    writer.Close();
                 return SpeakerDeckPresetResult.Error;
             }
         }
