@@ -31,8 +31,8 @@ namespace MelviLix.Devices.BlueLine.Presets
         }
 
         /// <summary>
-        /// Writes the preset as indented UTF-8 XML. Any exception is swallowed, so a failed save
-        /// leaves no sign to the caller and may leave a partial file.
+        /// Writes the preset as indented UTF-8 XML. Any exception is passed on to the caller, and
+        /// a failed save may leave a partial file.
         /// </summary>
         public static void Save(KBPresetInfo presetInfo, string filepath)
         {
@@ -41,9 +41,10 @@ namespace MelviLix.Devices.BlueLine.Presets
             // switches to invariant culture, can parse back.
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
+            XmlTextWriter writer = null;
             try
             {
-                XmlTextWriter writer = new XmlTextWriter(filepath, Encoding.UTF8);
+                writer = new XmlTextWriter(filepath, Encoding.UTF8);
                 writer.Formatting = Formatting.Indented;
                 writer.WriteStartDocument();
 
@@ -122,12 +123,12 @@ namespace MelviLix.Devices.BlueLine.Presets
                 writer.WriteEndElement();
 
                 writer.Flush();
-                writer.Close();
             }
-            catch (Exception) { }
             finally
             {
                 Thread.CurrentThread.CurrentCulture = currentCulture;
+                if (writer != null)
+                    writer.Close();
             }
         }
 
@@ -155,8 +156,8 @@ namespace MelviLix.Devices.BlueLine.Presets
                 String[] names = Assembly.GetExecutingAssembly().GetManifestResourceNames();
                 var kbps = names.Where(x => x.EndsWith(".kbp"));
                 // The array is sized for all .kbp resources, and slots for other device types stay
-                // null. Max skips nulls, but with no match at all newestVersion is null and the
-                // Format call below throws.
+                // null. Max skips nulls, and with no match at all newestVersion is null and the
+                // lookup below is skipped.
                 var versions = new Version[kbps.Count()];
 
                 int index = 0;
@@ -181,10 +182,13 @@ namespace MelviLix.Devices.BlueLine.Presets
 
                 // The minor number is padded to two digits as in the file naming, so version 2.3
                 // looks up "_2.03.kbp".
-                String resourceName = String.Format("MelviLix.Devices.BlueLine.Presets.Default.{0}_{1}.{2:00}.kbp",
-                    device.Type, newestVersion.Major, newestVersion.Minor);
+                if (newestVersion != null)
+                {
+                    String resourceName = String.Format("MelviLix.Devices.BlueLine.Presets.Default.{0}_{1}.{2:00}.kbp",
+                        device.Type, newestVersion.Major, newestVersion.Minor);
 
-                stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
+                    stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
+                }
             }
 
             // Any other link state leaves stream null and goes straight to the fallback.
@@ -319,11 +323,12 @@ namespace MelviLix.Devices.BlueLine.Presets
             }
 
             Version newestVersion = versions.Max();
+            if (newestVersion == null) return null;
 
             String resourceName = String.Format(
-                "{0}.Presets.Default.{1}_{2}{3}",
+                "{0}.Presets.Default.{1}_{2}.{3:00}{4}",
                 Assembly.GetExecutingAssembly().GetName().Name, 
-                deviceType, newestVersion, Core.Devices.RedLine.Preset.KBPresetManagerInfo.DefaultExt);
+                deviceType, newestVersion.Major, newestVersion.Minor, Core.Devices.RedLine.Preset.KBPresetManagerInfo.DefaultExt);
 
             stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
 
