@@ -164,16 +164,17 @@ namespace MelviLix.Devices.BRD28K.Presets
         }
         /// <summary>
         /// Writes the preset to presetInfo.FilePath, replacing any existing file. Errors are
-        /// swallowed, and a failure midway leaves the writer unclosed and the file partial.
+        /// passed on to the caller, and a failure midway may leave the file partial.
         /// </summary>
         public static void Save<T>(T presetInfo,bool includeSAddress=false) where T : Brd28KPresetInfo
         {
             System.Globalization.CultureInfo oldCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
             System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+            XmlTextWriter xml = null;
             try
             {
 
-                XmlTextWriter xml = new XmlTextWriter(presetInfo.FilePath, System.Text.Encoding.UTF8);
+                xml = new XmlTextWriter(presetInfo.FilePath, System.Text.Encoding.UTF8);
 
                 xml.Formatting = System.Xml.Formatting.Indented;
                 xml.WriteStartDocument();
@@ -316,15 +317,12 @@ namespace MelviLix.Devices.BRD28K.Presets
 
                 xml.WriteEndElement();//end preset
                 xml.Flush();
-                xml.Close();//end document
-            }
-            catch (Exception ex) 
-            {
-                ex.ToString();
             }
             finally
             {
                 System.Threading.Thread.CurrentThread.CurrentCulture = oldCulture;
+                if (xml != null)
+                    xml.Close();//end document
             }
 
         }
