@@ -216,20 +216,19 @@ namespace UIControl
             }
             if (ItemsSource != null)
             {
+                // Filters from the previous source are unhooked before the new ones are added,
+                // so no filter is subscribed twice, and an empty source clears them.
+                if (_itemsSource.Count > 0)
+                {
+                    OnRemoveAction();
+                }
                 if (ItemsSource.Count() > 0)
                 {
-                    // Filters from the previous source are unhooked before the new ones are added,
-                    // so no filter is subscribed twice.
-                    if (_itemsSource.Count > 0)
-                    {
-                        OnRemoveAction();
-                    }
                     foreach (var i in newValue)
                         OnAddAction(i);
-
-                    // Redraws once after all filters are added, not once per filter.
-                    PlotData(true);
                 }
+                // Redraws once after all filters are added, not once per filter.
+                PlotData(true);
             }
             else
             {
@@ -251,16 +250,26 @@ namespace UIControl
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
-                    // Only the first item of an Add or Remove notification is handled.
-                    OnAddAction((IParametricFilter)e.NewItems[0]);
+                    // Every item of Add, Remove and Replace notifications is handled. Move is
+                    // ignored.
+                    foreach (IParametricFilter f in e.NewItems)
+                        OnAddAction(f);
                     break;
                 case NotifyCollectionChangedAction.Remove:
-                    OnRemoveAction((IParametricFilter)e.OldItems[0]);
+                    foreach (IParametricFilter f in e.OldItems)
+                        OnRemoveAction(f);
+                    break;
+                case NotifyCollectionChangedAction.Replace:
+                    foreach (IParametricFilter f in e.OldItems)
+                        OnRemoveAction(f);
+                    foreach (IParametricFilter f in e.NewItems)
+                        OnAddAction(f);
                     break;
                 case NotifyCollectionChangedAction.Reset:
                     OnResetAction();
                     break;
             }
+            PlotData(true);
         }
 
         /// <summary>
