@@ -167,7 +167,7 @@ namespace Melvilix.Tests.Zalsara
 
             Assert.Equal(ProtocolManagerGenericCommand.DiscoveryCommand, fold.Command);
             Assert.Equal(7, fold.Parameters[ProtocolManagerGenericParameter.BoardID]);
-            // As the device model does (BRD28KBaseModel.3.cs): rewrap under the Karbus name and factorize.
+            // As the device model does (BRD28KBaseModel.Karbus.cs): rewrap under the Karbus name and factorize.
             var args = Assert.IsType<DiscoveryEventArgs>(KarbusEventArgsFactory.Factorize(new KarbusResponce { Command = fold.Command, Parameters = fold.Parameters }));
             Assert.Equal(new object[] { 0, 12, "KH5", "SN-0042", new Version(1, 4), new Version(2, 5) },
                          new object[] { args.Result, args.Type, args.Name, args.SerialNumber, args.McuFirmwareVersion, args.DspFirmwareVersion });
