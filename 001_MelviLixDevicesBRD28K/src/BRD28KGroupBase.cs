@@ -206,8 +206,8 @@ namespace MelviLix.Devices.BRD28K
                             int index = 0;
                             foreach (var filt in m_InputChannel.Filters)
                             {
-                                SigmaFilterViewModel voodo = (SigmaFilterViewModel)filt;
-                                voodo.Type = (int)MelviLix.Audio.Components.FilterType.Flat;
+                                SigmaFilterViewModel sigmaFilter = (SigmaFilterViewModel)filt;
+                                sigmaFilter.Type = (int)MelviLix.Audio.Components.FilterType.Flat;
                                 index++;
                             }
                             m_InputChannel.ParamVolume.Value = 0;
@@ -223,11 +223,11 @@ namespace MelviLix.Devices.BRD28K
                                 int index = 0;
                                 foreach (var filt in chan.Filters)
                                 {
-                                    SigmaFilterViewModel voodo = (SigmaFilterViewModel)filt;
-                                    voodo.Type = m_InputChannel.Filters.ToArray()[index].Type;
-                                    voodo.Freq = m_InputChannel.Filters.ToArray()[index].Freq;
-                                    voodo.Boost = m_InputChannel.Filters.ToArray()[index].Boost;
-                                    voodo.Q = m_InputChannel.Filters.ToArray()[index].Q;
+                                    SigmaFilterViewModel sigmaFilter = (SigmaFilterViewModel)filt;
+                                    sigmaFilter.Type = m_InputChannel.Filters.ToArray()[index].Type;
+                                    sigmaFilter.Freq = m_InputChannel.Filters.ToArray()[index].Freq;
+                                    sigmaFilter.Boost = m_InputChannel.Filters.ToArray()[index].Boost;
+                                    sigmaFilter.Q = m_InputChannel.Filters.ToArray()[index].Q;
                                     index++;
                                 }
                                 chan.ParamVolume.Value = m_InputChannel.ParamVolume.Value;
@@ -247,8 +247,8 @@ namespace MelviLix.Devices.BRD28K
                         {
                             foreach (var filt in m_OutputChannel.Filters)
                             {
-                                SigmaFilterViewModel voodo = (SigmaFilterViewModel)filt;
-                                voodo.Type = (int)MelviLix.Audio.Components.FilterType.Flat;
+                                SigmaFilterViewModel sigmaFilter = (SigmaFilterViewModel)filt;
+                                sigmaFilter.Type = (int)MelviLix.Audio.Components.FilterType.Flat;
                             }
                             m_OutputChannel.ParamVolume.Value = 0;
                             m_OutputChannel.Polarity.Value = 1;
@@ -262,11 +262,11 @@ namespace MelviLix.Devices.BRD28K
                                 int index = 0;
                                 foreach (var filt in chan.Filters)
                                 {
-                                    SigmaFilterViewModel voodo = (SigmaFilterViewModel)filt;
-                                    voodo.Type = m_OutputChannel.Filters.ToArray()[index].Type;
-                                    voodo.Freq = m_OutputChannel.Filters.ToArray()[index].Freq;
-                                    voodo.Boost = m_OutputChannel.Filters.ToArray()[index].Boost;
-                                    voodo.Q = m_OutputChannel.Filters.ToArray()[index].Q;
+                                    SigmaFilterViewModel sigmaFilter = (SigmaFilterViewModel)filt;
+                                    sigmaFilter.Type = m_OutputChannel.Filters.ToArray()[index].Type;
+                                    sigmaFilter.Freq = m_OutputChannel.Filters.ToArray()[index].Freq;
+                                    sigmaFilter.Boost = m_OutputChannel.Filters.ToArray()[index].Boost;
+                                    sigmaFilter.Q = m_OutputChannel.Filters.ToArray()[index].Q;
                                     index++;
                                 }
                                 chan.ParamVolume.Value = m_OutputChannel.ParamVolume.Value;
