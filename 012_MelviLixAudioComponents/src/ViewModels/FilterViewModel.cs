@@ -445,17 +445,17 @@ namespace MelviLix.Audio.Components.ViewModels
                     }
                     else if (FilterType == 5) //lowpass
                     {
-                        double aaa = (1 - (Math.Pow(cexpn, 2)));
-                        double cdz = (-(cexpn / (0.7)));
+                        double realPart = (1 - (Math.Pow(cexpn, 2)));
+                        double imaginaryPart = (-(cexpn / (0.7)));
                         double cexpd = Math.Pow(1 - Math.Pow(cexpn, 2), 2) + Math.Pow(cexpn / 0.7, 2);
-                        result = (20 * Math.Log10(Math.Sqrt((Math.Pow((aaa / cexpd), 2)) + (Math.Pow((cdz / cexpd), 2)))));
+                        result = (20 * Math.Log10(Math.Sqrt((Math.Pow((realPart / cexpd), 2)) + (Math.Pow((imaginaryPart / cexpd), 2)))));
                     }
                     else if (FilterType == 6) //highpass
                     {
-                        double aaa = (Math.Pow(cexpn, 2) * ((Math.Pow(cexpn, 2) - 1)));
-                        double cdz = ((cexpn / 0.7) * (Math.Pow(cexpn, 2)));
+                        double realPart = (Math.Pow(cexpn, 2) * ((Math.Pow(cexpn, 2) - 1)));
+                        double imaginaryPart = ((cexpn / 0.7) * (Math.Pow(cexpn, 2)));
                         double cexpd = (Math.Pow(1 - (Math.Pow(cexpn, 2)), 2)) + (Math.Pow(cexpn / 0.7, 2));
-                        result = (20 * Math.Log10(Math.Sqrt((Math.Pow((aaa / cexpd), 2)) + (Math.Pow((cdz / cexpd), 2)))));
+                        result = (20 * Math.Log10(Math.Sqrt((Math.Pow((realPart / cexpd), 2)) + (Math.Pow((imaginaryPart / cexpd), 2)))));
                     }
                     else if (FilterType == 48)
                     {
@@ -525,20 +525,20 @@ namespace MelviLix.Audio.Components.ViewModels
                     }
                     else if (FilterType == 5) //lowpass
                     {
-                        double aaa = (1 - (Math.Pow(cexpn, 2)));
-                        double cdz = (-(cexpn / (0.7)));
+                        double realPart = (1 - (Math.Pow(cexpn, 2)));
+                        double imaginaryPart = (-(cexpn / (0.7)));
                         double cexpd = Math.Pow(1 - Math.Pow(cexpn, 2), 2) + Math.Pow(cexpn / 0.7, 2);
-                        result = (20 * Math.Log10(Math.Sqrt((Math.Pow((aaa / cexpd), 2)) + (Math.Pow((cdz / cexpd), 2)))));
-                        double phase = Math.Atan((cdz / cexpd) / (aaa / cexpd));
+                        result = (20 * Math.Log10(Math.Sqrt((Math.Pow((realPart / cexpd), 2)) + (Math.Pow((imaginaryPart / cexpd), 2)))));
+                        double phase = Math.Atan((imaginaryPart / cexpd) / (realPart / cexpd));
                         resultFase = phase * 180 / Math.PI;
                     }
                     else if (FilterType == 6) //highpass
                     {
-                        double aaa = (Math.Pow(cexpn, 2) * ((Math.Pow(cexpn, 2) - 1)));
-                        double cdz = ((cexpn / 0.7) * (Math.Pow(cexpn, 2)));
+                        double realPart = (Math.Pow(cexpn, 2) * ((Math.Pow(cexpn, 2) - 1)));
+                        double imaginaryPart = ((cexpn / 0.7) * (Math.Pow(cexpn, 2)));
                         double cexpd = (Math.Pow(1 - (Math.Pow(cexpn, 2)), 2)) + (Math.Pow(cexpn / 0.7, 2));
-                        result = (20 * Math.Log10(Math.Sqrt((Math.Pow((aaa / cexpd), 2)) + (Math.Pow((cdz / cexpd), 2)))));
-                        double phase = Math.Atan((cdz / cexpd) / (aaa / cexpd));
+                        result = (20 * Math.Log10(Math.Sqrt((Math.Pow((realPart / cexpd), 2)) + (Math.Pow((imaginaryPart / cexpd), 2)))));
+                        double phase = Math.Atan((imaginaryPart / cexpd) / (realPart / cexpd));
                         resultFase = phase * 180 / Math.PI;
                     }
                     else if (FilterType == 7)
@@ -604,17 +604,17 @@ namespace MelviLix.Audio.Components.ViewModels
                     }
                     else if (FilterType == 17) //lowpass
                     {
-                        double aaa = (1 - (Math.Pow(cexpn, 2)));
-                        double cdz = (-(cexpn / (Q)));
+                        double realPart = (1 - (Math.Pow(cexpn, 2)));
+                        double imaginaryPart = (-(cexpn / (Q)));
                         double cexpd = Math.Pow(1 - Math.Pow(cexpn, 2), 2) + Math.Pow(cexpn / Q, 2);
-                        resultFase = new Complex(aaa / cexpd, cdz / cexpd);
+                        resultFase = new Complex(realPart / cexpd, imaginaryPart / cexpd);
                     }
                     else if (FilterType == 18) //highpass
                     {
-                        double aaa = (Math.Pow(cexpn, 2) * ((Math.Pow(cexpn, 2) - 1)));
-                        double cdz = ((cexpn / Q) * (Math.Pow(cexpn, 2)));
+                        double realPart = (Math.Pow(cexpn, 2) * ((Math.Pow(cexpn, 2) - 1)));
+                        double imaginaryPart = ((cexpn / Q) * (Math.Pow(cexpn, 2)));
                         double cexpd = (Math.Pow(1 - (Math.Pow(cexpn, 2)), 2)) + (Math.Pow(cexpn / Q, 2));
-                        resultFase = new Complex(aaa / cexpd, cdz / cexpd);
+                        resultFase = new Complex(realPart / cexpd, imaginaryPart / cexpd);
                     }
                     else if (FilterType == 0)
                     {
@@ -625,17 +625,17 @@ namespace MelviLix.Audio.Components.ViewModels
                     }
                     else if (FilterType == 48)
                     {
-                        double aaa = (1 - (Math.Pow(cexpn, 2)));
-                        double cdz = -((Math.Sqrt(2)) * cexpn);
+                        double realPart = (1 - (Math.Pow(cexpn, 2)));
+                        double imaginaryPart = -((Math.Sqrt(2)) * cexpn);
                         double cexpd = 1 + Math.Pow(cexpn, 4);
-                        resultFase = new Complex(aaa / cexpd, cdz / cexpd);
+                        resultFase = new Complex(realPart / cexpd, imaginaryPart / cexpd);
                     }
                     else if (FilterType == 16)
                     {
-                        double aaa = (Math.Pow(cexpn, 4)) - (Math.Pow(cexpn, 2));
-                        double cdz = ((Math.Sqrt(2)) * (Math.Pow(cexpn, 3)));
+                        double realPart = (Math.Pow(cexpn, 4)) - (Math.Pow(cexpn, 2));
+                        double imaginaryPart = ((Math.Sqrt(2)) * (Math.Pow(cexpn, 3)));
                         double cexpd = 1 + Math.Pow(cexpn, 4);
-                        resultFase = new Complex(aaa / cexpd, cdz / cexpd);
+                        resultFase = new Complex(realPart / cexpd, imaginaryPart / cexpd);
                     }
                     return resultFase;
                 }
