@@ -44,8 +44,8 @@ namespace MelviLix.Devices.BRD28K.Presets
                     // Names are spliced into XPath text unescaped, so a uientity name containing
                     // an apostrophe breaks the query and the whole load returns null.
                     var ids = manager.GetAllData("//uientity[@name='" + nm + "']//dsp/@id").ToList<Object>();
-                    var dbg_guid = Convert.ToInt32(manager.GetData("//uientity[@name='" + nm + "']/@guid"));
-                    var dbg_prvg = Convert.ToInt32(manager.GetData("//uientity[@name='" + nm + "']/@privileges"));
+                    var uiGuid = Convert.ToInt32(manager.GetData("//uientity[@name='" + nm + "']/@guid"));
+                    var uiPrivileges = Convert.ToInt32(manager.GetData("//uientity[@name='" + nm + "']/@privileges"));
 
                     foreach (String id in ids)
                     {
@@ -92,12 +92,12 @@ namespace MelviLix.Devices.BRD28K.Presets
                                 dspB.Add(new Channel(Convert.ToInt32(ch), ch), new List<Parameter>(paramsB));
                         }
                     }
-                    var uid = new UIEntityInfo(nm, dbg_guid);
+                    var uid = new UIEntityInfo(nm, uiGuid);
                     // One UIEntityInfo instance keys both banks, so lookups in DspB by a DspA key
                     // match. A repeated uientity name throws on Add and fails the load.
                     brdParameter.DspA.Add(uid, dspA);
                     brdParameter.DspB.Add(uid, dspB);
-                    brdParameter.Uis.Add(new UIEntityInfo(nm, dbg_guid, (Core.Modules.UserPrivileges.Privileges)dbg_prvg));
+                    brdParameter.Uis.Add(new UIEntityInfo(nm, uiGuid, (Core.Modules.UserPrivileges.Privileges)uiPrivileges));
                 }
 
                 brdParameter.V1000Info.Delay = Convert.ToSingle(manager.GetData("//v1000/delay"));
