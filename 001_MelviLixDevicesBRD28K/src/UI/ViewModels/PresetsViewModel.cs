@@ -73,15 +73,15 @@ namespace MelviLix.Devices.BRD28K.UI.ViewModels
             }
             m_viewUserSlots = CollectionViewSource.GetDefaultView(this.UserSlots);
             BinaryImportVisibility = false;
-            // The handler shows binary import on any privilege change, whatever the new level;
-            // nothing here hides it again.
+            // Binary import is shown while the user is Root and hidden again when the privilege
+            // drops.
             User.PrivilegeChanged += User_PrivilegeChanged;
         }
         #endregion
 
         protected virtual void User_PrivilegeChanged(object sender, UserPrivilegeChangedEventArgs e)
         {
-            BinaryImportVisibility = true;
+            BinaryImportVisibility = e.NewValue == Privileges.Root;
             NotifyOfPropertyChange(() => BinaryImportVisibility);
         }
 

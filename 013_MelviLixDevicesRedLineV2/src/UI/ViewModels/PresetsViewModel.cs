@@ -51,9 +51,8 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
 
         protected virtual void User_PrivilegeChanged(object sender, UserPrivilegeChangedEventArgs e)
         {
-            // Any privilege change makes binary import visible; the event arguments are not
-            // checked.
-            this.BinaryImportVisibility = true;
+            // Binary import is visible only while the new privilege is Root.
+            this.BinaryImportVisibility = e.NewValue == Privileges.Root;
             NotifyOfPropertyChange(() => BinaryImportVisibility);
         }
 
