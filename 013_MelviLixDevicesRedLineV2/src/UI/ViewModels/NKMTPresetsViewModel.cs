@@ -72,8 +72,8 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
             // current item when the user selects a slot.
             m_viewUserSlots = CollectionViewSource.GetDefaultView(UserSlots);
             BinaryImportVisibility = false;
-            // Any privilege change shows the binary import, whatever the new privilege is. Nothing
-            // here ever hides it again.
+            // The binary import is shown while the user is Root and hidden again when the
+            // privilege drops.
             Core.Modules.UserPrivileges.User.PrivilegeChanged += new EventHandler<Core.Modules.UserPrivileges.UserPrivilegeChangedEventArgs>(User_PrivilegeChanged);
         }
 
@@ -81,7 +81,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         {
             // The property has a private setter with no notification, so the notify call after it
             // is what updates the view.
-            BinaryImportVisibility = true;
+            BinaryImportVisibility = e.NewValue == Core.Modules.UserPrivileges.Privileges.Root;
             NotifyOfPropertyChange(() => BinaryImportVisibility);
         }
 
@@ -165,8 +165,8 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         {
             if (m_viewUserSlots.CurrentPosition >= 0)
             {
-                // This casts CurrentItem, so it needs a selected preset. A null item throws here.
-                var slot = ViewModel.Presets.FirstOrDefault(x => x.PresetID == ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).PresetID);
+                // The preset already stored in the chosen slot, if any.
+                var slot = ViewModel.Presets.FirstOrDefault(x => x.PresetID == UserSlots[m_viewUserSlots.CurrentPosition]);
                 MessageBoxResult result = MessageBoxResult.Yes;
                 if (slot != null)
                 {
@@ -193,10 +193,9 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
                     }
                     if (result2 == MessageBoxResult.Yes)
                     {
-                        // The target is the preset list's selection, not the slot list's, even
-                        // though the slot position is what gets checked above.
+                        // The target is the slot chosen in the slot list.
                         ViewModel.SavePreset(
-                                             ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).PresetID,
+                                             UserSlots[m_viewUserSlots.CurrentPosition],
                                              UserPresetName);
                     }
                 }
@@ -336,8 +335,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         }
 
         /// <summary>
-        /// Every guard that reads Validity casts CurrentItem, so it throws while no preset is
-        /// selected.
+        /// Every guard that reads Validity first checks that a preset is selected.
         /// </summary>
         public bool CanLoadUserPreset
         {
@@ -346,6 +344,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
                 // Actions are disabled while the device is Busy. Load, export and
                 // erase also need a Valid preset.
                 if (ViewModel.Status.SubState != Core.Framework.Services.Device.DeviceState.Busy &&
+                    m_viewUserPreset.CurrentPosition >= 0 &&
                     ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).Validity == PresetValidity.Valid)
                     return true;
                 return false;
@@ -377,6 +376,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
             get
             {
                 if (ViewModel.Status.SubState != Core.Framework.Services.Device.DeviceState.Busy &&
+                    m_viewUserPreset.CurrentPosition >= 0 &&
                     ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).Validity == PresetValidity.Valid)
                     return true;
                 return false;
@@ -398,6 +398,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
             get
             {
                 if (ViewModel.Status.SubState != Core.Framework.Services.Device.DeviceState.Busy &&
+                    m_viewUserPreset.CurrentPosition >= 0 &&
                     ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).Validity == PresetValidity.Valid)
                     return true;
                 return false;
