@@ -122,13 +122,13 @@ namespace MelviLix.Devices.Concert.UI.ViewModels {
 
             this.Channels = new BindableCollection<SigmaChannelViewModel>();
 
-            // The slot list holds the numbers 1 to 40; PRESET_MAX_NUMBER is 32, so the 32nd entry
-            // matches the sequence.
+            // The slot list holds the numbers 1 to PRESET_MAX_NUMBER, one for each preset slot of
+            // the device.
             this.UserSlots = new List<int>(new int[]{
                1, 2, 3, 4, 5, 6, 7, 8, 9, 10,
                11, 12, 13, 14, 15, 16, 17, 18, 19, 20,
                21, 22, 23, 24, 25, 26, 27, 28, 29, 30,
-               31, PRESET_MAX_NUMBER, 33, 34, 35, 36, 37, 38, 39, 40});
+               31, PRESET_MAX_NUMBER});
             // The slot view's current position, counted from 0, is the slot index passed to
             // SavePreset.
             this.m_viewUserSlots = CollectionViewSource.GetDefaultView(UserSlots);
@@ -370,9 +370,9 @@ namespace MelviLix.Devices.Concert.UI.ViewModels {
             
 
             if(this.m_viewUserSlots.CurrentPosition >= 0) {
-                // The preset is matched by its list position (ids are 0-based), but the save itself
-                // goes to the slot list position, which may differ from the selected preset.
-                var presetPosit = this.ViewModel.Presets.FirstOrDefault(x => x.PresetID == this.m_viewUserPreset.CurrentPosition);
+                // The preset in the target slot is matched by the slot list position (ids are
+                // 0-based), the slot the save goes to.
+                var presetPosit = this.ViewModel.Presets.FirstOrDefault(x => x.PresetID == this.m_viewUserSlots.CurrentPosition);
                 var result = MessageBoxResult.Yes;
                 if(presetPosit != null){
                     if(presetPosit.Validity == PresetValidity.Valid){
