@@ -26,13 +26,13 @@ namespace MelviLix.Devices.BRD28K
             // The flash area number is 80 plus the preset id, so preset 3 selects area 83.
             ret1 = await SelectFlashArea(80 + presetid);
 
-            // On a failed select or dump, completion is raised with the bytes gathered so far and
-            // the method returns at once, leaving the status unchanged rather than setting it back
-            // to Idle.
+            // On a failed select or dump, completion is raised with the bytes gathered so far, the
+            // status goes back to Ready and the method returns at once.
             if (ret1.Result == KarbusProtocolManager.KARBUS_ERROR)
             {
                 var args = new ExportPresetCompletedEventArgs(KarbusProtocolManager.KARBUS_ERROR, ret, filepath);
                 this.OnPresetExportationCompleted(args);
+                ChangeStatus(DeviceState.Ready);
                 return args;
             }
 
@@ -52,6 +52,7 @@ namespace MelviLix.Devices.BRD28K
                 {
                     var args = new ExportPresetCompletedEventArgs(KarbusProtocolManager.KARBUS_ERROR, ret, filepath);
                     this.OnPresetExportationCompleted(args);
+                    ChangeStatus(DeviceState.Ready);
                     return args;
                 }
 
