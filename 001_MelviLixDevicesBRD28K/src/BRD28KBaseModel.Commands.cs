@@ -271,10 +271,8 @@ namespace MelviLix.Devices.BRD28K
         public async Task ErasePresetAndRealod(int presetid)
         {
             var request = new ErasePresetRequest(presetid);
-            // The erase is not awaited, so it may still be waiting on the handle when LoadPreset
-            // queues its request. The handle serializes the two requests but does not fix their
-            // order.
-            this.StatusDependentCommandInvokerHelper(request, _onPresetLoadedSaved);
+            // The erase is awaited, so LoadPreset is queued only after it has completed.
+            await this.StatusDependentCommandInvokerHelper(request, _onPresetLoadedSaved);
             await LoadPreset(presetid);
         }
 #endif
