@@ -146,7 +146,7 @@ namespace MelviLix.Devices.BRD28K {
         /// <param name="presetid">The presetid.</param>
         /// <returns></returns>
         public async Task<EventArgs> LoadPresetConfiguration(int presetid) {
-            var ret = await StatusDependentCommandInvokerHelper(KarbusRequestFactory.V2.PresetsConfigurationLoad(ID, (byte)presetid), OnWriteOutputConfigurationCompleted, EventArgs.Empty);
+            var ret = await StatusDependentCommandInvokerHelper(KarbusRequestFactory.V2.PresetsConfigurationLoad(ID, (byte)presetid), OnOutputConfigurationLoadedCompleted, EventArgs.Empty);
 
             return ret;
         }
@@ -241,9 +241,8 @@ namespace MelviLix.Devices.BRD28K {
             }
 
             var payload = Utilits.StructureToByteArray<KpotConfigurationMarshaller>(kpot);
-            // The reply to the write is passed through the same handler as a read, so it raises
-            // ReadKpotConfigCompleted.
-            ret = await StatusDependentCommandInvokerHelper(KarbusRequestFactory.V2.WriteKPotConfiguration(ID, payload), OnReadKpotConfigCompleted, new ExportFactoryPresetCompletedEventArgs(KarbusProtocolManager.KARBUS_OK, 0, new byte[0]));
+            // The reply to the write raises WriteKpotConfigCompleted.
+            ret = await StatusDependentCommandInvokerHelper(KarbusRequestFactory.V2.WriteKPotConfiguration(ID, payload), OnWriteKpotConfigCompleted, new ExportFactoryPresetCompletedEventArgs(KarbusProtocolManager.KARBUS_OK, 0, new byte[0]));
 
             return ret;
         }
