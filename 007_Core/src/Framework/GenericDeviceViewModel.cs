@@ -163,12 +163,10 @@ namespace Core.Framework
             UICollection = new BindableCollection<UIEntityInfoViewModel>();
         }
         /// <summary>
-        /// Assigns m_device before SetModel, so SetModel's null check fails and no device events
-        /// are hooked and no UI entities are loaded.
+        /// SetModel assigns m_device, hooks the device events and loads the UI entities.
         /// </summary>
         public GenericDeviceViewModel(IDevice Device)
         {
-            m_device = Device;
             UICollection = new BindableCollection<UIEntityInfoViewModel>();
             SetModel(Device);
         }
