@@ -133,11 +133,11 @@ namespace Core.Framework
             return TryAdd((T)value);
         }
         /// <summary>
-        /// Removes without raising CollectionChanged, unlike Remove.
+        /// Removes through Remove, so CollectionChanged is raised.
         /// </summary>
         private void RemoveAt(int index)
         {
-            m_backEndEtities.RemoveAt(index);
+            Remove(m_backEndEtities[index]);
         }
         void IEntityGroup.Remove(object value)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
@@ -316,6 +317,14 @@ namespace Melvilix.Tests.Core
             Assert.Equal(1, group.Count);
             Assert.Equal("KH5", group[0]);
             group.Remove("KH5");
+            Assert.Equal(0, group.Count);
+
+            // Removing by index through the group interface is reported like Remove.
+            Assert.True(group.TryAdd("KH3"));
+            var removed = new List<object>();
+            group.CollectionChanged += (s, e) => { if (e.Action == NotifyCollectionChangedAction.Remove) removed.Add(e.OldItems[0]); };
+            ((IEntityGroup)group).RemoveAt(0);
+            Assert.Equal(new object[] { "KH3" }, removed);
             Assert.Equal(0, group.Count);
         }
     }
