@@ -5,7 +5,7 @@ using System.Linq;
 namespace Core.Framework
 {
     /// <summary>
-    /// Equality goes by the wrapped channel, while ordering goes by the first digit found in Name.
+    /// Equality goes by the wrapped channel, while ordering goes by the first number found in Name.
     /// </summary>
     public class ChannelWrapperComparer : System.Collections.Generic.IEqualityComparer<ChannelWrapperViewModel>, System.Collections.Generic.IComparer<ChannelWrapperViewModel>
     {
@@ -37,16 +37,16 @@ namespace Core.Framework
         #region IComparer<ChannelWrapperViewModel> Members
 
         /// <summary>
-        /// Takes only the first digit of Name, so "Ch 12" sorts as 1, the same as "Ch 1". A name
-        /// with no digit gives '\0', the parse fails, and the number is 0.
+        /// Takes the first run of digits in Name, so "Ch 12" sorts as 12, after "Ch 2". A name
+        /// with no digit gives an empty string, the parse fails, and the number is 0.
         /// </summary>
         public int Compare(ChannelWrapperViewModel x, ChannelWrapperViewModel y)
         {
             int xnumber = 0;
-            int.TryParse(x.Name.Where(ch => Char.IsNumber(ch)).FirstOrDefault().ToString(), out xnumber);
+            int.TryParse(new string(x.Name.SkipWhile(ch => !Char.IsNumber(ch)).TakeWhile(ch => Char.IsNumber(ch)).ToArray()), out xnumber);
 
             int ynumber = 0;
-            int.TryParse(y.Name.Where(ch => Char.IsNumber(ch)).FirstOrDefault().ToString(), out ynumber);
+            int.TryParse(new string(y.Name.SkipWhile(ch => !Char.IsNumber(ch)).TakeWhile(ch => Char.IsNumber(ch)).ToArray()), out ynumber);
 
             if (xnumber > ynumber)
                 return 1;
