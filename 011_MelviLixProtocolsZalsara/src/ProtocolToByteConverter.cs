@@ -1319,11 +1319,10 @@ namespace MelviLix.Protocols.Zalsara
             buf[index++] = 0x02;
             buf[index++] = (byte)boardId;
             buf[index++] = 0x8D;
-            // The length is split across both length bytes here. For example, 300 data bytes
-            // (0x012C) give 0x01 and then 0x2E once the 2 for the command and address is added to
-            // the low byte.
-            buf[index++] = (byte)(((bytesLen) >> 8) & 0xFF);
-            buf[index++] = (byte)((((bytesLen) >> 0) & 0xFF) + 2);
+            // The length, the data count plus 2 for the command and address, is split across both
+            // length bytes here. For example, 300 data bytes give 302 (0x012E): 0x01 and then 0x2E.
+            buf[index++] = (byte)(((bytesLen + 2) >> 8) & 0xFF);
+            buf[index++] = (byte)(((bytesLen + 2) >> 0) & 0xFF);
 
             buf[index++] = PRESET_PARSER_CMD_WRITE_PAYLOAD;
             buf[index++] = (byte)(address & 0xFF);
@@ -1426,10 +1425,9 @@ namespace MelviLix.Protocols.Zalsara
             buf[index++] = 0x02;
             buf[index++] = (byte)(boardId & 0xFF);
             buf[index++] = 0x8D;
-            // The high byte of the data count goes into the length high byte, and the low byte
-            // plus 2 goes into the length low byte, matching WritePayLoad.
-            buf[index++] = (byte)(((bytesLen) >> 8) & 0xFF);
-            buf[index++] = (byte)((((bytesLen) >> 0) & 0xFF) + 2);
+            // The data count plus 2 is split across the two length bytes, matching WritePayLoad.
+            buf[index++] = (byte)(((bytesLen + 2) >> 8) & 0xFF);
+            buf[index++] = (byte)(((bytesLen + 2) >> 0) & 0xFF);
 
             buf[index++] = PRESET_PARSER_CMD_WRITE;
             buf[index++] = (byte)(address & 0xFF);

@@ -66,6 +66,21 @@ namespace Melvilix.Tests.Zalsara
             Assert.Equal(Hex(frame), stream.ToArray());
         }
 
+        [Theory]
+        [InlineData("Preset_Write")]
+        [InlineData("Preset_Write_PayLoad")]
+        public void Convert_PresetWriteLengthCarriesIntoTheHighByte(string command)
+        {
+            var data = new byte[254];
+            var request = command == "Preset_Write" ? ZalsaraRequestFactory.V2.PresetsWrite(1, 3, data) : ZalsaraRequestFactory.V2.PresetsWritePayload(1, 3, data);
+
+            var frame = ((MemoryStream)new ZalsaraProtocolManager().Convert(request)).ToArray();
+
+            // 254 data bytes plus the command and the address: 256, 0x0100.
+            Assert.Equal(new byte[] { 0x01, 0x00 }, frame.Skip(3).Take(2));
+            Assert.Equal(9 + data.Length, frame.Length);
+        }
+
         [Fact]
         public void ConvertBack_ReplyCarriesValueAndTypedArgs()
         {
