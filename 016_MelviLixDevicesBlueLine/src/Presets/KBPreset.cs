@@ -70,6 +70,8 @@ namespace MelviLix.Devices.BlueLine.Presets
                             // uientity 각 탭 시작
                             writer.WriteStartElement("uientity");
                             writer.WriteAttributeString("name", uientityParamPair.Key.Name);
+                            writer.WriteAttributeString("guid", uientityParamPair.Key.Guid.ToString());
+                            writer.WriteAttributeString("privileges", ((int)uientityParamPair.Key.Privilege).ToString());
 
                             // DSP 0 탭 시작
                             writer.WriteStartElement("dsp");
