@@ -175,8 +175,8 @@ namespace MelviLix.Devices.BlueLine
             /// </summary>
             [MarshalAs(UnmanagedType.U1)]
             public char Coverage;
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 11)]
-            public string SerialNumber;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 11)]
+            public byte[] SerialNumber;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 10)]
             public string OuputPreset;
         }
@@ -198,8 +198,9 @@ namespace MelviLix.Devices.BlueLine
             priv.PresetCh1 = Ch1Preset;
             priv.PresetCh2 = Ch2Preset;
 
+            priv.SerialNumber = new byte[11];
             if (Status.State == DeviceLinkState.Online)
-                priv.SerialNumber = SerialNumber;
+                Encoding.ASCII.GetBytes(SerialNumber, 0, Math.Min(SerialNumber.Length, 11), priv.SerialNumber, 0);
             
             privRawData = Utilits.StructureToByteArray(priv);
 
@@ -237,7 +238,7 @@ namespace MelviLix.Devices.BlueLine
                 OutputPreset = priv.OuputPreset;
                 // In demo mode the generated serial is kept.
                 if (Status.State != DeviceLinkState.Demo)
-                    SerialNumber = priv.SerialNumber;
+                    SerialNumber = Encoding.ASCII.GetString(priv.SerialNumber).Split('\0')[0];
             }
             else
             {
@@ -259,8 +260,8 @@ namespace MelviLix.Devices.BlueLine
 
             string x2 = curves.FirstOrDefault(x => Path.GetFileNameWithoutExtension(x) == CompressorCh2);
 
-            // Both curves must resolve before either is added; otherwise the method throws and the
-            // base handler is skipped.
+            // Both curves must resolve before either is added; otherwise the curves are left as
+            // they were and a warning is logged.
             if (x1 != null && x2 != null)
             {
                 compCurve.Clear();
@@ -269,7 +270,7 @@ namespace MelviLix.Devices.BlueLine
             }
             else
             {
-                throw new DirectoryNotFoundException(string.Format("[KB1] Curve Not Found {0} , {1} ", CompressorCh1, CompressorCh2));
+                m_Log.Warn("[KB1] Curve Not Found {0} , {1} ", CompressorCh1, CompressorCh2);
             }
 
             base.OnReadPrivateDataCompleted(e);

@@ -3,6 +3,7 @@ using System.ComponentModel.Composition;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Text;
 
 using Core.Framework.Services.Device;
 using Core.Framework.Utility;
@@ -57,8 +58,8 @@ namespace MelviLix.Devices.BlueLine
         [StructLayout(LayoutKind.Sequential, Pack=1, Size = 11)]
         private struct Kb1rPrivateData
         {
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 11)]
-            public string SerialNumber;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 11)]
+            public byte[] SerialNumber;
         }
 
         public override void WritePrivateData(bool defaultData)
@@ -70,10 +71,10 @@ namespace MelviLix.Devices.BlueLine
         {
             var priv = new Kb1rPrivateData();
 
-            // The serial is only sent while online; otherwise the field stays null and is
-            // marshalled as empty.
+            // The serial is only sent while online; otherwise the field stays all zeros.
+            priv.SerialNumber = new byte[11];
             if(Status.State == DeviceLinkState.Online)
-                priv.SerialNumber = SerialNumber;
+                Encoding.ASCII.GetBytes(SerialNumber, 0, Math.Min(SerialNumber.Length, 11), priv.SerialNumber, 0);
 
             privRawData = Utilits.StructureToByteArray(priv);
             base.WritePrivateData();
@@ -97,7 +98,7 @@ namespace MelviLix.Devices.BlueLine
                 // In demo mode the random serial from the constructor is kept rather than replaced
                 // by the one read back.
                 if (Status.State != DeviceLinkState.Demo)
-                    SerialNumber = kb1rPrivateData.SerialNumber;
+                    SerialNumber = Encoding.ASCII.GetString(kb1rPrivateData.SerialNumber).Split('\0')[0];
             }
             
 

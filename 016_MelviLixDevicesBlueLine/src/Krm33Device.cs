@@ -3,6 +3,7 @@ using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text;
 
 using Core.Framework.Services.Device;
 using Core.Framework.Utility;
@@ -80,8 +81,8 @@ namespace MelviLix.Devices.BlueLine
         [StructLayout(LayoutKind.Sequential, Pack = 1, Size = 53)]
         private struct Krm33PrivateData
         {
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 11)]
-            public string SerialNumber;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 11)]
+            public byte[] SerialNumber;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 14)]
             public string CompressorFactoryRMS;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 14)]
@@ -110,8 +111,9 @@ namespace MelviLix.Devices.BlueLine
             priv.CompressorFactoryPeak = CompressorFactoryPeak;
             priv.CompressorEnhanceRMS = CompressorEnhanceRMS;
 
+            priv.SerialNumber = new byte[11];
             if (Status.State == DeviceLinkState.Online)
-                priv.SerialNumber = SerialNumber;
+                Encoding.ASCII.GetBytes(SerialNumber, 0, Math.Min(SerialNumber.Length, 11), priv.SerialNumber, 0);
 
             privRawData = Utilits.StructureToByteArray(priv);
             base.WritePrivateData();
@@ -159,7 +161,7 @@ namespace MelviLix.Devices.BlueLine
                  }
 
                  if (Status.State != DeviceLinkState.Demo)
-                     SerialNumber = priv.SerialNumber;
+                     SerialNumber = Encoding.ASCII.GetString(priv.SerialNumber).Split('\0')[0];
              }
              else
              {
@@ -184,8 +186,8 @@ namespace MelviLix.Devices.BlueLine
 
              string x3 = HiCurve.FirstOrDefault(x => Path.GetFileNameWithoutExtension(x) == CompressorEnhanceRMS);
 
-             // Curves are only added once all three are found; if any is missing, the method
-             // throws before base.OnReadPrivateDataCompleted runs.
+             // Curves are only added once all three are found; if any is missing, the curves are
+             // left as they were and a warning is logged.
              if (x1 != null && x2 != null && x3 != null)
              {
                  compCurve.Clear();
@@ -196,7 +198,6 @@ namespace MelviLix.Devices.BlueLine
              else
              {
                  m_Log.Warn("[KRM33] Curve Not Found {0} , {1} , {2} ", CompressorFactoryRMS, CompressorFactoryPeak, CompressorEnhanceRMS);
-                 throw new DirectoryNotFoundException(string.Format("[KRM33] Curve Not Found {0} , {1} , {2} ", CompressorFactoryRMS, CompressorFactoryPeak,CompressorEnhanceRMS));
              }
 
             base.OnReadPrivateDataCompleted(e);

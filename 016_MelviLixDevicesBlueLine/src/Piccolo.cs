@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using System.Text;
 
 using Core.Framework.Services;
 using Core.Framework.Services.Device;
@@ -89,8 +90,8 @@ namespace MelviLix.Devices.BlueLine
         [StructLayout(LayoutKind.Sequential, Pack=1, Size=63)]
         private struct PiccoloPrivateData
         {
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 11)]
-            public string SerialNumber;
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 11)]
+            public byte[] SerialNumber;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 26)]
             public string CompressorCh1;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 26)]
@@ -103,8 +104,9 @@ namespace MelviLix.Devices.BlueLine
             priv.CompressorCh1 = CompressorCh1;
             priv.CompressorCh2 = CompressorCh2;
 
+            priv.SerialNumber = new byte[11];
             if (Status.State == DeviceLinkState.Online)
-                priv.SerialNumber = SerialNumber;
+                Encoding.ASCII.GetBytes(SerialNumber, 0, Math.Min(SerialNumber.Length, 11), priv.SerialNumber, 0);
            
             privRawData = Utilits.StructureToByteArray(priv);
             base.WritePrivateData();
@@ -137,7 +139,7 @@ namespace MelviLix.Devices.BlueLine
                     CompressorCh2 = CompressorCh2.Split('.')[0];
                 
                 if (Status.State != DeviceLinkState.Demo)
-                    SerialNumber = priv.SerialNumber;
+                    SerialNumber = Encoding.ASCII.GetString(priv.SerialNumber).Split('\0')[0];
             }
             else
             {
@@ -153,8 +155,8 @@ namespace MelviLix.Devices.BlueLine
 
             string x2 =  Lowcurves.FirstOrDefault(x =>Path.GetFileNameWithoutExtension(x) == CompressorCh2);
 
-            // Both channel curves must resolve before any is added; otherwise the method throws
-            // and the base handler is skipped.
+            // Both channel curves must resolve before any is added; otherwise the curves are left
+            // as they were and a warning is logged.
             if (x1 != null && x2 != null)
             {
                 compCurve.Clear();
@@ -164,7 +166,6 @@ namespace MelviLix.Devices.BlueLine
             else
             {
                 m_Log.Warn("[PICCOLO] Curve Not Found {0} , {1} ", CompressorCh1, CompressorCh2);
-                throw new DirectoryNotFoundException(string.Format("[PICCOLO] Curve Not Found {0} , {1} ", CompressorCh1, CompressorCh2));
             }
 
             base.OnReadPrivateDataCompleted(e);

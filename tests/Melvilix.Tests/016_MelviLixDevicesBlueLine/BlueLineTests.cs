@@ -1,9 +1,11 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using Core.Framework.Services;
 using Core.Framework.Utility;
@@ -22,7 +24,7 @@ namespace Melvilix.Tests.BlueLine
         public void PresetSaveThenLoadGivesItBack()
         {
             var info = new KBPresetInfo { Name = "Live", DeviceType = 8, FwVersion = new Version(1, 0), Date = new DateTime(2024, 5, 6, 7, 8, 9) };
-            info.DspA.Add(new UIEntityInfo("Input", 12, "MelviLix.UIs.RedLine", Privileges.User), new List<Parameter> {
+            info.DspA.Add(new UIEntityInfo("Input", 12, "MelviLix.UIs.RedLine", Privileges.Root), new List<Parameter> {
                 new Parameter(0, 1) { Type = 4, SubType = 17, Value = 1234.5f }, new Parameter(0, 10) { Type = 1, SubType = 4, Value = -3.25f } });
             info.PrivateData = new List<byte> { 1, 2, 0, 255 };
             info.Curves.Add(new KBDevice.CompressorCurve(89, "Curve\\limit+3dB.cmp", "limit+3dB"));
@@ -35,7 +37,8 @@ namespace Melvilix.Tests.BlueLine
                 var back = KBPreset.Load(path);
                 Assert.Equal(CultureInfo.GetCultureInfo("de-DE"), Thread.CurrentThread.CurrentCulture);
                 Assert.Equal(new object[] { "Live", 8, new Version(1, 0), info.Date }, new object[] { back.Name, back.DeviceType, back.FwVersion, back.Date });
-                Assert.Equal("Input", back.Uis.Single().Name);
+                var ui = back.Uis.Single();
+                Assert.Equal(new object[] { "Input", 12, Privileges.Root }, new object[] { ui.Name, ui.Guid, ui.Privilege });
                 Assert.Equal(new[] { "1 4 17 1234.5", "10 1 4 -3.25" },
                     back.DspA.Values.Single().Select(p => string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", p.Id, p.Type, p.SubType, p.Value)));
                 Assert.Equal(info.PrivateData, back.PrivateData);
@@ -96,14 +99,15 @@ namespace Melvilix.Tests.BlueLine
             var layout = typeof(KBPresetInfo).Assembly.GetType("MelviLix.Devices.BlueLine." + (string)domain.GetData("block"), true);
             var data = Activator.CreateInstance(layout);
             var fields = layout.GetFields();
-            foreach (var field in fields)
+            foreach (var field in fields.Where(f => f.Name != "SerialNumber"))
                 field.SetValue(data, field.FieldType == typeof(char) ? (object)'7' : field.Name.Substring(0, Math.Min(7, field.Name.Length)));
-            layout.GetField("SerialNumber").SetValue(data, "K035A12345");
+            // A serial fills its whole 11-byte field.
+            layout.GetField("SerialNumber").SetValue(data, Encoding.ASCII.GetBytes("K035A123456"));
 
             var bytes = (byte[])typeof(Utilits).GetMethod("StructureToByteArray").MakeGenericMethod(layout).Invoke(null, new[] { data });
             var back = typeof(Utilits).GetMethod("ByteArrayToStructure").MakeGenericMethod(layout).Invoke(null, new object[] { bytes });
             domain.SetData("size", bytes.Length);
-            domain.SetData("differences", string.Join(" ", fields.Where(f => !Equals(f.GetValue(data), f.GetValue(back))).Select(f => f.Name)));
+            domain.SetData("differences", string.Join(" ", fields.Where(f => !StructuralComparisons.StructuralEqualityComparer.Equals(f.GetValue(data), f.GetValue(back))).Select(f => f.Name)));
         }
     }
 }
