@@ -648,11 +648,11 @@ namespace MelviLix.Protocols.Zalsara
             if (CheckPayLoadValidityHelper(payLoad) == true)
             {
                 // The copy length is the received data length minus 8, while the buffer size comes
-                // from the request. The result byte is payLoad[6], which is also the first copied
-                // data byte.
+                // from the request. The reply carries no result byte: payLoad[6] is the first data
+                // byte, so a valid frame is a success.
                 Array.Copy(payLoad, 6, readData, 0, (ZalsaraParser.RxDataLen - 8));
                 bNo = ZalsaraParser.BoardDest;
-                res = payLoad[6] == 0 ? 0 : 1;
+                res = 0;
             }
             else
             {
@@ -1127,10 +1127,10 @@ namespace MelviLix.Protocols.Zalsara
             if (CheckPayLoadValidityHelper(payLoad) == true)
             {
                 bNo = ZalsaraParser.BoardDest;
-                // The copied block starts at index 6, so payLoad[6] is both the first data byte
-                // and the byte tested for the result code.
+                // The copied block starts at index 6: payLoad[6] is the first data byte, not a
+                // result code, so a valid frame is a success.
                 Array.Copy(payLoad, 6, readData, 0, (ZalsaraParser.RxDataLen - 8));
-                result = payLoad[6] == 0 ? 0 : 1;
+                result = 0;
             }
             else
             {

@@ -114,6 +114,22 @@ namespace Melvilix.Tests.Zalsara
         }
 
         [Theory]
+        [InlineData("Eep2ReadBlk")]
+        [InlineData("FlashReadBlk")]
+        public void ConvertBack_BlockReadStartingWithNonzeroDataIsSuccess(string family)
+        {
+            var pm = new ZalsaraProtocolManager();
+            var request = Build(family);
+            var frame = ((MemoryStream)pm.Convert(request)).ToArray();
+            var data = Enumerable.Range(0x5A, frame[9]).Select(b => (byte)b).ToArray();
+
+            pm.ConvertBack(new MemoryStream(Reply(1, frame[2], new[] { frame[5] }.Concat(data).ToArray())), out var response);
+
+            Assert.Equal(0, response.Parameters[ZalsaraAvailableParameters.Result]);
+            Assert.Equal(data, response.Parameters[ZalsaraAvailableParameters.BytesDataStream]);
+        }
+
+        [Theory]
         [InlineData(true)]
         [InlineData(false)]
         public void ConvertBack_BadChecksumOrNoStartByteIsMiss(bool badChecksum)
