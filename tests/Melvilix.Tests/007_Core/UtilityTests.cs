@@ -80,6 +80,15 @@ namespace Melvilix.Tests.Core
         }
 
         [Fact]
+        public void RawByteToBitmapTakesTheGivenSize()
+        {
+            var payload = Enumerable.Range(1, 4 * 2 * 2).Select(b => (byte)b).ToArray();
+
+            using (var bitmap = Utilits.RawByteToBitmap(payload, 4, 2, 2))
+                Assert.Equal(new System.Drawing.Size(4, 2), bitmap.Size);
+        }
+
+        [Fact]
         public void SerialActionExecutorRunsInOrderAndCancelDropsTheQueue()
         {
             var executor = new SerialActionExecutor<int>();

@@ -80,13 +80,13 @@ namespace Core.Framework.Utility
         public static  Bitmap RawByteToBitmap(Byte[] payload, int width, int height, int channel, String filepathWhereSave = "" )
         {
             Bitmap bitmap = null;
-            int widtha = 320;
-            int heighta = 240;
+            int widtha = width;
+            int heighta = height;
             int bytesPerPixel = 2;
             Byte[] rawImage = payload;
 
-            // Copies the first 320 * 240 * 2 = 153600 bytes. A shorter payload makes Array.Copy
-            // throw ArgumentException.
+            // Copies the first width * height * 2 bytes (153600 for 320 x 240). A shorter payload
+            // makes Array.Copy throw ArgumentException.
             Byte[] rawImage_cloned = new Byte[widtha * heighta * bytesPerPixel];
             Array.Copy(rawImage, 0, rawImage_cloned, 0, widtha * heighta * bytesPerPixel);
             Byte[] rawImagePadded = PadLines(rawImage, heighta, widtha);
