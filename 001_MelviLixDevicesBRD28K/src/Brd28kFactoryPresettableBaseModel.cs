@@ -323,12 +323,13 @@ namespace MelviLix.Devices.BRD28K {
             // The device is marked Busy for the whole write and header reload and set back to
             // Connected only afterwards; an exception in between leaves it Busy.
             ChangeStatus(DeviceState.Busy);
-            var chck = await WritePreset(presetid, preset);
+            var chck = await WritePreset(presetid, preset) as ExportFactoryPresetCompletedEventArgs;
             // Headers are reloaded after the write so that the raised header events show the
             // preset as it now stands on the device.
-            await ReadOnBoardFactoryPresetsHeaderOperation();
+            var reload = await ReadOnBoardFactoryPresetsHeaderOperation();
             ChangeStatus(DeviceState.Ready);
-            ret = new SetParameterCompletedEventArgs(KarbusProtocolManager.KARBUS_OK);
+            // A rejected write or a failed reload is reported; in demo the write has no result.
+            ret = new SetParameterCompletedEventArgs(chck != null && chck.Result != KarbusProtocolManager.KARBUS_OK ? KarbusProtocolManager.KARBUS_ERROR : reload.Result);
 
             return ret;
 
@@ -344,19 +345,23 @@ namespace MelviLix.Devices.BRD28K {
             // Each preset is written to the slot given by its own header ID, not by its position
             // in the sequence.
             ChangeStatus(DeviceState.Busy);
+            var result = KarbusProtocolManager.KARBUS_OK;
             foreach (var preset in presets) {
 
                 var pres = FactoryPresetMapper(preset);
                 var paylaod = Utilits.StructureToByteArray<FactoryPresetMarshaller>(pres);
-                await WritePreset(pres.Header.ID, paylaod);
+                var written = await WritePreset(pres.Header.ID, paylaod) as ExportFactoryPresetCompletedEventArgs;
+                if (written != null && written.Result != KarbusProtocolManager.KARBUS_OK)
+                    result = KarbusProtocolManager.KARBUS_ERROR;
             }
 
             // The controller is rebooted after all presets are written and before the headers are
             // read back, so the reload sees the state after the restart.
             await Reboot(RebootMode.Reboot);
-            await ReadOnBoardFactoryPresetsHeaderOperation();
+            var reload = await ReadOnBoardFactoryPresetsHeaderOperation();
             ChangeStatus(DeviceState.Ready);
-            ret = new SetParameterCompletedEventArgs(KarbusProtocolManager.KARBUS_OK);
+            // Any rejected write or a failed reload is reported.
+            ret = new SetParameterCompletedEventArgs(result != KarbusProtocolManager.KARBUS_OK ? result : reload.Result);
             return ret;
 
         }
