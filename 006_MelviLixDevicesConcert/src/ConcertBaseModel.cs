@@ -98,7 +98,6 @@ namespace MelviLix.Devices.Concert
         else
         {
           m_Log.Warn("KHDevice Default preset not found {0}", this);
-          throw new EntryPointNotFoundException(string.Format("PELRITODevice Default preset not found {0}", this));
         }
       }
     }

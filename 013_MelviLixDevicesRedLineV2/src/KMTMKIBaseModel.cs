@@ -135,9 +135,6 @@ namespace MelviLix.Devices.RedLineV2
                 else
                 {
                     m_Log.Warn("PELRITODevice Default preset not found {0}", this);
-                    // Thrown from an async void method, so it surfaces on the synchronization
-                    // context rather than to the caller.
-                    throw new EntryPointNotFoundException(string.Format("PELRITODevice Default preset not found {0}", this));
                 }
 
             }

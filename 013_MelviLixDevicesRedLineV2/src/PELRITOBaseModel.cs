@@ -180,10 +180,9 @@ namespace MelviLix.Devices.RedLineV2
                 }
                 else
                 {
+                    // Demo mode cannot run without a default preset; this method is async void, so
+                    // the miss is logged rather than thrown.
                     m_Log.Warn("PELRITODevice Default preset not found {0}", this);
-                    // Demo mode cannot run without a default preset; since this method is async
-                    // void, the exception is not returned to the caller.
-                    throw new EntryPointNotFoundException($"PELRITODevice Default preset not found {this}");
                 }
             }
         }
