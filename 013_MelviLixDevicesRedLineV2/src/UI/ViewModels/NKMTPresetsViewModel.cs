@@ -204,8 +204,8 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         }
 
         /// <summary>
-        /// This is async void, so an exception from ExportPreset or from writing the file is not
-        /// returned to any caller.
+        /// This is async void, so an exception from ExportPreset or from writing the file is
+        /// caught here and shown as an export error.
         /// </summary>
         public async void ExportUserPreset()
         {
@@ -220,6 +220,7 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
             bool? result = sfd.ShowDialog();
 
             if (result == true && !string.IsNullOrEmpty(sfd.FileName))
+            try
             {
                 // The device export is keyed by list position, not by PresetID.
                 var args = await ViewModel.ExportPreset(m_viewUserPreset.CurrentPosition, sfd.FileName);
@@ -238,11 +239,15 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
                 else
                     MessageBox.Show("Error exporting preset", "K-framework", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
+            catch (Exception)
+            {
+                MessageBox.Show("Error exporting preset", "K-framework", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+            }
         }
 
         public void ImportUserPreset()
         {
-            // This needs a selected preset; a null CurrentItem throws in this cast.
+            // This needs a selected preset, which CanImportUserPreset checks.
             SigmaPresetInfoViewModel presetSlot = ViewModel.Presets.FirstOrDefault(x => x.PresetID == ((SigmaPresetInfoViewModel)m_viewUserPreset.CurrentItem).PresetID);
             if (presetSlot != null)
             {
@@ -387,7 +392,8 @@ namespace MelviLix.Devices.RedLineV2.UI.ViewModels
         {
             get
             {
-                if (ViewModel.Status.SubState != Core.Framework.Services.Device.DeviceState.Busy)
+                if (ViewModel.Status.SubState != Core.Framework.Services.Device.DeviceState.Busy &&
+                    m_viewUserPreset.CurrentPosition >= 0)
                     return true;
                 return false;
             }
