@@ -71,6 +71,26 @@ namespace MelviLix.Devices.BlueLine
 
         }
 
+        /// <summary>
+        /// The serial as a private block holds it: 11 ASCII bytes, zero-padded, and all zeros
+        /// unless the device is online.
+        /// </summary>
+        protected Byte[] SerialNumberField()
+        {
+            var field = new Byte[11];
+            if (Status.State == DeviceLinkState.Online)
+                System.Text.Encoding.ASCII.GetBytes(SerialNumber, 0, Math.Min(SerialNumber.Length, 11), field, 0);
+            return field;
+        }
+
+        /// <summary>
+        /// The serial read from a private block's field, up to its first zero byte.
+        /// </summary>
+        protected static String SerialNumberFromField(Byte[] field)
+        {
+            return System.Text.Encoding.ASCII.GetString(field).Split('\0')[0];
+        }
+
         public virtual void LoadCompressorCurve(Int32 dspid, Int32 paramid, String cmpPath)
         {
             var message = new ConnectionRequest();

@@ -198,9 +198,7 @@ namespace MelviLix.Devices.BlueLine
             priv.PresetCh1 = Ch1Preset;
             priv.PresetCh2 = Ch2Preset;
 
-            priv.SerialNumber = new byte[11];
-            if (Status.State == DeviceLinkState.Online)
-                Encoding.ASCII.GetBytes(SerialNumber, 0, Math.Min(SerialNumber.Length, 11), priv.SerialNumber, 0);
+            priv.SerialNumber = SerialNumberField();
             
             privRawData = Utilits.StructureToByteArray(priv);
 
@@ -238,7 +236,7 @@ namespace MelviLix.Devices.BlueLine
                 OutputPreset = priv.OuputPreset;
                 // In demo mode the generated serial is kept.
                 if (Status.State != DeviceLinkState.Demo)
-                    SerialNumber = Encoding.ASCII.GetString(priv.SerialNumber).Split('\0')[0];
+                    SerialNumber = SerialNumberFromField(priv.SerialNumber);
             }
             else
             {

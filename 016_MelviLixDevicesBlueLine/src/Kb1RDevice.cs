@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
-using System.Text;
 
 using Core.Framework.Services.Device;
 using Core.Framework.Utility;
@@ -72,9 +71,7 @@ namespace MelviLix.Devices.BlueLine
             var priv = new Kb1rPrivateData();
 
             // The serial is only sent while online; otherwise the field stays all zeros.
-            priv.SerialNumber = new byte[11];
-            if(Status.State == DeviceLinkState.Online)
-                Encoding.ASCII.GetBytes(SerialNumber, 0, Math.Min(SerialNumber.Length, 11), priv.SerialNumber, 0);
+            priv.SerialNumber = SerialNumberField();
 
             privRawData = Utilits.StructureToByteArray(priv);
             base.WritePrivateData();
@@ -98,7 +95,7 @@ namespace MelviLix.Devices.BlueLine
                 // In demo mode the random serial from the constructor is kept rather than replaced
                 // by the one read back.
                 if (Status.State != DeviceLinkState.Demo)
-                    SerialNumber = Encoding.ASCII.GetString(kb1rPrivateData.SerialNumber).Split('\0')[0];
+                    SerialNumber = SerialNumberFromField(kb1rPrivateData.SerialNumber);
             }
             
 

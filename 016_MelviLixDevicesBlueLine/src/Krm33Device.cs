@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
-using System.Text;
 
 using Core.Framework.Services.Device;
 using Core.Framework.Utility;
@@ -111,9 +110,7 @@ namespace MelviLix.Devices.BlueLine
             priv.CompressorFactoryPeak = CompressorFactoryPeak;
             priv.CompressorEnhanceRMS = CompressorEnhanceRMS;
 
-            priv.SerialNumber = new byte[11];
-            if (Status.State == DeviceLinkState.Online)
-                Encoding.ASCII.GetBytes(SerialNumber, 0, Math.Min(SerialNumber.Length, 11), priv.SerialNumber, 0);
+            priv.SerialNumber = SerialNumberField();
 
             privRawData = Utilits.StructureToByteArray(priv);
             base.WritePrivateData();
@@ -161,7 +158,7 @@ namespace MelviLix.Devices.BlueLine
                  }
 
                  if (Status.State != DeviceLinkState.Demo)
-                     SerialNumber = Encoding.ASCII.GetString(priv.SerialNumber).Split('\0')[0];
+                     SerialNumber = SerialNumberFromField(priv.SerialNumber);
              }
              else
              {

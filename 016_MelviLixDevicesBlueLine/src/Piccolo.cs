@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using System.Text;
 
 using Core.Framework.Services;
 using Core.Framework.Services.Device;
@@ -104,9 +103,7 @@ namespace MelviLix.Devices.BlueLine
             priv.CompressorCh1 = CompressorCh1;
             priv.CompressorCh2 = CompressorCh2;
 
-            priv.SerialNumber = new byte[11];
-            if (Status.State == DeviceLinkState.Online)
-                Encoding.ASCII.GetBytes(SerialNumber, 0, Math.Min(SerialNumber.Length, 11), priv.SerialNumber, 0);
+            priv.SerialNumber = SerialNumberField();
            
             privRawData = Utilits.StructureToByteArray(priv);
             base.WritePrivateData();
@@ -139,7 +136,7 @@ namespace MelviLix.Devices.BlueLine
                     CompressorCh2 = CompressorCh2.Split('.')[0];
                 
                 if (Status.State != DeviceLinkState.Demo)
-                    SerialNumber = Encoding.ASCII.GetString(priv.SerialNumber).Split('\0')[0];
+                    SerialNumber = SerialNumberFromField(priv.SerialNumber);
             }
             else
             {
